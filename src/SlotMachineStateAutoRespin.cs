@@ -1,0 +1,72 @@
+using UnityEngine;
+
+public class SlotMachineStateAutoRespin<T> : SlotMachineStateBase<T>
+		where T : SlotMachine
+{
+    /// <summary>
+    /// Static, so the stop request is shared by every instance. Nothing here resets it, and once
+    /// set it keeps later auto respins from going back to auto spin.
+    /// </summary>
+    public static bool bStopAutoSpin = false;
+
+	public SlotMachineStateAutoRespin(T inSM, string name)
+		: base(name)
+	{
+		CurSlotMachine = inSM;
+	}
+
+	public override void Init()
+	{
+		Debug.Log("RHRAutoRespin Init");
+		CurSlotMachine.DoRespin();
+	}
+
+	public override void Update(float deltaTime)
+	{
+	}
+
+	public override void Exit()
+	{
+	}
+
+	public override void OnSpinButtonPressed()
+	{
+		Debug.Log("RHRAutoRespin SpinButtonPressed");
+		IsSpinButtonPressed = true;
+	}
+
+	public override void OnSpinButtonReleased()
+	{
+        if (IsSpinButtonPressed)
+        {
+            StopAutoSpin();
+        }
+	}
+
+    public override void StopAutoSpin()
+    {
+        Debug.Log("Stop Auto Respin");
+        bStopAutoSpin = true;
+    }
+
+    public override void OnSpinEnd()
+	{
+		Debug.Log("Auto Respin End");
+		// A pending respin comes first, even over a stop request.
+		if (CurSlotMachine.bNeedRespin)
+		{
+			CurSlotMachine.GoToState("AutoRespin");
+		}
+        
+		else if(bStopAutoSpin)
+        {
+            CurSlotMachine.GoToState("Idle");
+        }
+        else
+		{
+			CurSlotMachine.SetSpinButtonState(SlotMachine.SpinButtonStateType.SBST_AUTOSPIN);
+			CurSlotMachine.InitIdle();
+			CurSlotMachine.GoToState("AutoSpin");
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using Assets.Casino.Scripts.Runtime;
+using System.Collections.Generic;
+
+public class SlotWheelData
+{
+    public List<List<string>> wheelData { get; set; }
+}
