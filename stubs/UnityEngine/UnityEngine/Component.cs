@@ -1,0 +1,124 @@
+// Stand-in for the Unity engine (Component, Behaviour, MonoBehaviour): components on a game
+// object, the enabled flag, coroutines and Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_GameObject;
+		internal bool m_Awoken;
+		internal bool m_Started;
+
+		public GameObject gameObject { get { return m_GameObject; } }
+
+		public Transform transform { get { return m_GameObject.transform; } }
+
+		public override string name
+		{
+			get { return m_GameObject.name; }
+			set { m_GameObject.name = value; }
+		}
+
+		public string tag
+		{
+			get { return m_GameObject.tag; }
+			set { m_GameObject.tag = value; }
+		}
+
+		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
+
+		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
+
+		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
+
+		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
+
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
+
+		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+
+		/// <summary>Whether the component may run its life cycle now.</summary>
+		internal virtual bool IsLive { get { return !m_Destroyed && m_GameObject.activeInHierarchy; } }
+	}
+
+	public class Behaviour : Component
+	{
+		[SerializeField] bool m_Enabled = true;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value) return;
+				m_Enabled = value;
+				if (m_Awoken && m_GameObject.activeInHierarchy)
+					PlayerLoop.SendMessage(this, value ? "OnEnable" : "OnDisable");
+			}
+		}
+
+		public bool isActiveAndEnabled { get { return m_Enabled && IsLive; } }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
+
+		public static void print(object message) { Debug.Log(message); }
+
+		/// <summary>Runs the routine up to its first yield at once; refused while the object is inactive.</summary>
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (!IsLive)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			var co = new Coroutine(this, routine);
+			m_Coroutines.Add(co);
+			co.Advance();
+			return co;
+		}
+
+		public Coroutine StartCoroutine(string methodName)
+		{
+			var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			return StartCoroutine((IEnumerator)m.Invoke(this, null));
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			if (routine == null) return;
+			foreach (var co in m_Coroutines.ToArray())
+				if (co.m_Routine == routine) co.Stop();
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			if (routine != null && m_Coroutines.Contains(routine)) routine.Stop();
+		}
+
+		public void StopAllCoroutines()
+		{
+			foreach (var co in m_Coroutines.ToArray()) co.Stop();
+		}
+
+		/// <summary>Calls the named method of this behaviour after time seconds.</summary>
+		public void Invoke(string methodName, float time)
+		{
+			StartCoroutine(InvokeLater(methodName, time));
+		}
+
+		IEnumerator InvokeLater(string methodName, float time)
+		{
+			yield return new WaitForSeconds(time);
+			PlayerLoop.SendMessage(this, methodName);
+		}
+	}
+}
