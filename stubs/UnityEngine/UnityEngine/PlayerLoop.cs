@@ -21,6 +21,7 @@ namespace UnityEngine
 		internal static AsyncOperation s_PendingSceneOp;
 		internal static string s_ActiveScene = "";
 		internal static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
+		internal static readonly HashSet<string> s_BundledScenes = new HashSet<string>();
 		internal static readonly MainThreadContext s_Context = new MainThreadContext();
 
 		internal static void Register(GameObject go) { s_Objects.Add(go); }
@@ -261,6 +262,7 @@ namespace UnityEngine
 			s_PendingStart.Clear();
 			s_PendingDestroy.Clear();
 			s_Scenes.Clear();
+			s_BundledScenes.Clear();
 			s_PendingScene = null;
 			s_PendingSceneOp = null;
 			s_ActiveScene = "";

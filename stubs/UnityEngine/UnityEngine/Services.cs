@@ -259,14 +259,24 @@ namespace UnityEngine.SceneManagement
 	{
 		public static Scene GetActiveScene() { return new Scene { name = PlayerLoop.s_ActiveScene }; }
 
+		/// <summary>A scene of a bundle that is not loaded can't be loaded, as in Unity.</summary>
+		static bool CanLoad(string name)
+		{
+			if (!PlayerLoop.s_BundledScenes.Contains(name) || AssetBundle.HoldsScene(name)) return true;
+			Debug.LogError("Scene '" + name + "' couldn't be loaded because the AssetBundle has not been loaded.");
+			return false;
+		}
+
 		public static void LoadScene(string name)
 		{
+			if (!CanLoad(name)) return;
 			PlayerLoop.s_PendingScene = name;
 			PlayerLoop.s_PendingSceneOp = null;
 		}
 
 		public static AsyncOperation LoadSceneAsync(string name)
 		{
+			if (!CanLoad(name)) return null;
 			var op = new AsyncOperation { m_Progress = 0.9f };
 			PlayerLoop.s_PendingScene = name;
 			PlayerLoop.s_PendingSceneOp = op;

@@ -28,6 +28,13 @@ namespace UnityEngine
 		/// <summary>The content of a scene: code that creates its objects; Awake runs once it has returned.</summary>
 		public static void RegisterScene(string name, Action content) { PlayerLoop.s_Scenes[name] = content; }
 
+		/// <summary>A scene that ships in an asset bundle: it loads only once a bundle naming it is loaded.</summary>
+		public static void RegisterBundledScene(string name, Action content)
+		{
+			RegisterScene(name, content);
+			PlayerLoop.s_BundledScenes.Add(name);
+		}
+
 		/// <summary>Loads a scene now, destroying what DontDestroyOnLoad does not keep.</summary>
 		public static void LoadScene(string name) { PlayerLoop.LoadScene(name); }
 
