@@ -148,6 +148,8 @@ namespace UnityEngine
 		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+
+		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 	}
 
 	/// <summary>Anchors sit at the parent's centre, so anchoredPosition is the local x and y.</summary>
