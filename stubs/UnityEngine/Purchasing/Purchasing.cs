@@ -1,0 +1,218 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing), the store billing: no store and no payment.
+// UnityPurchasing.Initialize calls the listener's OnInitialized at once with a controller whose
+// products are the builder's, each available to purchase and with no receipt (OnInitializeFailed
+// with NoProductsAvailable if the builder has none). Every purchase is answered unpaid:
+// OnPurchaseFailed with PaymentDeclined (ProductUnavailable for an id the builder did not add),
+// so ProcessPurchase is never called. Restoring transactions answers false.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+	public enum ProductType { Consumable, NonConsumable, Subscription }
+
+	public enum PurchaseProcessingResult { Complete, Pending }
+
+	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+
+	public enum PurchaseFailureReason
+	{
+		PurchasingUnavailable,
+		ExistingPurchasePending,
+		ProductUnavailable,
+		SignatureInvalid,
+		UserCancelled,
+		PaymentDeclined,
+		DuplicateTransaction,
+		Unknown
+	}
+
+	/// <summary>Store names for IDs.</summary>
+	public static class AppleAppStore { public const string Name = "AppleAppStore"; }
+
+	public static class GooglePlay { public const string Name = "GooglePlay"; }
+
+	public static class AmazonApps { public const string Name = "AmazonApps"; }
+
+	/// <summary>A product's id in particular stores, where it differs from the product id.</summary>
+	public class IDs : IEnumerable<KeyValuePair<string, string>>
+	{
+		readonly Dictionary<string, string> m_Ids = new Dictionary<string, string>();
+
+		public void Add(string id, params string[] stores)
+		{
+			foreach (var store in stores) m_Ids[store] = id;
+		}
+
+		public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return m_Ids.GetEnumerator(); }
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+	}
+
+	public class ProductDefinition
+	{
+		public string id { get; private set; }
+		public string storeSpecificId { get; private set; }
+		public ProductType type { get; private set; }
+
+		public ProductDefinition(string id, string storeSpecificId, ProductType type)
+		{
+			this.id = id;
+			this.storeSpecificId = storeSpecificId;
+			this.type = type;
+		}
+	}
+
+	public class Product
+	{
+		internal Product(ProductDefinition definition, bool availableToPurchase)
+		{
+			this.definition = definition;
+			this.availableToPurchase = availableToPurchase;
+		}
+
+		public ProductDefinition definition { get; private set; }
+		public bool availableToPurchase { get; private set; }
+		/// <summary>Always false: nothing is ever bought here.</summary>
+		public bool hasReceipt { get { return false; } }
+		public string receipt { get { return null; } }
+		public string transactionID { get { return null; } }
+	}
+
+	public class ProductCollection
+	{
+		readonly Product[] m_Products;
+
+		internal ProductCollection(Product[] products) { m_Products = products; }
+
+		public Product[] all { get { return m_Products; } }
+
+		/// <summary>The product with that id, or null.</summary>
+		public Product WithID(string id) { return m_Products.FirstOrDefault(p => p.definition.id == id); }
+	}
+
+	public class PurchaseEventArgs
+	{
+		internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
+
+		public Product purchasedProduct { get; private set; }
+	}
+
+	public interface IStoreListener
+	{
+		void OnInitializeFailed(InitializationFailureReason error);
+		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+		void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+	}
+
+	public interface IStoreController
+	{
+		ProductCollection products { get; }
+		void InitiatePurchase(Product product);
+		void InitiatePurchase(string productId);
+		void ConfirmPendingPurchase(Product product);
+	}
+
+	public interface IStoreExtension { }
+
+	public interface IAppleExtensions : IStoreExtension
+	{
+		void RestoreTransactions(Action<bool> callback);
+	}
+
+	public interface IExtensionProvider
+	{
+		T GetExtension<T>() where T : IStoreExtension;
+	}
+
+	public class StandardPurchasingModule
+	{
+		static readonly StandardPurchasingModule s_Instance = new StandardPurchasingModule();
+
+		StandardPurchasingModule() { }
+
+		public static StandardPurchasingModule Instance() { return s_Instance; }
+	}
+
+	public class ConfigurationBuilder
+	{
+		internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
+
+		ConfigurationBuilder() { }
+
+		public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
+
+		/// <summary>Adding an id again replaces the earlier definition.</summary>
+		public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
+
+		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+		{
+			m_Products.RemoveAll(p => p.id == id);
+			m_Products.Add(new ProductDefinition(id, id, type));
+			return this;
+		}
+	}
+
+	public static class UnityPurchasing
+	{
+		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+		{
+			var products = builder.m_Products.Select(d => new Product(d, true)).ToArray();
+			if (products.Length == 0)
+			{
+				listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+				return;
+			}
+			Debug.Log("[purchasing] initialised with " + products.Length + " products");
+			listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new ExtensionProvider());
+		}
+
+		sealed class StoreController : IStoreController
+		{
+			readonly IStoreListener m_Listener;
+
+			internal StoreController(IStoreListener listener, ProductCollection products)
+			{
+				m_Listener = listener;
+				this.products = products;
+			}
+
+			public ProductCollection products { get; private set; }
+
+			public void InitiatePurchase(Product product)
+			{
+				if (product == null || products.WithID(product.definition.id) == null)
+				{
+					var unknown = product ?? new Product(new ProductDefinition("", "", ProductType.Consumable), false);
+					Debug.Log("[purchasing] unknown product " + unknown.definition.id);
+					m_Listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable);
+					return;
+				}
+				Debug.Log("[purchasing] payment declined for " + product.definition.id);
+				m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+			}
+
+			public void InitiatePurchase(string productId)
+			{
+				var product = products.WithID(productId)
+					?? new Product(new ProductDefinition(productId, productId, ProductType.Consumable), false);
+				InitiatePurchase(product);
+			}
+
+			public void ConfirmPendingPurchase(Product product) { }
+		}
+
+		sealed class ExtensionProvider : IExtensionProvider, IAppleExtensions
+		{
+			public T GetExtension<T>() where T : IStoreExtension { return this is T extension ? extension : default(T); }
+
+			public void RestoreTransactions(Action<bool> callback)
+			{
+				Debug.Log("[purchasing] nothing to restore");
+				callback?.Invoke(false);
+			}
+		}
+	}
+}
