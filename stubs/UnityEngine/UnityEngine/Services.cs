@@ -178,7 +178,8 @@ namespace UnityEngine
 		/// <summary>Forgets what is in memory, so the next read comes from the file, as after a restart.</summary>
 		internal static void Reload() { s_Values = null; }
 
-		public static void SetString(string key, string value) { Values[key] = value; Save(); }
+		/// <summary>Kept in memory until Save, or until the player quits, as in Unity.</summary>
+		public static void SetString(string key, string value) { Values[key] = value; }
 
 		public static string GetString(string key) { return GetString(key, ""); }
 
@@ -189,9 +190,9 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+		public static void DeleteKey(string key) { Values.Remove(key); }
 
-		public static void DeleteAll() { Values.Clear(); Save(); }
+		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values)); }
 	}

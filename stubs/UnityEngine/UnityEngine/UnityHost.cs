@@ -86,6 +86,7 @@ namespace UnityEngine
 				double wait = frame - (clock.Elapsed.TotalSeconds - now);
 				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
 			}
+			PlayerPrefs.Save();
 		}
 
 		public static void Quit() { s_Quit = true; }
