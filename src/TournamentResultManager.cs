@@ -1,5 +1,4 @@
 using System;
-using System.Net.Configuration;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
