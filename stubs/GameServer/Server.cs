@@ -1,0 +1,194 @@
+// Stand-in for the game's server: the HTTP gateway (GET /gateway?deviceId=) and the WebSocket that
+// the client's PomeloClient speaks, both on one 127.0.0.1 port. A request is one text message:
+// 4 bytes of request id (big-endian), 1 byte of route length, the route, then the JSON body, the
+// header bytes carried as characters 0-255; the reply is {"id": id, "body": {...}}.
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		HttpListener listener;
+		readonly List<WebSocket> sockets = new List<WebSocket>();
+		readonly object gate = new object();
+
+		public int Port { get; private set; }
+
+		public string GatewayUrl { get { return "http://127.0.0.1:" + Port + "/gateway"; } }
+
+		/// <summary>Gets a line per request; null keeps the server quiet.</summary>
+		public Action<string> Log { get; set; }
+
+		/// <summary>Listens on 127.0.0.1:port; 0 picks a free port.</summary>
+		public void Start(int port = 0)
+		{
+			if (port == 0)
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
+			Port = port;
+			listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			Task.Run(Accept);
+		}
+
+		/// <summary>Stops listening and drops every open socket, which the client sees as closed.</summary>
+		public void Stop()
+		{
+			listener.Close();
+			lock (gate)
+			{
+				foreach (var socket in sockets)
+				{
+					socket.Abort();
+				}
+				sockets.Clear();
+			}
+		}
+
+		async Task Accept()
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = await listener.GetContextAsync();
+				}
+				catch (Exception)
+				{
+					return;
+				}
+				_ = Task.Run(() => Serve(context));
+			}
+		}
+
+		async Task Serve(HttpListenerContext context)
+		{
+			try
+			{
+				if (context.Request.IsWebSocketRequest)
+				{
+					var socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
+					lock (gate) sockets.Add(socket);
+					await Talk(socket);
+					return;
+				}
+				var response = context.Response;
+				if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath == "/gateway")
+				{
+					Log?.Invoke("GET /gateway deviceId=" + context.Request.QueryString["deviceId"]);
+					var bytes = Encoding.UTF8.GetBytes(new JObject { ["host"] = "127.0.0.1", ["port"] = Port }.ToString(Formatting.None));
+					response.ContentType = "application/json";
+					response.OutputStream.Write(bytes, 0, bytes.Length);
+				}
+				else
+				{
+					response.StatusCode = 404;
+				}
+				response.Close();
+			}
+			catch (Exception e)
+			{
+				Log?.Invoke("connection failed: " + e.Message);
+			}
+		}
+
+		/// <summary>One socket: each text message is a request, answered in order.</summary>
+		async Task Talk(WebSocket socket)
+		{
+			var session = new Session();
+			var buffer = new byte[8192];
+			var message = new List<byte>();
+			try
+			{
+				while (socket.State == WebSocketState.Open)
+				{
+					var part = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+					if (part.MessageType == WebSocketMessageType.Close)
+					{
+						await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+						break;
+					}
+					message.AddRange(new ArraySegment<byte>(buffer, 0, part.Count));
+					if (!part.EndOfMessage)
+					{
+						continue;
+					}
+					string reply = Answer(session, Encoding.UTF8.GetString(message.ToArray()));
+					message.Clear();
+					if (reply != null)
+					{
+						await socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(reply)), WebSocketMessageType.Text, true, CancellationToken.None);
+					}
+				}
+			}
+			catch (Exception e) when (e is WebSocketException || e is ObjectDisposedException)
+			{
+			}
+			finally
+			{
+				lock (gate) sockets.Remove(socket);
+				socket.Dispose();
+			}
+		}
+
+		/// <summary>Decodes one request and returns the reply text, or null for a message too short to carry a header.</summary>
+		string Answer(Session session, string message)
+		{
+			if (message.Length < 5 || message.Length < 5 + message[4])
+			{
+				Log?.Invoke("bad message: " + message);
+				return null;
+			}
+			int id = (message[0] << 24) | (message[1] << 16) | (message[2] << 8) | message[3];
+			string route = message.Substring(5, message[4]);
+			string text = message.Substring(5 + message[4]);
+			JObject body;
+			lock (gate)
+			{
+				try
+				{
+					body = Handle(session, route, text.Trim().Length == 0 ? new JObject() : JObject.Parse(text));
+				}
+				catch (Exception e)
+				{
+					body = Fail(e.GetType().Name + ": " + e.Message);
+				}
+			}
+			Log?.Invoke(route + " #" + id + " player " + (session.Player?.Id.ToString() ?? "-") + ": " + body["code"]
+				+ (body["message"] != null ? " " + body["message"] : ""));
+			return new JObject { ["id"] = id, ["body"] = body }.ToString(Formatting.None);
+		}
+
+		/// <summary>A reply the client shows as a general error.</summary>
+		static JObject Fail(string message)
+		{
+			return new JObject { ["code"] = 500, ["message"] = message };
+		}
+
+		static JObject Ok()
+		{
+			return new JObject { ["code"] = 200 };
+		}
+
+		/// <summary>The socket's logged-in player, set by login and tokenLogin.</summary>
+		class Session
+		{
+			public Player Player;
+		}
+	}
+}
