@@ -122,6 +122,19 @@ namespace UnityEngine
 			return default(T);
 		}
 
+		/// <summary>Calls the named method on every behaviour of the object that has one; an error if none has.</summary>
+		public void SendMessage(string methodName)
+		{
+			bool received = false;
+			foreach (var c in m_Components.ToArray())
+			{
+				if (!(c is MonoBehaviour) || !PlayerLoop.HasMethod(c, methodName)) continue;
+				received = true;
+				PlayerLoop.SendMessage(c, methodName);
+			}
+			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver on " + name + "!");
+		}
+
 		/// <summary>
 		/// An active object by name, or by path from a root ("Canvas/Bot") when the name holds a '/'.
 		/// </summary>

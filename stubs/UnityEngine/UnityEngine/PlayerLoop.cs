@@ -44,6 +44,8 @@ namespace UnityEngine
 			return s_Methods[key] = m;
 		}
 
+		internal static bool HasMethod(Component c, string name) { return FindMethod(c.GetType(), name) != null; }
+
 		/// <summary>Calls a message method by name if the component has one; exceptions are logged, as Unity does.</summary>
 		internal static void SendMessage(Component c, string name)
 		{
