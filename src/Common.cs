@@ -1,3 +1,6 @@
+// Wild Red Sevens has the same symbols as FuFuFu, so Globals' WildRedSevens is that enum.
+global using WildRedSevens = FuFuFuItemType;
+
 /// <summary>
 /// Symbols of one slot machine. Values are implicit ordinals, so inserting a symbol renumbers every
 /// later one. MAX equals the count of members before it (12 here) only while it stays last.
@@ -149,4 +152,222 @@ public enum DialogResult
     Abort,
     Retry,
     Ignore
+}
+
+/// <summary>
+/// The games, numbered as GameDefines' per-game arrays are indexed, so every value stays below 24.
+/// The second spellings below are GameDefines' names for the same games and share their values.
+/// </summary>
+public enum GameType
+{
+    GT_WOLFRUN,
+    GT_DOUBLEDIAMOND,
+    GT_TRIPLEDIAMOND,
+    GT_WILDREDSEVENS,
+    GT_DOUBLEGOLD,
+    GT_TRIPLEREDHOTSEVENS,
+    GT_REDWHITEBLUE,
+    GT_FIVETIMEMADNESS,
+    GT_REDHOTRESPIN,
+    GT_FIVETIMERESPIN,
+    GT_DAVINCIDIAMOND,
+    GT_QUICKHIT,
+    GT_LIGHTNINGLINK,
+    GT_FUFUFU,
+    GT_LIGHTNINGLINKBIGWHEEL,
+    GT_TRIPLEREDHOTSEVENSFREESPIN,
+    GT_FIVEXSLIDING,
+    GT_RAPIDFIRESEVENS,
+    GT_QUICKHIT2,
+    GT_FROZENLAND,
+    GT_THOR,
+    GT_TOPDOLLAR,
+    GT_FIREROLL,
+    GT_UNKNOWN,
+
+    GT_DOUBLEGOD = GT_DOUBLEGOLD,
+    GT_TRIPLERHSEVENS = GT_TRIPLEREDHOTSEVENS,
+    GT_FIVE_TIMES_MADNESS = GT_FIVETIMEMADNESS,
+    GT_RED_HOT_RESPIN = GT_REDHOTRESPIN,
+    GT_FIVE_TIMES_RESPIN = GT_FIVETIMERESPIN,
+    GT_DAVINCI_DIAMOND = GT_DAVINCIDIAMOND,
+    GT_FORTUNE_QUICKHIT = GT_QUICKHIT,
+    GT_LIGHTNING_LINK = GT_LIGHTNINGLINK,
+    GT_LL_BIGWHEEL = GT_LIGHTNINGLINKBIGWHEEL,
+    GT_TRH_FREESPIN = GT_TRIPLEREDHOTSEVENSFREESPIN,
+    GT_RAPID_FIRE_7S = GT_RAPIDFIRESEVENS,
+    GT_QUICK_HIT_2 = GT_QUICKHIT2,
+    GT_FROZEN_LAND = GT_FROZENLAND,
+    GT_Thor = GT_THOR,
+    GT_Top_Dollar = GT_TOPDOLLAR,
+    GT_FireRoll = GT_FIREROLL
+}
+
+// Symbols of the other games, in the order Globals maps their names; an id is the member's value.
+
+public enum TripleDiamondItemType
+{
+    TDIT_TRIPLEDIAMOND,
+    TDIT_RED7,
+    TDIT_BAR1,
+    TDIT_BAR2,
+    TDIT_BAR3,
+    TDIT_BLANK
+}
+
+public enum TripleRedHotSevensItemType
+{
+    IT_TL,
+    IT_R7,
+    IT_D7,
+    IT_S7,
+    IT_B7,
+    IT_H7,
+    IT_BLANK
+}
+
+public enum RedWhiteBlueItemType
+{
+    RWBIT_R7,
+    RWBIT_W7,
+    RWBIT_B7,
+    RWBIT_RB,
+    RWBIT_WB,
+    RWBIT_BB,
+    RWBIT_BLANK
+}
+
+public enum RedHotRespinItemType
+{
+    RHRIT_1B,
+    RHRIT_2B,
+    RHRIT_2X,
+    RHRIT_2XP,
+    RHRIT_3B,
+    RHRIT_3X,
+    RHRIT_4X,
+    RHRIT_5X,
+    RHRIT_R7,
+    RHRIT_BLANK
+}
+
+public enum QuickHitItemType
+{
+    QHIT_QUICKHIT,
+    QHIT_WILD,
+    QHIT_R7,
+    QHIT_DOLLAR,
+    QHIT_BELL,
+    QHIT_CHERRY,
+    QHIT_BAR3,
+    QHIT_BAR2,
+    QHIT_BAR1,
+    QHIT_BLANK
+}
+
+public enum LightningLinkItemType
+{
+    LLIT_WILD,
+    LLIT_DEER,
+    LLIT_OWL,
+    LLIT_BUNNY,
+    LLIT_SQUIRREL,
+    LLIT_A,
+    LLIT_K,
+    LLIT_Q,
+    LLIT_J,
+    LLIT_TEN,
+    LLIT_NINE,
+    LLIT_BONUS,
+    LLIT_BALL
+}
+
+public enum LightningLinkBigWheelItemType
+{
+    LLBWIT_MAJOR1,
+    LLBWIT_MAJOR2,
+    LLBWIT_MAJOR3,
+    LLBWIT_MAJOR4,
+    LLBWIT_MINOR1,
+    LLBWIT_MINOR2,
+    LLBWIT_MINOR3,
+    LLBWIT_MINOR4,
+    LLBWIT_MINOR5,
+    LLBWIT_WILD,
+    LLBWIT_BONUS,
+    LLBWIT_BALL
+}
+
+public enum TripleRedHotSevensFreespinItemType
+{
+    TRHSFIT_TL,
+    TRHSFIT_R7,
+    TRHSFIT_D7,
+    TRHSFIT_S7,
+    TRHSFIT_B7,
+    TRHSFIT_H7,
+    TRHSFIT_BN,
+    TRHSFIT_BLANK
+}
+
+public enum RapidFireSevensItemType
+{
+    RFSIT_5X,
+    RFSIT_2X,
+    RFSIT_WILDSINGLE,
+    RFSIT_WILDRED,
+    RFSIT_WILDBLUE,
+    RFSIT_RED7,
+    RFSIT_BLUE7WHITEBAR,
+    RFSIT_BAR3,
+    RFSIT_BAR2,
+    RFSIT_BAR1,
+    RFSIT_BONUS,
+    RFSIT_BLANK
+}
+
+public enum QuickHit2ItemType
+{
+    QH2IT_WILD,
+    QH2IT_R7,
+    QH2IT_DOLLAR,
+    QH2IT_BAR3,
+    QH2IT_BAR2,
+    QH2IT_BAR1,
+    QH2IT_GRAPE,
+    QH2IT_WATERMELON,
+    QH2IT_CHERRY,
+    QH2IT_D1,
+    QH2IT_D2,
+    QH2IT_D3,
+    QH2IT_BONUS,
+    QH2IT_BLANK
+}
+
+public enum ThorItemType
+{
+    TIT_X30,
+    TIT_X3,
+    TIT_X1,
+    TIT_R7,
+    TIT_B7,
+    TIT_W7,
+    TIT_BAR3,
+    TIT_BAR2,
+    TIT_BAR1,
+    TIT_BLANK
+}
+
+public enum TopDollarItemType
+{
+    TDIT_X3,
+    TDIT_X2,
+    TDIT_RED7,
+    TDIT_WHITE7BAR,
+    TDIT_BAR3,
+    TDIT_BAR2,
+    TDIT_BAR1,
+    TDIT_CHERRY,
+    TDIT_BONUS,
+    TDIT_BLANK
 }

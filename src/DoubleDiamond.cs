@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Casino.Scripts.Common;
-using Assets.Casino.Scripts.Common.Animators;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;

@@ -130,9 +130,9 @@ public class ExpectWinStrategy_TripleDiamond : ExpectWinStrategy
 
         }
         else // 结果面板第一列的三个目标都未出现时
-        if (Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex-1] != Globals.Instance.GetItemIdByEnumType(TripleDiamondItemType.TDIT_BLANK) ||
-            Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex] != Globals.Instance.GetItemIdByEnumType(TripleDiamondItemType.TDIT_BLANK) ||
-            Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex+1] != Globals.Instance.GetItemIdByEnumType(TripleDiamondItemType.TDIT_BLANK))
+        if (Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex-1] != nBlankType ||
+            Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex] != nBlankType ||
+            Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex+1] != nBlankType)
         {
             // Mirror of the checks above: reel 1 must be any non-blank and reel 2 must hold the
             // trigger on the same line shape.

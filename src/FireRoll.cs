@@ -765,7 +765,7 @@ public class FireRoll : SlotMachine
         {
             for (int i = 0; i < GameDefines.MaxLineNum; ++i)
             {
-                HighlightTile[i].ShowChoice(showPerItemTime, highLightNum: 1);
+                HighlightTile[i].ShowChoice(showPerItemTime, loopLimit: 1);
             }
             // The extra 0.1 s lets each blink finish before the next one starts.
             yield return new WaitForSeconds(showPerItemTime + 0.1f);

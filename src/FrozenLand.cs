@@ -1,6 +1,5 @@
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
-using Assets.Casino.Scripts.FakeData;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
 using Assets.Casino.Scripts.PomeloClient;
@@ -465,7 +464,7 @@ public class FrozenLand : SlotMachine
             }
 
             SlotTile_FrozenLand item = lineList[i].GetTileByIndex(GameDefines.WheelMiddleLineIndex) as SlotTile_FrozenLand;
-            if (item.GetTileType() == (int)ItemSelect.ITEM_WILD_BONUS || item.GetTileType() == (int)ItemSelect.ITEM_WILD_X2)
+            if (item.GetTileType() == (int)FrozenLandItemType.FLIT_WILD || item.GetTileType() == (int)FrozenLandItemType.FLIT_X2)
             {
                 // The freeze effect is shown only while fewer than totalLine - 1 wheels are
                 // already frozen. Example with 3 wheels: freezes happen while 0 or 1 wheels are
@@ -547,7 +546,7 @@ public class FrozenLand : SlotMachine
             }
 
             SlotTile_FrozenLand item = lineList[i].GetTileByIndex(GameDefines.WheelMiddleLineIndex) as SlotTile_FrozenLand;
-            if (item.GetTileType() != (int)ItemSelect.ITEM_WILD_BONUS && item.GetTileType() != (int)ItemSelect.ITEM_WILD_X2)
+            if (item.GetTileType() != (int)FrozenLandItemType.FLIT_WILD && item.GetTileType() != (int)FrozenLandItemType.FLIT_X2)
             {
                 _curRespinWheels.Add(i);
                 // Wheels are scanned in ascending order, so this ends up as the highest non-frozen
@@ -557,11 +556,11 @@ public class FrozenLand : SlotMachine
             else
             {
                 _preWildWheels.Add(i);
-                if(item.GetTileType() == (int)ItemSelect.ITEM_WILD_BONUS)
+                if(item.GetTileType() == (int)FrozenLandItemType.FLIT_WILD)
                 {
                     item.ShowWildEffect(true);
                 }
-                else if(item.GetTileType() == (int)ItemSelect.ITEM_WILD_X2)
+                else if(item.GetTileType() == (int)FrozenLandItemType.FLIT_X2)
                 {
                     item.ShowTwoXWildEffect(true);
                 }

@@ -7,6 +7,14 @@ using UnityEngine;
 public static class GameDefines
 {
   public static GameType CurGameType = GameType.GT_DOUBLEDIAMOND;
+  // The symbols FiveXSliding nudges onto the middle row; Mike is left out of its random fill.
+  public enum CellType
+  {
+    Mike,
+    Morgan,
+    PistolPete,
+    Poisonella
+  }
   private static int[] MaxLineNumArray;
   private static int[] MaxCellsPerLineArray;
   private static int[] MaxCellTypeNumArray;

@@ -32,6 +32,11 @@ public class LightningLink : SlotMachine {
 		WT_15X_MORE,
 		WT_MAXNUM,
 	};
+	// The scatter and ball symbols of the big-wheel game, which LightningLink2 plays.
+	public enum SlotItemType {
+		Freespin = (int)LightningLinkBigWheelItemType.LLBWIT_BONUS,
+		LightningClub = (int)LightningLinkBigWheelItemType.LLBWIT_BALL
+	};
 	enum JackpotType { 
 		JT_NONE,
 		JT_MINI,

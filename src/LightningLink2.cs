@@ -7,7 +7,6 @@ using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
 using Assets.Casino.Scripts.PomeloClient;
-using Assets.Casino.Scripts.Slot;
 using DG.Tweening;
 using SimpleJson;
 using TMPro;

@@ -9,7 +9,6 @@ using Assets.Casino.Scripts.PomeloClient;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
-using Assets.Casino.Scripts.Utils;
 using Assets.Casino.Scripts.Controller;
 public class QuickHit : SlotMachine
 {

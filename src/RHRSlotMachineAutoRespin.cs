@@ -8,7 +8,7 @@ public class RHRSlotMachineAutoRespin : SlotMachineStateBase<RedHotRespin>
 {
     /// <summary>
     /// Static, so a stop request survives the repeated re-entry into this state and is shared by
-    /// every instance.
+    /// every instance. It is cleared when the stop is carried out.
     /// </summary>
     public static bool bStopAutoSpin;
 
@@ -66,6 +66,7 @@ public class RHRSlotMachineAutoRespin : SlotMachineStateBase<RedHotRespin>
         }   
         else if (bStopAutoSpin == true)
         {
+            bStopAutoSpin = false;
             this.CurSlotMachine.GoToState("Idle");
         }      
         else

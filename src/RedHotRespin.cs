@@ -7,7 +7,6 @@ using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
-using Assets.Casino.Scripts.UI.Common;
 using Assets.Casino.Scripts.PomeloClient;
 using SimpleJson;
 
@@ -1031,7 +1030,7 @@ public class RedHotRespin : SlotMachine
         }
     }
 
-    public void SetBeginExpectionRespinWheel(int index,bool bBegin)
+    public void SetBeginExpectionRespinWheel(int index,bool bBegin = false)
     {
         beginExpectionRespinWheel[index] = bBegin;
         

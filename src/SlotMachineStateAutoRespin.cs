@@ -4,8 +4,8 @@ public class SlotMachineStateAutoRespin<T> : SlotMachineStateBase<T>
 		where T : SlotMachine
 {
     /// <summary>
-    /// Static, so the stop request is shared by every instance. Nothing here resets it, and once
-    /// set it keeps later auto respins from going back to auto spin.
+    /// Static, so the stop request is shared by every instance. It is cleared when the stop is
+    /// carried out, so later auto respins go back to auto spin again.
     /// </summary>
     public static bool bStopAutoSpin = false;
 
@@ -60,6 +60,7 @@ public class SlotMachineStateAutoRespin<T> : SlotMachineStateBase<T>
         
 		else if(bStopAutoSpin)
         {
+            bStopAutoSpin = false;
             CurSlotMachine.GoToState("Idle");
         }
         else

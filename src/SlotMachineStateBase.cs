@@ -16,7 +16,7 @@ public abstract class SlotMachineStateBase<T> : SlotMachineState, ISlotMachineUI
 	{
 	}
 
-	public abstract void OnSpinButtonPressed();
+	public abstract override void OnSpinButtonPressed();
 
-	public abstract void OnSpinButtonReleased();
+	public abstract override void OnSpinButtonReleased();
 }

@@ -43,6 +43,10 @@ public class SlotMachineState
     //user click stop button
     public virtual void StopAutoSpin() { }
 
+    // spin button pressed and released (ISlotMachineUI)
+    public virtual void OnSpinButtonPressed() { }
+    public virtual void OnSpinButtonReleased() { }
+
 }
 
 /// <summary>

@@ -12,6 +12,13 @@ using UnityEngine.UI;
 public class SlotTile : MonoBehaviour
 {
     public delegate void TileMoveEnd();
+    // Thor's stack symbols; their ids climb by one from the top of a stack (Thor.CheckNudeOfWheel).
+    public enum TileType_Thor
+    {
+        TT_NULL,
+        TT_THOR,
+        TT_TRUMPET
+    }
     public SlotMachine slotMachine;
     public int LineIdx;
     public int idx;

@@ -452,7 +452,7 @@ public class SlotTile_Davinci : MonoBehaviour
     /// Offsets are relative to the tile centre and are added in local space before TransformPoint,
     /// so rotation and scale apply to them. Middle falls through to the centre.
     /// </summary>
-    public Vector3 GetAnchorPos(TileAnchorType type, float offsetX = 0f, float offsetY = 0f)
+    public Vector3 GetAnchorPos(TileAnchorType type = TileAnchorType.Middle, float offsetX = 0f, float offsetY = 0f)
     {
         float x = 0f, y = 0f;
         switch (type)

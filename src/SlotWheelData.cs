@@ -1,4 +1,3 @@
-using Assets.Casino.Scripts.Runtime;
 using System.Collections.Generic;
 
 public class SlotWheelData

@@ -130,7 +130,7 @@ public class SlotWheel_FrozenLand : SlotWheelBase
 	/*
 	 * exposed functions to check highlights
 	 */
-	public void ShowChoice(int index, float time, int loopLimit) {
+	public void ShowChoice(int index, float time, int loopLimit = 1) {
 		for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
 			// Looks up by idx, not array position; an idx not on the reel does nothing.
 			if (Items[i].idx == index) {

@@ -17,7 +17,7 @@ public class SlotWheel_LightningLink : MonoBehaviour
     public OnWheelMoveEndMethod OnWheelMoveEnd;
 
     //重新排序
-    public void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime, bool isLinear)
+    public void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime, bool isLinear = true)
     {
         List<SlotTile_LightningLink> tempItems = new List<SlotTile_LightningLink>();
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using BBDatas;
 /// <summary>
 /// One column of the bonus grid, and Index selects the row read from the result matrices.
 /// </summary>

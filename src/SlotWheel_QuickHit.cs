@@ -96,7 +96,7 @@ public class SlotWheel_QuickHit : SlotWheelBase
         }
     }
 
-    public void ShowChoice(int index, float time, int loopLimit)
+    public void ShowChoice(int index, float time, int loopLimit = 1)
     {
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {

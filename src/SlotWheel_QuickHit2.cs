@@ -88,7 +88,7 @@ public class SlotWheel_QuickHit2 : SlotWheelBase {
     /// Looks tiles up by idx, their current slot, rather than array position, which changes every
     /// rotation.
     /// </summary>
-    public void ShowChoice(int index, float time, int loopLimit) {
+    public void ShowChoice(int index, float time, int loopLimit = 1) {
         for (int i = 0; i < GameDefines.MaxCellsPerLine; ++i) {
             if (Items[i].idx == index) {
                 (Items[i] as SlotTile_QuickHit2).ShowChoice(time, loopLimit);

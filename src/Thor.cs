@@ -460,13 +460,13 @@ public class Thor : SlotMachine
     
     private void SetRespinResultMatrix(List<List<string>> inMatrix)
     {
-        List<List<int>> convMatrix = GetMatrixFrom(inMatrix);
+        string[,] convMatrix = GetMatrixFrom(inMatrix);
         Globals.Instance.SetRespinResultMatrix(convMatrix);
     }
 
     private void SetSlidingResultMatrix(List<List<string>> inMatrix)
     {
-        List<List<int>> convMatrix = GetMatrixFrom(inMatrix);
+        string[,] convMatrix = GetMatrixFrom(inMatrix);
         Globals.Instance.SetSlidingResultMatrix(convMatrix);
     }
     
@@ -814,9 +814,8 @@ public class Thor : SlotMachine
             whichStack = 0;
         }
 
-        // _slackTiles.Length is the total element count (16), not the row length (8), so only a
-        // match inside the first 8 columns keeps the indexing in range.
-        for (int i = 0; i < _slackTiles.Length; ++i)
+        // Scans the 8 columns of the chosen stack row.
+        for (int i = 0; i < _slackTiles.GetLength(1); ++i)
         {
             if (_slackTiles[whichStack, i] == tileType)
             {

@@ -8,7 +8,6 @@ using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Model;
 using Assets.Casino.Scripts.PomeloClient;
 using Assets.Casino.Scripts.Global;
-using Assets.Casino.Scripts.Controller.UI;
 
 public class TopDollar : SlotMachine
 {

@@ -1,7 +1,6 @@
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Model;
-using Assets.Casino.Scripts.Multiplayer;
 using Assets.Casino.Scripts.PomeloClient;
 using SimpleJson;
 using UnityEngine;

@@ -91,6 +91,7 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop;
 		public float volume = 1f;
+		public float pitch = 1f;
 		public bool mute;
 		public bool playOnAwake = true;
 		[NonSerialized] bool m_Playing;

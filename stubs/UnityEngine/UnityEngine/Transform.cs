@@ -174,6 +174,30 @@ namespace UnityEngine
 			set { localPosition = value; }
 		}
 
+		/// <summary>The lower-left corner relative to the anchors; setting it resizes, keeping the upper-right corner.</summary>
+		public Vector2 offsetMin
+		{
+			get { return anchoredPosition - new Vector2(sizeDelta.x * pivot.x, sizeDelta.y * pivot.y); }
+			set
+			{
+				Vector2 offset = value - offsetMin;
+				sizeDelta = sizeDelta - offset;
+				anchoredPosition = anchoredPosition + new Vector2(offset.x * (1f - pivot.x), offset.y * (1f - pivot.y));
+			}
+		}
+
+		/// <summary>The upper-right corner relative to the anchors; setting it resizes, keeping the lower-left corner.</summary>
+		public Vector2 offsetMax
+		{
+			get { return anchoredPosition + new Vector2(sizeDelta.x * (1f - pivot.x), sizeDelta.y * (1f - pivot.y)); }
+			set
+			{
+				Vector2 offset = value - offsetMax;
+				sizeDelta = sizeDelta + offset;
+				anchoredPosition = anchoredPosition + new Vector2(offset.x * pivot.x, offset.y * pivot.y);
+			}
+		}
+
 		public Rect rect
 		{
 			get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }

@@ -41,11 +41,12 @@ namespace Assets.Casino.Scripts.Model
     }
 
     /// <summary>
-    /// Free spin info carried by a DV spin result.
+    /// Free spin info carried by a DV or Lightning Link spin result.
     /// </summary>
     public class Freespin
     {
         public int count { get; set; }
         public List<List<int>> matrix { get; set; }
+        public long chips { get; set; }
     }
 }
