@@ -1,0 +1,128 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Casino.Tests
+{
+	/// <summary>What every slot machine rests on: its spin button states and how far each reel rolls.</summary>
+	public class SlotMachineTests
+	{
+		/// <summary>The objects SlotMachine.InitBotData finds, and the machine on its own object.</summary>
+		static T BuildMachine<T>() where T : SlotMachine
+		{
+			T machine = null;
+			UnityHost.Build(() =>
+			{
+				var canvas = new GameObject("Canvas").transform;
+				var bot = Child(canvas, "Bot");
+				foreach (var name in new[] { "BtnSpin", "BtnAutoSpin" })
+					Child(bot, name, typeof(Button), typeof(EventTrigger));
+				foreach (var name in new[] { "BuyCreditBtn", "BetPlusBtn", "BetMinusBtn", "BetInfoBtn" })
+					Child(bot, name, typeof(Button));
+				Child(Child(bot, "BetBox"), "BetText", typeof(Text));
+				Child(Child(bot, "WinBox"), "WinText", typeof(Text));
+				var coins = Child(canvas, "WinCoinEffect", typeof(FallDownImageEffect)).GetComponent<FallDownImageEffect>();
+				coins.LeftTopPos = coins.RightBottomPos = coins.transform;
+				Child(Child(Child(new GameObject("PopupCanvas").transform, "InfoPanel"), "Window"), "BtnClose", typeof(Button));
+				var go = new GameObject("Machine");
+				Child(go.transform, "PanelTopLeft", typeof(RectTransform));
+				Child(go.transform, "PanelRightBottom", typeof(RectTransform));
+				machine = go.AddComponent<T>();
+			});
+			return machine;
+		}
+
+		static Transform Child(Transform parent, string name, params Type[] components)
+		{
+			var go = new GameObject(name, components);
+			go.transform.SetParent(parent);
+			return go.transform;
+		}
+
+		/// <summary>A machine as the slot games write one: the spin button goes to the current state, which ticks every frame.</summary>
+		class Machine : SlotMachine
+		{
+			public int Spins;
+
+			void Start()
+			{
+				AddState(new SlotMachineStateIdle<Machine>(this, "Idle"));
+				AddState(new SlotMachineStateSpinOnce<Machine>(this, "SpinOnce"));
+				AddState(new SlotMachineStateAutoSpin<Machine>(this, "AutoSpin"));
+				GoToState("Idle");
+			}
+
+			public override void DoSpin() { Spins++; }
+
+			public override void OnSpinButtonPressed()
+			{
+				GetCurState().OnSpinButtonPressed();
+				bSpinButtonPressed = true;
+			}
+
+			public override void OnSpinButtonReleased()
+			{
+				GetCurState().OnSpinButtonReleased();
+				bSpinButtonPressed = false;
+			}
+
+			void Update() { GetCurState().Update(Time.deltaTime); }
+		}
+
+		[Fact]
+		public void SpinButtonTapSpinsOnceAndHoldingItAutoSpins()
+		{
+			UnityHost.Reset();
+			var machine = BuildMachine<Machine>();
+			UnityHost.Step();
+			var spinButton = GameObject.Find("Canvas").transform.Find("Bot/BtnSpin").gameObject;
+			Assert.True(machine.IsInState("Idle"));
+
+			UnityHost.Click(spinButton);
+			Assert.True(machine.IsInState("SpinOnce"));
+			Assert.Equal(1, machine.Spins);
+			machine.GetCurState().OnSpinEnd();
+			Assert.True(machine.IsInState("Idle"));
+
+			UnityHost.PointerDown(spinButton);
+			UnityHost.StepSeconds(machine.HoldToAutoSpinTime + 0.1f);
+			Assert.True(machine.IsInState("AutoSpin"));
+			Assert.Equal(2, machine.Spins);
+			Assert.False(spinButton.activeSelf);
+
+			machine.GetCurState().OnSpinEnd();
+			Assert.Equal(3, machine.Spins);
+			UnityHost.Click(GameObject.Find("Canvas").transform.Find("Bot/BtnAutoSpin").gameObject);
+			machine.GetCurState().OnSpinEnd();
+			Assert.True(machine.IsInState("Idle"));
+			Assert.Equal(3, machine.Spins);
+		}
+
+		[Fact]
+		public void ExpectWinRollsTheLaterReelsLongerAfterANearWin()
+		{
+			UnityHost.Reset();
+			var machine = BuildMachine<DoubleDiamond>();
+			GameDefines.CurGameType = Globals.Instance.GetGameTypeBySlotID("WILDREDSEVENS");
+			Globals.Instance.InitGlobalsByGameType(GameDefines.CurGameType);
+			machine.totalLine = GameDefines.MaxLineNum;
+			var strategy = ExpectWinStrategyFactory.Instance.CreateExpectWinStrategy("WILDREDSEVENS", machine);
+
+			// Wilds on the first reel and a red seven, the trigger, in the middle of the second.
+			Globals.Instance.SetResultMatrix(new string[,] { { "~~", "wp", "wp", "wp", "~~" },
+				{ "~~", "b7", "r7", "1b", "~~" }, { "~~", "2b", "3b", "b7", "~~" } });
+			strategy.DoExpectWin(out int[] counts, out float[] repeatTimes, out float[] lastTimes);
+			Assert.Equal(new[] { 5, 13, 5 + 120 }, counts);
+			Assert.Equal(GameDefines.RepeatTime / 3, repeatTimes[2]);
+			Assert.True(machine.bNeedWheelThreeExpectWin && machine.bNeedPlayBonus2);
+
+			Globals.Instance.SetResultMatrix(new string[,] { { "~~", "1b", "~~", "2b", "~~" },
+				{ "~~", "b7", "~~", "1b", "~~" }, { "~~", "2b", "3b", "b7", "~~" } });
+			strategy.DoExpectWin(out counts, out repeatTimes, out lastTimes);
+			Assert.Equal(new[] { 5, 13, 21 }, counts);
+			Assert.False(machine.bNeedPlayBonus2);
+		}
+	}
+}
