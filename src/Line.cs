@@ -6,7 +6,7 @@ public class Line : MonoBehaviour
 {
 	public int idx;
     public bool NeedToOffsetHalf;
-    public Tile[] items;
+    public SlotTile[] items;
 
     public int TotalCount;
 
@@ -17,7 +17,7 @@ public class Line : MonoBehaviour
 	/// </summary>
 	public void RollCells(int count, bool isLinear)
     {
-        List<Tile> listTemp = new List<Tile>();			// temp array
+        List<SlotTile> listTemp = new List<SlotTile>();			// temp array
 
         int l = 0;
         // One past the last slot, so the recycled tile enters from outside the column.
@@ -60,7 +60,7 @@ public class Line : MonoBehaviour
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {
             // Linear ease with GameDefines.RepeatTime, otherwise Ease.OutElastic with 1.
-            items[i].TweenMoveTo(i, isLinear?Ease.Linear:Ease.OutElastic, isLinear? GameDefines.RepeatTime: 1, NeedToOffsetHalf);
+            items[i].TweenMoveTo(i, isLinear?Ease.Linear:Ease.OutElastic, isLinear? GameDefines.RepeatTime: 1, NeedToOffsetHalf ? 1 : 0);
         }
     }
     /// <summary>
@@ -68,7 +68,7 @@ public class Line : MonoBehaviour
     /// </summary>
     public void StartRollCell()
     {
-        List<Tile> listTemp = new List<Tile>();			// temp array
+        List<SlotTile> listTemp = new List<SlotTile>();			// temp array
 
         int l = 0;
         int idxMove = GameDefines.MaxCellsPerLine;
@@ -99,7 +99,7 @@ public class Line : MonoBehaviour
         items = listTemp.ToArray();
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {
-            items[i].TweenMoveTo(i, Ease.Linear, GameDefines.RepeatTime, false);
+            items[i].TweenMoveTo(i, Ease.Linear, GameDefines.RepeatTime, 0);
         }
     }
 	#endregion

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;

@@ -76,4 +76,109 @@ namespace AssetBundles
             return 0;
         }
     }
+
+    /// <summary>
+    /// Loads a level once its bundle and the bundle's dependencies are loaded. Done at once when a
+    /// download failed.
+    /// </summary>
+    public class AssetBundleLoadLevelOperation : AssetBundleLoadOperation
+    {
+        protected string m_AssetBundleName;
+        protected string m_LevelName;
+        protected string m_DownloadingError;
+        protected AsyncOperation m_Request;
+
+        public AssetBundleLoadLevelOperation(string assetbundleName, string levelName)
+        {
+            m_AssetBundleName = assetbundleName;
+            m_LevelName = levelName;
+        }
+
+        public override bool Update()
+        {
+            if (m_Request != null)
+                return false;
+
+            LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(m_AssetBundleName, out m_DownloadingError);
+            if (bundle != null)
+            {
+                m_Request = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(m_LevelName);
+                return false;
+            }
+
+            return true;
+        }
+
+        public override bool IsDone()
+        {
+            if (m_Request == null && m_DownloadingError != null)
+            {
+                Debug.LogError(m_DownloadingError);
+                return true;
+            }
+
+            return m_Request != null && m_Request.isDone;
+        }
+
+        public override float Progress()
+        {
+            return m_Request != null ? m_Request.progress : 0;
+        }
+    }
+
+    /// <summary>
+    /// Loads an asset once its bundle and the bundle's dependencies are loaded. Done at once when a
+    /// download failed, with no asset.
+    /// </summary>
+    public class AssetBundleLoadAssetOperationFull : AssetBundleLoadAssetOperation
+    {
+        protected string m_AssetBundleName;
+        protected string m_AssetName;
+        protected string m_DownloadingError;
+        protected Type m_Type;
+        protected AssetBundleRequest m_Request;
+
+        public AssetBundleLoadAssetOperationFull(string bundleName, string assetName, Type type)
+        {
+            m_AssetBundleName = bundleName;
+            m_AssetName = assetName;
+            m_Type = type;
+        }
+
+        public override T GetAsset<T>()
+        {
+            return m_Request != null && m_Request.isDone ? m_Request.asset as T : null;
+        }
+
+        public override bool Update()
+        {
+            if (m_Request != null)
+                return false;
+
+            LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(m_AssetBundleName, out m_DownloadingError);
+            if (bundle != null)
+            {
+                m_Request = bundle.m_AssetBundle.LoadAssetAsync(m_AssetName, m_Type);
+                return false;
+            }
+
+            return true;
+        }
+
+        public override bool IsDone()
+        {
+            if (m_Request == null && m_DownloadingError != null)
+            {
+                Debug.LogError(m_DownloadingError);
+                return true;
+            }
+
+            return m_Request != null && m_Request.isDone;
+        }
+
+        public override float Progress()
+        {
+            return m_Request != null ? m_Request.progress : 0;
+        }
+    }
 }

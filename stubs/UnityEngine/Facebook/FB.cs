@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): sign-in and social calls with no
 // network. Nothing here initialises the SDK, so FB.IsInitialized stays false; app events are
-// written to the log, and requests and shares call back at once with a result that says they were
-// cancelled.
+// written to the log, and logins, requests and shares call back at once with a result that says
+// they were cancelled.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,8 +23,20 @@ namespace Facebook.Unity
 
 	public interface IShareResult : IResult { }
 
+	public interface ILoginResult : IResult
+	{
+		AccessToken AccessToken { get; }
+	}
+
+	public class AccessToken
+	{
+		public string UserId { get; private set; }
+		public string TokenString { get; private set; }
+		public DateTime ExpirationTime { get; private set; }
+	}
+
 	/// <summary>The answer every request gets here: cancelled, as there is no Facebook to ask.</summary>
-	sealed class CancelledResult : IAppRequestResult, IAppInviteResult, IShareResult
+	sealed class CancelledResult : IAppRequestResult, IAppInviteResult, IShareResult, ILoginResult
 	{
 		readonly string m_Call;
 
@@ -35,6 +47,8 @@ namespace Facebook.Unity
 		public bool Cancelled { get { return true; } }
 
 		public string RawResult { get { return "{\"cancelled\":true}"; } }
+
+		public AccessToken AccessToken { get { return null; } }
 
 		public override string ToString() { return m_Call + ": cancelled (no Facebook in the stand-in)"; }
 	}
@@ -51,6 +65,12 @@ namespace Facebook.Unity
 			if (parameters != null)
 				foreach (var p in parameters) text += " " + p.Key + "=" + p.Value;
 			Debug.Log(text);
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		{
+			Debug.Log("[facebook] login");
+			callback?.Invoke(new CancelledResult("LogInWithReadPermissions"));
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,

@@ -49,13 +49,11 @@ namespace Assets.Casino.Scripts.PomeloClient
             string ret = "";
             try
             {
-                // The binary header is turned back into a UTF-8 string, so id bytes of 0x80 and
-                // above do not survive as the same bytes.
-                ret = System.Text.Encoding.UTF8.GetString(msg);
+                ret = System.Text.Encoding.Latin1.GetString(msg);
             }
             catch (Exception e)
             {
-                UnityEngine.Debug.Log(string.Format("Error in new Encoding.UTF8.GetString:{0}", e.Message));
+                UnityEngine.Debug.Log(string.Format("Error in new Encoding.Latin1.GetString:{0}", e.Message));
             }
             
             return ret + jsonObject.ToString(); ;

@@ -1,0 +1,50 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Casino.Tests
+{
+	public class PlayerDataManagerTests
+	{
+		static Text BuildPlayerBar()
+		{
+			UnityHost.Reset();
+			Text chips = null;
+			UnityHost.Build(() =>
+			{
+				var bar = new GameObject("PlayerDataManager").AddComponent<PlayerDataManager>();
+				chips = bar.ChipsText = FirstScene.Child<Text>(bar.gameObject);
+			});
+			return chips;
+		}
+
+		[Fact]
+		public void ChipsCountUpToTheNewBalance()
+		{
+			var chips = BuildPlayerBar();
+			PlayerDataManager.Instance.UpdatePlayerChipsText(1000);
+			Assert.Equal("1,000", chips.text);
+
+			PlayerDataManager.Instance.UpdatePlayerChipsText(5000, true, 2f);
+
+			UnityHost.StepSeconds(1f);
+			Assert.InRange(long.Parse(chips.text.Replace(",", "")), 1001, 4999);
+			UnityHost.StepSeconds(1.1f);
+			Assert.Equal("5,000", chips.text);
+		}
+
+		[Fact]
+		public void ABalanceSetAtOnceEndsTheCountUnderWay()
+		{
+			var chips = BuildPlayerBar();
+			PlayerDataManager.Instance.UpdatePlayerChipsText(1000);
+			PlayerDataManager.Instance.UpdatePlayerChipsText(5000, true, 2f);
+			UnityHost.StepSeconds(0.5f);
+
+			PlayerDataManager.Instance.UpdatePlayerChipsText(4000);
+
+			UnityHost.StepSeconds(2f);
+			Assert.Equal("4,000", chips.text);
+		}
+	}
+}
