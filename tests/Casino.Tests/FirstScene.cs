@@ -1,56 +1,46 @@
 using System;
 using Assets.Casino.Scripts.Common;
-using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.PomeloClient;
+using Player;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Casino.Tests
 {
-	/// <summary>The objects of the first scene, joined as the scene joins them, for a player with no stored login.</summary>
+	/// <summary>The first scene as the start example builds it, pointed at the game-server stand-in or at a closed port.</summary>
 	static class FirstScene
 	{
-		public static void Build()
+		/// <summary>The game-server stand-in on a free port of this machine, shared by the tests that log in.</summary>
+		public static readonly GameServer.Server Server = StartServer();
+
+		static GameServer.Server StartServer()
+		{
+			var server = new GameServer.Server();
+			server.Start();
+			return server;
+		}
+
+		/// <summary>A start of the program; with keepStorage, what the last run persisted is still there.</summary>
+		public static void Build(string gateway = null, bool keepStorage = false)
 		{
 			UnityHost.Reset();
 			PomeloClient.Instance.disconnect();
-			PlayerPrefs.DeleteAll();
+			if (!keepStorage) PlayerPrefs.DeleteAll();
 			AppClient.AssetBundleURI = "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/";
-			AppClient.HttpGatewayEndpoint = "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/gateway";
-			foreach (var scene in new[] { "Login", "Loading", "Lobby" }) UnityHost.RegisterScene(scene, () => { });
+			AppClient.HttpGatewayEndpoint = gateway ?? "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/gateway";
+			Scenes.Register();
 			UnityHost.RegisterBundledScene("LightningLink", () => { });
-			UnityHost.Build(() =>
-			{
-				new GameObject("Storage").AddComponent<Storage>();
-				new GameObject("UserController").AddComponent<UserController>();
-				new GameObject("EconomyController").AddComponent<EconomyController>();
-				new GameObject("Dispatcher").AddComponent<Dispatcher>();
-				var audio = new GameObject("AudioManager").AddComponent<AudioManager>();
-				audio.m_AudioMgr = audio.gameObject.AddComponent<AudioSource>();
-				var scenes = new GameObject("SceneManager").AddComponent<Assets.Casino.Scripts.Global.SceneManager>();
-				scenes.ClickButtonSound = scenes.gameObject.AddComponent<AudioSource>();
-				new GameObject("PomeloConnector").AddComponent<PomeloConnector>();
-
-				var boxes = new GameObject("MessageboxManager").AddComponent<MessageboxManager>();
-				boxes.connectToServerManager = Child<ConnectToServerManager>(boxes.gameObject);
-				boxes.connectToServerManager.ErrorMessage = Child<Text>(boxes.connectToServerManager.gameObject);
-				boxes.connectToServerManager.Loading = Child<Image>(boxes.connectToServerManager.gameObject);
-				boxes.connectToServerManager.gameObject.SetActive(false);
-				boxes.generalErrorManager = Child<GeneralErrorManager>(boxes.gameObject);
-				boxes.generalErrorManager.ErrorMessage = Child<Text>(boxes.generalErrorManager.gameObject);
-				boxes.generalErrorManager.Mask = Child<Image>(boxes.gameObject).gameObject;
-				boxes.generalErrorManager.gameObject.SetActive(false);
-			});
+			UnityHost.LoadScene("Init");
 			UnityHost.Step();
 			UnityHost.Step();
 		}
 
-		public static T Child<T>(GameObject parent) where T : Component
+		/// <summary>A start with no stored login, and the guest login of the Login scene, up to the lobby.</summary>
+		public static void LogInAsGuest()
 		{
-			var go = new GameObject(typeof(T).Name);
-			go.transform.SetParent(parent.transform);
-			return go.AddComponent<T>();
+			Build(Server.GatewayUrl);
+			GameObject.Find("Login").SendMessage("OnClickGuestLoginButton");
+			if (!UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby")) throw new TimeoutException("no lobby after the guest login");
 		}
 
 		/// <summary>Runs the action inside a frame, where game code runs.</summary>

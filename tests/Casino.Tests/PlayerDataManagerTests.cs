@@ -13,7 +13,7 @@ namespace Casino.Tests
 			UnityHost.Build(() =>
 			{
 				var bar = new GameObject("PlayerDataManager").AddComponent<PlayerDataManager>();
-				chips = bar.ChipsText = FirstScene.Child<Text>(bar.gameObject);
+				chips = bar.ChipsText = Player.Scenes.Child<Text>(bar, "Chips");
 			});
 			return chips;
 		}

@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): sign-in and social calls with no
-// network. Nothing here initialises the SDK, so FB.IsInitialized stays false; app events are
-// written to the log, and logins, requests and shares call back at once with a result that says
-// they were cancelled.
+// network. Init makes it ready at once; a login signs in this machine's stand-in account (an id
+// derived from the device, a new token); app events, requests and shares are written to the log,
+// kept in FB.Sent, and call back at once as done.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,6 +9,8 @@ using UnityEngine;
 namespace Facebook.Unity
 {
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public delegate void InitDelegate();
 
 	public interface IResult
 	{
@@ -30,33 +32,47 @@ namespace Facebook.Unity
 
 	public class AccessToken
 	{
-		public string UserId { get; private set; }
-		public string TokenString { get; private set; }
-		public DateTime ExpirationTime { get; private set; }
+		public string UserId { get; internal set; }
+		public string TokenString { get; internal set; }
+		public DateTime ExpirationTime { get; internal set; }
 	}
 
-	/// <summary>The answer every request gets here: cancelled, as there is no Facebook to ask.</summary>
-	sealed class CancelledResult : IAppRequestResult, IAppInviteResult, IShareResult, ILoginResult
+	/// <summary>The answer every call gets here: done.</summary>
+	sealed class Result : IAppRequestResult, IAppInviteResult, IShareResult, ILoginResult
 	{
 		readonly string m_Call;
 
-		internal CancelledResult(string call) { m_Call = call; }
+		internal Result(string call, AccessToken token = null)
+		{
+			m_Call = call;
+			AccessToken = token;
+		}
 
 		public string Error { get { return null; } }
 
-		public bool Cancelled { get { return true; } }
+		public bool Cancelled { get { return false; } }
 
-		public string RawResult { get { return "{\"cancelled\":true}"; } }
+		public string RawResult { get { return "{}"; } }
 
-		public AccessToken AccessToken { get { return null; } }
+		public AccessToken AccessToken { get; private set; }
 
-		public override string ToString() { return m_Call + ": cancelled (no Facebook in the stand-in)"; }
+		public override string ToString() { return m_Call + ": done"; }
 	}
 
 	public static class FB
 	{
-		/// <summary>Always false: the stand-in is never initialised.</summary>
-		public static bool IsInitialized { get { return false; } }
+		static bool s_Initialized;
+
+		/// <summary>What the game asked Facebook to send: app requests and shared links.</summary>
+		public static readonly List<string> Sent = new List<string>();
+
+		public static bool IsInitialized { get { return s_Initialized; } }
+
+		public static void Init(InitDelegate onInitComplete = null)
+		{
+			s_Initialized = true;
+			onInitComplete?.Invoke();
+		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
@@ -69,23 +85,35 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
-			Debug.Log("[facebook] login");
-			callback?.Invoke(new CancelledResult("LogInWithReadPermissions"));
+			var token = new AccessToken
+			{
+				UserId = "fb" + SystemInfo.deviceUniqueIdentifier.Substring(0, 12),
+				TokenString = Guid.NewGuid().ToString("N"),
+				ExpirationTime = DateTime.UtcNow.AddDays(60),
+			};
+			Debug.Log("[facebook] login: " + token.UserId);
+			callback?.Invoke(new Result("LogInWithReadPermissions", token));
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
 			IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
 			FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			Debug.Log("[facebook] app request: " + message);
-			callback?.Invoke(new CancelledResult("AppRequest"));
+			Send("app request: " + message);
+			callback?.Invoke(new Result("AppRequest"));
 		}
 
 		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "",
 			Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
 		{
-			Debug.Log("[facebook] share link: " + contentURL);
-			callback?.Invoke(new CancelledResult("ShareLink"));
+			Send("share link: " + contentURL + " " + contentDescription);
+			callback?.Invoke(new Result("ShareLink"));
+		}
+
+		static void Send(string what)
+		{
+			Debug.Log("[facebook] " + what);
+			Sent.Add(what);
 		}
 	}
 }

@@ -35,6 +35,7 @@ namespace Assets.Casino.Scripts.Global
 
         public void ShowGeneralError(string message)
         {
+            Debug.Log("General error: " + message);
             generalErrorManager.Open(message);
         }
 

@@ -93,6 +93,7 @@ namespace Assets.Casino.Scripts.Global
                 OneSignal.inFocusDisplayType = OneSignal.OSInFocusDisplayOption.Notification;
             }
 
+            Facebook.Unity.FB.Init();
             StartCoroutine(Initialize());
         }
 

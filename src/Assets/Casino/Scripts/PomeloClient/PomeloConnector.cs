@@ -132,7 +132,7 @@ namespace Assets.Casino.Scripts.PomeloClient
                     ExecuteConnect(AppClient.ConnectorLoginRoute, msg, data =>
                     {
                         UserController.Instance.RegisterUser(data);
-                        AnalyticsManager.LogLogin(UserController.Instance.FacebookId == "");
+                        AnalyticsManager.LogLogin(!string.IsNullOrEmpty(UserController.Instance.FacebookId));
                         SceneManager.Instance.EnterLobbyScene();
                     });
                     // This runs right after the request is sent, not after the reply, so the box
@@ -191,7 +191,7 @@ namespace Assets.Casino.Scripts.PomeloClient
                         else
                         {
                             UserController.Instance.RegisterUser(data);
-                            AnalyticsManager.LogLogin(UserController.Instance.FacebookId == "");
+                            AnalyticsManager.LogLogin(!string.IsNullOrEmpty(UserController.Instance.FacebookId));
                             if (action != null)
                             {
                                 action();

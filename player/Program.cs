@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using Assets.Casino.Scripts.Common;
+using UnityEngine;
+
+namespace Player
+{
+	/// <summary>
+	/// The start example: it plays the host's part that Unity's player plays on a phone. It points
+	/// the game at a gateway and an asset-bundle folder on this machine (--gateway, --assets, or
+	/// CASINO_GATEWAY, CASINO_ASSETS), loads the first scene and runs frames. A line typed as
+	/// "&lt;object&gt; &lt;method&gt;" sends that message to the object, as a button's click would;
+	/// "quit" ends the run.
+	/// </summary>
+	static class Program
+	{
+		static void Main(string[] args)
+		{
+			string gateway = Environment.GetEnvironmentVariable("CASINO_GATEWAY") ?? "http://127.0.0.1:5001/gateway";
+			string assets = Environment.GetEnvironmentVariable("CASINO_ASSETS") ?? "http://127.0.0.1:5001/assetbundle/";
+			for (int i = 0; i + 1 < args.Length; i++)
+			{
+				if (args[i] == "--gateway") gateway = args[i + 1];
+				if (args[i] == "--assets") assets = args[i + 1];
+			}
+			AppClient.HttpGatewayEndpoint = gateway;
+			AppClient.AssetBundleURI = assets;
+			Console.WriteLine("[player] gateway " + gateway + "; type \"<object> <method>\" or \"quit\"");
+
+			var lines = new ConcurrentQueue<string>();
+			new Thread(() =>
+			{
+				string line;
+				while ((line = Console.ReadLine()) != null) lines.Enqueue(line);
+			}) { IsBackground = true }.Start();
+
+			Scenes.Register();
+			UnityHost.LoadScene("Init");
+			UnityHost.Run(() =>
+			{
+				while (lines.TryDequeue(out var line)) Send(line.Trim());
+				return true;
+			});
+		}
+
+		static void Send(string line)
+		{
+			var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 1 && parts[0] == "quit")
+			{
+				UnityHost.Quit();
+				return;
+			}
+			var target = parts.Length == 2 ? GameObject.Find(parts[0]) : null;
+			if (target == null)
+			{
+				Console.WriteLine("[player] no active object for \"" + line + "\"");
+				return;
+			}
+			target.SendMessage(parts[1]);
+		}
+	}
+}
