@@ -13,7 +13,7 @@ namespace Casino.Tests
 			UnityHost.Build(() =>
 			{
 				var bar = new GameObject("PlayerDataManager").AddComponent<PlayerDataManager>();
-				chips = bar.ChipsText = Player.Scenes.Child<Text>(bar, "Chips");
+				chips = bar.ChipsText = Player.Scenes.Add<Text>(bar, "Chips");
 			});
 			return chips;
 		}

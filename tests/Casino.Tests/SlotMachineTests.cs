@@ -1,7 +1,4 @@
-using System;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Casino.Tests
@@ -9,36 +6,11 @@ namespace Casino.Tests
 	/// <summary>What every slot machine rests on: its spin button states and how far each reel rolls.</summary>
 	public class SlotMachineTests
 	{
-		/// <summary>The objects SlotMachine.InitBotData finds, and the machine on its own object.</summary>
 		static T BuildMachine<T>() where T : SlotMachine
 		{
 			T machine = null;
-			UnityHost.Build(() =>
-			{
-				var canvas = new GameObject("Canvas").transform;
-				var bot = Child(canvas, "Bot");
-				foreach (var name in new[] { "BtnSpin", "BtnAutoSpin" })
-					Child(bot, name, typeof(Button), typeof(EventTrigger));
-				foreach (var name in new[] { "BuyCreditBtn", "BetPlusBtn", "BetMinusBtn", "BetInfoBtn" })
-					Child(bot, name, typeof(Button));
-				Child(Child(bot, "BetBox"), "BetText", typeof(Text));
-				Child(Child(bot, "WinBox"), "WinText", typeof(Text));
-				var coins = Child(canvas, "WinCoinEffect", typeof(FallDownImageEffect)).GetComponent<FallDownImageEffect>();
-				coins.LeftTopPos = coins.RightBottomPos = coins.transform;
-				Child(Child(Child(new GameObject("PopupCanvas").transform, "InfoPanel"), "Window"), "BtnClose", typeof(Button));
-				var go = new GameObject("Machine");
-				Child(go.transform, "PanelTopLeft", typeof(RectTransform));
-				Child(go.transform, "PanelRightBottom", typeof(RectTransform));
-				machine = go.AddComponent<T>();
-			});
+			UnityHost.Build(() => machine = SlotScene.Content<T, SlotTile>("DOUBLEDIAMONDS", 8));
 			return machine;
-		}
-
-		static Transform Child(Transform parent, string name, params Type[] components)
-		{
-			var go = new GameObject(name, components);
-			go.transform.SetParent(parent);
-			return go.transform;
 		}
 
 		/// <summary>A machine as the slot games write one: the spin button goes to the current state, which ticks every frame.</summary>
