@@ -85,6 +85,17 @@ namespace Player
 			return coins;
 		}
 
+		/// <summary>Coins that fly from one place to another, each a blank image.</summary>
+		public static FlyImageEffect FlyEffect(Component parent)
+		{
+			var effect = new GameObject("FlyEffect").AddComponent<FlyImageEffect>();
+			effect.transform.SetParent(parent.transform, false);
+			effect.FlyObjPreb = UnityHost.CreatePrefab("FlyCoin");
+			effect.FlyObjPreb.AddComponent<Image>();
+			effect.FlyObjPreb.AddComponent<ImageAnimator>().sprites = new[] { BlankSprite("coin") };
+			return Fill(effect);
+		}
+
 		/// <summary>The objects of the first scene; each manager keeps itself across scene loads.</summary>
 		public static void BuildInit()
 		{
@@ -125,6 +136,7 @@ namespace Player
 			// The bar and every dialog wait hidden until the lobby or a slot shows them.
 			foreach (Transform child in data.transform)
 				child.gameObject.SetActive(false);
+			data.dailyAwardManager.FlyEffect = FlyEffect(data);
 		}
 	}
 }

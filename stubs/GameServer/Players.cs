@@ -102,6 +102,8 @@ namespace GameServer
 		public DateTime End;
 		public long TotalPrize;
 		public readonly Dictionary<Player, Entry> Entries = new Dictionary<Player, Entry>();
+		/// <summary>The server's tournament clock.</summary>
+		public Func<DateTime> Now = () => DateTime.UtcNow;
 
 		static readonly double[] Shares = { 0.5, 0.3, 0.2 };
 
@@ -112,7 +114,7 @@ namespace GameServer
 			public bool Collected;
 		}
 
-		public bool Complete { get { return DateTime.UtcNow >= End; } }
+		public bool Complete { get { return Now() >= End; } }
 
 		List<KeyValuePair<Player, Entry>> Ranked()
 		{
@@ -147,7 +149,7 @@ namespace GameServer
 			return new JObject
 			{
 				["id"] = Id, ["startTime"] = Player.Date(Start), ["endTime"] = Player.Date(End),
-				["tournamentLeftTime"] = Math.Max(0, (End - DateTime.UtcNow).TotalSeconds), ["user_Id"] = player.Id,
+				["tournamentLeftTime"] = Math.Max(0, (End - Now()).TotalSeconds), ["user_Id"] = player.Id,
 				["ranks"] = ranks, ["chips"] = entry.Chips, ["betTotal"] = entry.BetTotal, ["totalPrize"] = TotalPrize, ["complete"] = Complete,
 			};
 		}

@@ -17,6 +17,9 @@ namespace GameServer
 		readonly Dictionary<string, Queue<JObject>> nextSpins = new Dictionary<string, Queue<JObject>>();
 		readonly Random random = new Random();
 
+		/// <summary>How far the tournaments' clock runs ahead of this machine's: a test moves it on to end a tournament.</summary>
+		public TimeSpan TournamentClock { get; set; }
+
 		public Server()
 		{
 			for (int i = 0; i < Economy.Slots.GetLength(0); i++)
@@ -66,6 +69,7 @@ namespace GameServer
 				case "user.awardHandler.getUserDailyAward": return DailyAward(player);
 				case "user.awardHandler.getUserHourlyAward": return HourlyAward(player);
 				case "user.awardHandler.getUserAdsAward": return Award(player, 1000L + 100L * player.Level);
+				case "user.awardHandler.getUserRatingAward": return RatingAward(player);
 				case "user.purchaseHandler.listFestivalShop": return Reply(new JObject { ["deal"] = Economy.Shop(player) });
 				case "slot.slotHandler.getAllJackPotBonus":
 					return Reply(new JObject { ["result"] = new JArray(jackpots.Values.Select(j => j.Result())) });
@@ -157,6 +161,17 @@ namespace GameServer
 			return Award(player, 5000L + 500L * player.Level);
 		}
 
+		/// <summary>The thanks for rating the app, once a day at most.</summary>
+		JObject RatingAward(Player player)
+		{
+			if (DateTime.UtcNow - player.LastRatingAward < TimeSpan.FromHours(24))
+			{
+				return Fail("the rating award comes once a day");
+			}
+			player.LastRatingAward = DateTime.UtcNow;
+			return Award(player, 20000L);
+		}
+
 		static JObject Award(Player player, long chips)
 		{
 			player.Chips += chips;
@@ -211,7 +226,7 @@ namespace GameServer
 			}
 			string code = Economy.Slots[slot, 0];
 			int group = Economy.GroupOf((long?)msg["betLevel"] ?? 0);
-			var now = DateTime.UtcNow;
+			var now = DateTime.UtcNow + TournamentClock;
 			var start = new DateTime(now.Ticks - now.Ticks % TimeSpan.FromMinutes(10).Ticks, DateTimeKind.Utc);
 			string id = code + "-" + group + "-" + start.ToString("yyyyMMddHHmm");
 			if (!tournaments.TryGetValue(id, out var tournament))
@@ -219,6 +234,7 @@ namespace GameServer
 				tournaments[id] = tournament = new Tournament
 				{
 					Id = id, SlotId = code, GroupId = group, Start = start, End = start.AddMinutes(10), TotalPrize = Economy.GroupBets[group - 1] * 100,
+					Now = () => DateTime.UtcNow + TournamentClock,
 				};
 			}
 			if (!tournament.Entries.ContainsKey(player))

@@ -1,7 +1,9 @@
-// Stand-in for the game's server: the HTTP gateway (GET /gateway?deviceId=) and the WebSocket that
-// the client's PomeloClient speaks, both on one 127.0.0.1 port. A request is one text message:
-// 4 bytes of request id (big-endian), 1 byte of route length, the route, then the JSON body, the
-// header bytes carried as characters 0-255; the reply is {"id": id, "body": {...}}.
+// Stand-in for the game's server: the HTTP gateway (GET /gateway?deviceId=), the slots' asset
+// bundles (GET /assetbundle/<name>), the players' Facebook profiles in place of Facebook's Graph
+// API (GET /graph/<facebookId>) and the WebSocket that the client's PomeloClient speaks, all on one
+// 127.0.0.1 port. A request is one text message: 4 bytes of request id (big-endian), 1 byte of
+// route length, the route, then the JSON body, the header bytes carried as characters 0-255; the
+// reply is {"id": id, "body": {...}}.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -24,6 +26,12 @@ namespace GameServer
 		public int Port { get; private set; }
 
 		public string GatewayUrl { get { return "http://127.0.0.1:" + Port + "/gateway"; } }
+
+		/// <summary>The folder of the slots' asset bundles, which the client appends a bundle's name to.</summary>
+		public string AssetBundleUrl { get { return "http://127.0.0.1:" + Port + "/assetbundle/"; } }
+
+		/// <summary>Where the Facebook profiles of the players are read: the folder of Facebook's Graph API, which the client appends an id to.</summary>
+		public string GraphUrl { get { return "http://127.0.0.1:" + Port + "/graph/"; } }
 
 		/// <summary>Gets a line per request; null keeps the server quiet.</summary>
 		public Action<string> Log { get; set; }
@@ -95,6 +103,21 @@ namespace GameServer
 					response.ContentType = "application/json";
 					response.OutputStream.Write(bytes, 0, bytes.Length);
 				}
+				else if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.StartsWith("/assetbundle/")
+					&& AssetBundle(context.Request.Url.AbsolutePath.Substring("/assetbundle/".Length)) is string bundle)
+				{
+					Log?.Invoke("GET " + context.Request.Url.AbsolutePath);
+					var bytes = Encoding.UTF8.GetBytes(bundle);
+					response.OutputStream.Write(bytes, 0, bytes.Length);
+				}
+				else if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.StartsWith("/graph/")
+					&& Profile(context.Request.Url.AbsolutePath.Substring("/graph/".Length)) is JObject profile)
+				{
+					Log?.Invoke("GET " + context.Request.Url.AbsolutePath);
+					var bytes = Encoding.UTF8.GetBytes(profile.ToString(Formatting.None));
+					response.ContentType = "application/json";
+					response.OutputStream.Write(bytes, 0, bytes.Length);
+				}
 				else
 				{
 					response.StatusCode = 404;
@@ -104,6 +127,35 @@ namespace GameServer
 			catch (Exception e)
 			{
 				Log?.Invoke("connection failed: " + e.Message);
+			}
+		}
+
+		/// <summary>
+		/// An asset bundle as the engine stand-in reads one: "AssetBundles" is the manifest, naming a
+		/// bundle per slot scene (its name in lower case, with no dependencies), and each of those
+		/// bundles holds its scene. Null for any other name.
+		/// </summary>
+		static string AssetBundle(string name)
+		{
+			var scenes = new List<string>();
+			for (int i = 0; i < Economy.Slots.GetLength(0); i++)
+			{
+				scenes.Add(Economy.Slots[i, 1]);
+			}
+			if (name == "AssetBundles")
+			{
+				return "manifest\n" + string.Join("\n", scenes.ConvertAll(scene => scene.ToLowerInvariant() + ":"));
+			}
+			return scenes.Find(scene => scene.ToLowerInvariant() == name);
+		}
+
+		/// <summary>The Facebook profile of a player who logged in with that Facebook id, as the Graph API answers it; null for any other.</summary>
+		JObject Profile(string facebookId)
+		{
+			lock (gate)
+			{
+				var player = players.Find(p => p.FacebookId.Length > 0 && p.FacebookId == facebookId);
+				return player == null ? null : new JObject { ["id"] = facebookId, ["name"] = "Player " + player.Id };
 			}
 		}
 

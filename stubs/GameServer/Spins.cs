@@ -99,12 +99,13 @@ namespace GameServer
 				challenge.Count++;
 				challenge.Points += win;
 				reply["challenge"] = challenge.ToJson();
-				if (challenge.Points >= challenge.Goal)
+				bool reached = challenge.Points >= challenge.Goal;
+				if (reached)
 				{
 					player.Chips += challenge.Award;
 					challenge.Level++;
 				}
-				if (challenge.Points >= challenge.Goal || challenge.Count >= Challenge.Total)
+				if (reached || challenge.Count >= Challenge.Total)
 				{
 					challenge.Count = challenge.Points = 0;
 				}

@@ -21,12 +21,12 @@ namespace Casino.Tests
 		}
 
 		/// <summary>A start of the program; with keepStorage, what the last run persisted is still there.</summary>
-		public static void Build(string gateway = null, bool keepStorage = false)
+		public static void Build(string gateway = null, bool keepStorage = false, string assets = null)
 		{
 			UnityHost.Reset();
 			PomeloClient.Instance.disconnect();
 			if (!keepStorage) PlayerPrefs.DeleteAll();
-			AppClient.AssetBundleURI = "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/";
+			AppClient.AssetBundleURI = assets ?? "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/";
 			AppClient.HttpGatewayEndpoint = gateway ?? "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/gateway";
 			Scenes.Register();
 			UnityHost.RegisterBundledScene("LightningLink", () => { });
@@ -35,10 +35,18 @@ namespace Casino.Tests
 			UnityHost.Step();
 		}
 
-		/// <summary>A start with no stored login, and the guest login of the Login scene, up to the lobby.</summary>
-		public static void LogInAsGuest()
+		/// <summary>
+		/// A start with no stored login, and the guest login of the Login scene, up to the lobby:
+		/// against the shared server stand-in or the given one, which also serves the asset
+		/// bundles and the Facebook profiles; lobby is the Lobby scene's content, if the test builds it.
+		/// </summary>
+		public static void LogInAsGuest(GameServer.Server server = null, Action lobby = null)
 		{
-			Build(Server.GatewayUrl);
+			server = server ?? Server;
+			AppClient.FacebookProfileApi = server.GraphUrl + "{0}?access_token={1}";
+			AppClient.FacebookProfilePicApi = server.GraphUrl + "{0}/picture?type=small";
+			Build(server.GatewayUrl, assets: server.AssetBundleUrl);
+			if (lobby != null) UnityHost.RegisterScene("Lobby", lobby);
 			GameObject.Find("Login").SendMessage("OnClickGuestLoginButton");
 			if (!UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby")) throw new TimeoutException("no lobby after the guest login");
 		}

@@ -36,6 +36,7 @@ namespace Casino.Tests
 			inProgress.rank1 = Add<TournamentRankItem>(inProgress, "Rank1");
 			inProgress.rank2 = Add<TournamentRankItem>(inProgress, "Rank2");
 			inProgress.rank3 = Add<TournamentRankItem>(inProgress, "Rank3");
+			inProgress.RankChangeEffectArray = new[] { Add<ImageAnimator>(inProgress, "RankUp"), Add<ImageAnimator>(inProgress, "RankDown") };
 			tournament.winManager = Add<TournamentWinManager>(tournament, "Win");
 			tournament.ResultManager = Add<TournamentResultManager>(tournament, "Result");
 			tournament.ResultManager.winManager = tournament.winManager;

@@ -3,7 +3,8 @@
 // plug-in sends them, as a string to onAppLovinEventReceived on the game object named by
 // SetUnityAdListener: LOADEDINTER and LOADEDREWARDED on a load; DISPLAYEDINTER then HIDDENINTER
 // when an interstitial is shown; DISPLAYEDREWARDED, REWARDAPPROVEDINFO then HIDDENREWARDED when
-// the rewarded video is shown. Showing what is not loaded does nothing.
+// the rewarded video is shown. Showing what is not loaded does nothing. A new run of the app
+// (UnityHost.Reset) finds nothing loaded and no listener.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,6 +16,16 @@ public static class AppLovin
 	static readonly HashSet<string> s_Interstitials = new HashSet<string>();
 	static readonly HashSet<string> s_RewardedVideos = new HashSet<string>();
 	static string s_ListenerName;
+
+	static AppLovin()
+	{
+		UnityHost.Restarting += () =>
+		{
+			s_Interstitials.Clear();
+			s_RewardedVideos.Clear();
+			s_ListenerName = null;
+		};
+	}
 
 	public static void SetSdkKey(string sdkKey) { }
 

@@ -1,7 +1,8 @@
 // Stand-in for the Chartboost SDK (ChartboostSDK): no network. Caching an interstitial or a
 // rewarded video for a location succeeds at once; showing one uses it up (with auto-caching on, a
 // fresh one is cached straight away), then an interstitial raises didCloseInterstitial and a
-// rewarded video raises didCompleteRewardedVideo. Showing with nothing cached does nothing.
+// rewarded video raises didCompleteRewardedVideo. Showing with nothing cached does nothing. A new
+// run of the app (UnityHost.Reset) finds nothing cached and no listeners.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -57,6 +58,18 @@ namespace ChartboostSDK
 
 		public static event Action<CBLocation> didCloseInterstitial;
 		public static event Action<CBLocation, int> didCompleteRewardedVideo;
+
+		static Chartboost()
+		{
+			UnityHost.Restarting += () =>
+			{
+				s_Interstitials.Clear();
+				s_RewardedVideos.Clear();
+				s_AutoCacheAds = false;
+				didCloseInterstitial = null;
+				didCompleteRewardedVideo = null;
+			};
+		}
 
 		public static void setAutoCacheAds(bool autoCacheAds) { s_AutoCacheAds = autoCacheAds; }
 

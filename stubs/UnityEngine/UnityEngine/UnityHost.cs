@@ -94,9 +94,13 @@ namespace UnityEngine
 		/// <summary>Sends OnApplicationPause(paused) to every object, as the player does when the app goes to the background.</summary>
 		public static void Pause(bool paused) { PlayerLoop.Pause(paused); }
 
+		/// <summary>Raised by Reset: the plug-ins' stand-ins drop what they hold, as a new run of the app finds them.</summary>
+		internal static event Action Restarting;
+
 		/// <summary>Destroys every object and forgets scenes, time and queued work; the stored PlayerPrefs are read again, as after a restart.</summary>
 		public static void Reset()
 		{
+			Restarting?.Invoke();
 			PlayerLoop.Reset();
 			PlayerPrefs.Reload();
 			lock (Exceptions) Exceptions.Clear();

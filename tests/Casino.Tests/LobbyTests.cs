@@ -1,0 +1,76 @@
+using System.Linq;
+using Assets.Casino.Scripts.Controller;
+using UnityEngine;
+using Xunit;
+
+namespace Casino.Tests
+{
+	/// <summary>The lobby against the game-server stand-in: its tiles, their locks and downloads, and the jackpot meters.</summary>
+	public class LobbyTests
+	{
+		[Fact]
+		public void TheLobbyHasATilePerGameLockedByLevelAndATapOnAnOpenOneEntersIt()
+		{
+			var lobby = LobbyScene.LogIn();
+
+			var tiles = LobbyScene.Tiles(lobby);
+			var economies = EconomyController.Instance.SlotEconomyList;
+			Assert.Equal(economies.Select(e => e.clientResource), tiles.Select(t => t.gameName));
+			Assert.Equal(economies.Select(e => e.unlockLevel > 1), tiles.Select(t => t.lockSmallImage.gameObject.activeSelf));
+
+			var thor = tiles.Single(t => t.gameName == "Thor");
+			thor.gameObject.SendMessage("OnClickItem");
+			Assert.True(thor.lockBigImage.gameObject.activeSelf);
+			Assert.Equal(thor.slotEconomy.unlockLevel.ToString(), thor.lockLevel.text);
+			UnityHost.StepSeconds(1f);
+			Assert.Equal("Lobby", UnityHost.ActiveScene);
+
+			tiles.Single(t => t.gameName == "DoubleGold").gameObject.SendMessage("OnClickItem");
+			Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "DoubleGold"));
+		}
+	
+		[Fact]
+		public void AGameFromABundleDownloadsOnTheFirstTapAndIsEnteredOnTheNext()
+		{
+			var lobby = LobbyScene.LogIn();
+			UnityHost.RegisterBundledScene("LightningLinkBigWheel", () => new GameObject("BigWheel"));
+			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
+			UserController.Instance.User.player.level = 18;
+			var tile = LobbyScene.Tiles(lobby).Single(t => t.gameName == "LightningLinkBigWheel");
+			UnityHost.Step();
+			Assert.True(tile.DownloadIcon.gameObject.activeSelf);
+
+			tile.gameObject.SendMessage("OnClickItem");
+			Assert.True(UnityHost.RunUntil(() => !tile.DownloadIcon.gameObject.activeSelf && !tile.DownloadingProgressGroup.activeSelf));
+			Assert.Equal("Lobby", UnityHost.ActiveScene);
+			Assert.Equal(1, LobbyScene.Sent("GET /assetbundle/lightninglinkbigwheel"));
+
+			tile.gameObject.SendMessage("OnClickItem");
+			Assert.True(UnityHost.RunUntil(() => GameObject.Find("BigWheel") != null));
+			Assert.Equal("LightningLinkBigWheel", UnityHost.ActiveScene);
+		}
+
+		/// <summary>The number a tile's jackpot meter shows.</summary>
+		static long Meter(GameTypeItem tile)
+		{
+			return long.Parse(tile.transform.Find("JackPotDisplayer").GetComponent<GameTypeJackPotDisplayer>().JackPotText.text.Replace(",", ""));
+		}
+
+		[Fact]
+		public void EveryTileShowsItsJackpotFromTheServerEveryTenSecondsAndGrowsItInBetween()
+		{
+			var lobby = LobbyScene.LogIn();
+			var tiles = LobbyScene.Tiles(lobby);
+
+			UnityHost.StepSeconds(0.5f);
+			Assert.True(UnityHost.RunUntil(() => tiles.All(t => t.transform.Find("JackPotDisplayer").GetComponent<GameTypeJackPotDisplayer>().JackPotText.text != "")));
+			Assert.All(tiles, t => Assert.InRange(Meter(t), t.slotEconomy.progressive.defaultBonus, t.slotEconomy.progressive.defaultBonus + 1000));
+			long before = Meter(tiles[0]);
+			UnityHost.StepSeconds(5f);
+			Assert.InRange(Meter(tiles[0]), before + 40, before + 60);
+
+			UnityHost.StepSeconds(15f);
+			Assert.Equal(3, LobbyScene.Sent(Assets.Casino.Scripts.Common.AppClient.SlotGetAllJackPotBonus));
+		}
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using Assets.Casino.Scripts.Common;
+using Assets.Casino.Scripts.Controller;
+using Assets.Casino.Scripts.Global;
+using UnityEngine;
+using Xunit;
+
+namespace Casino.Tests
+{
+	/// <summary>Rating the app and the store: the rating dialog and its award, purchases through the billing stand-in.</summary>
+	public class StoreTests
+	{
+		[Fact]
+		public void TheRateUsButtonOpensTheRatingDialogWhoseSubmitCollectsTheRatingAward()
+		{
+			var lobby = LobbyScene.LogIn();
+			Assert.False(lobby.RateUsButton.activeSelf);
+			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
+			var rating = PlayerDataManager.Instance.ratingManager;
+			rating.Open();
+			rating.gameObject.SendMessage("OnClickCancel");
+			SceneManager.Instance.EnterSceneAsync("Lobby");
+			Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby" && GameObject.Find("Lobby").GetComponent<LobbySceneManager>() != lobby));
+			lobby = GameObject.Find("Lobby").GetComponent<LobbySceneManager>();
+			Assert.True(lobby.RateUsButton.activeSelf);
+			long chips = LobbyScene.Chips;
+
+			lobby.gameObject.SendMessage("OnClickRateUsButton");
+			Assert.True(rating.gameObject.activeSelf);
+			rating.gameObject.SendMessage("OnClickSubmit");
+
+			Assert.False(lobby.RateUsButton.activeSelf);
+			Assert.True(UnityHost.RunUntil(() => LobbyScene.Chips != chips));
+			Assert.Equal(chips + 20000, LobbyScene.Chips);
+			Assert.Equal(Application.version, Storage.Instance.Get("Build_Version"));
+		}
+
+		[Fact]
+		public void TheStoreAnswersUnpaidSoABuyGrantsNothingAndOnIosTheLobbyRestoresPurchases()
+		{
+			var log = new List<string>();
+			Application.LogCallback listen = (text, stack, type) => { lock (log) log.Add(text); };
+			Application.logMessageReceived += listen;
+			AppClient.StoreType = AppClient.ios;
+			try
+			{
+				var lobby = LobbyScene.LogIn();
+				Assert.True(UnityHost.RunUntil(() => { lock (log) return log.Contains("Restore purchases: False"); }));
+				long chips = LobbyScene.Chips;
+
+				PlayerDataManager.Instance.bigWinWheelManager.Open(100000);
+				PlayerDataManager.Instance.bigWinWheelManager.gameObject.SendMessage("OnClickBuyButton");
+
+				UnityHost.StepSeconds(1f);
+				lock (log) Assert.Contains("Purchase of wheel_1999 failed: PaymentDeclined", log);
+				Assert.Equal(chips, LobbyScene.Chips);
+			}
+			finally
+			{
+				AppClient.StoreType = AppClient.googleplay;
+				Application.logMessageReceived -= listen;
+			}
+		}
+	}
+}

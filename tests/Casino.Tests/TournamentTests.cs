@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+
+namespace Casino.Tests
+{
+	/// <summary>A slot's tournament against the game-server stand-in, in the DoubleDiamond scene of the slot fixture.</summary>
+	public class TournamentTests
+	{
+		[Fact]
+		public void AWinInTheTournamentRanksThePlayerAndTheTournamentsEndPaysThePrize()
+		{
+			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
+				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var tournament = GameObject.Find("Canvas/Tournamnent").GetComponent<TournamentManager>();
+			var inProgress = tournament.InProgressManager;
+			Assert.True(UnityHost.RunUntil(() => inProgress.TournamentPanelObject.activeSelf));
+			Assert.Equal("300,000", inProgress.PricePoolText.text);
+			Assert.Equal("300 - 3,000", inProgress.BetRangeText.text);
+			long points = long.Parse(inProgress.rank1.PointText.text.Replace(",", ""));
+			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
+				[""blank"",""bar2"",""blank"",""red7"",""blank""], [""blank"",""bar3"",""blank"",""red7"",""blank""]],
+				wins: [{odd: 20, line: [0, 0, 0]}], fchips: 6000, winProgressive: false}");
+
+			SlotScene.Spin(machine);
+
+			Assert.True(UnityHost.RunUntil(() => inProgress.rank1.PointText.text == (points + 6000).ToString("#,##0")));
+			Assert.Equal("#1", inProgress.rank1.RankText.text);
+			FirstScene.Server.TournamentClock = TimeSpan.FromMinutes(10);
+			try
+			{
+				Assert.True(UnityHost.RunUntil(() => tournament.ResultManager.gameObject.activeSelf));
+				Assert.False(inProgress.gameObject.activeSelf);
+				Assert.Equal("1st", tournament.ResultManager.FinalRankText.text);
+				Assert.Equal("150,000", tournament.winManager.prizeText.text);
+				long chips = SlotScene.Chips;
+
+				tournament.winManager.gameObject.SendMessage("ClickCheckbox");
+				tournament.winManager.gameObject.SendMessage("Collect");
+
+				Assert.True(UnityHost.RunUntil(() => SlotScene.Chips != chips));
+				Assert.Equal(chips + 150000, SlotScene.Chips);
+				Assert.Equal("share link: https://www.studio.example/ I win tournament prize of 150,000", FB.Sent.Last());
+			}
+			finally
+			{
+				FirstScene.Server.TournamentClock = TimeSpan.Zero;
+			}
+		}
+	}
+}
