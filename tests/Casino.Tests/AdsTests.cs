@@ -17,8 +17,17 @@ namespace Casino.Tests
 				.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>A tap on the lobby's rewarded-video button, then frames until the award has come.</summary>
+		static void WatchRewardedVideo(LobbySceneManager lobby)
+		{
+			long chips = LobbyScene.Chips;
+			lobby.gameObject.SendMessage("OnClickRewardedVideo");
+			Assert.True(UnityHost.RunUntil(() => LobbyScene.Chips != chips));
+			UnityHost.StepSeconds(1f);
+		}
+
 		[Fact]
-		public void ARewardedVideoWatchedFromTheLobbyAddsTheServersAdsAward()
+		public void RewardedVideosWatchedFromTheLobbyAddTheServersAdsAwardOnceEach()
 		{
 			var lobby = LobbyScene.LogIn();
 			AccountAge(3);
@@ -26,13 +35,13 @@ namespace Casino.Tests
 			Assert.True(lobby.hasPlayedAds);
 			long chips = LobbyScene.Chips;
 
-			lobby.gameObject.SendMessage("OnClickRewardedVideo");
-
-			Assert.True(UnityHost.RunUntil(() => LobbyScene.Chips != chips));
-			UnityHost.StepSeconds(1f);
+			WatchRewardedVideo(lobby);
 			Assert.Equal(chips + 1100, LobbyScene.Chips);
-			Assert.Equal(1, LobbyScene.Sent(Assets.Casino.Scripts.Common.AppClient.GetUserAdsAwardRoute));
 			Assert.Equal("+1,100", PlayerDataManager.Instance.PurchasePopupText.text);
+			WatchRewardedVideo(lobby);
+
+			Assert.Equal(chips + 2200, LobbyScene.Chips);
+			Assert.Equal(2, LobbyScene.Sent(Assets.Casino.Scripts.Common.AppClient.GetUserAdsAwardRoute));
 		}
 
 		[Fact]

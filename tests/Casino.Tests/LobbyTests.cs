@@ -30,6 +30,22 @@ namespace Casino.Tests
 		}
 	
 		[Fact]
+		public void AGameOpensOnlyOnceThePlayerHasBothItsLevelAndItsVipTier()
+		{
+			var lobby = LobbyScene.LogIn();
+			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
+			var tile = LobbyScene.Tiles(lobby).Single(t => t.gameName == "DoubleGold");
+			tile.slotEconomy.unlockVip = 2;
+
+			tile.gameObject.SendMessage("OnClickItem");
+			Assert.True(tile.lockBigImage.gameObject.activeSelf);
+			UserController.Instance.User.player.vip = (int)EconomyController.Instance.Economy.vip[1].point;
+			tile.gameObject.SendMessage("OnClickItem");
+
+			Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "DoubleGold"));
+		}
+
+		[Fact]
 		public void AGameFromABundleDownloadsOnTheFirstTapAndIsEnteredOnTheNext()
 		{
 			var lobby = LobbyScene.LogIn();

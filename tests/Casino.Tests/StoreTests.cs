@@ -37,6 +37,29 @@ namespace Casino.Tests
 		}
 
 		[Fact]
+		public void TheRatingPromptWaitsADayAfterTheAwardTwentyFourDaysAfterACancelAndForANewBuildOnceRated()
+		{
+			var lobby = LobbyScene.LogIn();
+			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
+			var user = UserController.Instance;
+			var stamps = user.User.awardTimeStamps;
+			Assert.True(user.CanRateApp());
+
+			stamps.lastRatingAwardTimeStamp = DateTime.UtcNow.AddHours(-23).ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			Assert.False(user.CanRateApp());
+			stamps.lastRatingAwardTimeStamp = DateTime.UtcNow.AddHours(-25).ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			Assert.True(user.CanRateApp());
+
+			user.CancelRate();
+			Assert.False(user.CanRateApp());
+			Storage.Instance.Save("Last_Cancel_Rating", Convert.ToString(DateTime.UtcNow.AddDays(-24)));
+			Assert.True(user.CanRateApp());
+
+			user.RateAppComplete();
+			Assert.False(user.CanRateApp());
+		}
+
+		[Fact]
 		public void TheStoreAnswersUnpaidSoABuyGrantsNothingAndOnIosTheLobbyRestoresPurchases()
 		{
 			var log = new List<string>();

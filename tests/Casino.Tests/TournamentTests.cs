@@ -10,7 +10,7 @@ namespace Casino.Tests
 	public class TournamentTests
 	{
 		[Fact]
-		public void AWinInTheTournamentRanksThePlayerAndTheTournamentsEndPaysThePrize()
+		public void AWinInTheTournamentRanksThePlayerTheEndPaysThePrizeAndTheNextStartsHalfAMinuteLater()
 		{
 			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
 				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
@@ -43,6 +43,11 @@ namespace Casino.Tests
 				Assert.True(UnityHost.RunUntil(() => SlotScene.Chips != chips));
 				Assert.Equal(chips + 150000, SlotScene.Chips);
 				Assert.Equal("share link: https://www.studio.example/ I win tournament prize of 150,000", FB.Sent.Last());
+				UnityHost.StepSeconds(29f);
+				Assert.False(inProgress.gameObject.activeSelf);
+				UnityHost.StepSeconds(2f);
+				Assert.True(UnityHost.RunUntil(() => inProgress.TournamentPanelObject.activeSelf));
+				Assert.Equal("0", inProgress.rank1.PointText.text);
 			}
 			finally
 			{

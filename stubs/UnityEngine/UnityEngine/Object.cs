@@ -24,11 +24,12 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return m_InstanceId; }
 
+		/// <summary>As in Unity, an object equals itself, destroyed or not, and null once destroyed.</summary>
 		public override bool Equals(object other)
 		{
 			var o = other as Object;
-			if (o == null && other != null) return false;
-			return this == o;
+			if (ReferenceEquals(o, null)) return other == null && m_Destroyed;
+			return ReferenceEquals(this, o);
 		}
 
 		public override string ToString()
