@@ -1,0 +1,92 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Player.Scenes;
+
+namespace Casino.Tests
+{
+	/// <summary>The spin of TopDollar and its pick bonus, whose win the machine adds to the balance with addChips.</summary>
+	public class TopDollarTests
+	{
+		/// <summary>
+		/// What TopDollar plays beyond the common objects: the win overlay tiles, the big win effect
+		/// and the bonus window, hidden, with its twelve dollar images and its buttons joined to it
+		/// as the scene joins them.
+		/// </summary>
+		static void Join(TopDollar machine)
+		{
+			machine.HighlightTile = ThorTests.HighlightTiles<SlotTile_TopDollar>(machine, 10);
+			machine.MegaWinAnimator = SlotScene.Effect(machine, "MegaWin");
+			machine.MegaWinAnimator.gameObject.SetActive(false);
+			var bonus = new GameObject("Bonus").AddComponent<BonusManager>();
+			bonus.transform.SetParent(GameObject.Find("Canvas").transform, false);
+			bonus.DollarImages = Enumerable.Range(0, 12).Select(i => Add<Image>(bonus, "Dollar" + i)).ToArray();
+			bonus.TakeOfferBtn = Add<Image>(bonus, "TakeOffer").gameObject.AddComponent<Button>();
+			bonus.TryAgainBtn = Add<Image>(bonus, "TryAgain").gameObject.AddComponent<Button>();
+			machine.BonusMgr = Fill(bonus);
+			bonus.TakeOfferBtn.onClick.AddListener(bonus.OnTakeOfferBtnClicked);
+			bonus.TryAgainBtn.onClick.AddListener(bonus.OnTryAgainBtnClicked);
+			foreach (var hidden in new[] { bonus.Window.gameObject, bonus.MaskBG, bonus.OfferGroup, bonus.WinChipsGroup })
+				hidden.SetActive(false);
+		}
+
+		/// <summary>The symbol ids of the five rows that each reel shows, from the left reel.</summary>
+		static int[][] Reels(TopDollar machine)
+		{
+			return machine.GetComponentsInChildren<SlotWheel_TopDollar>().OrderBy(w => w.Index)
+				.Select(w => Enumerable.Range(1, 5).Select(row => w.GetTileByIndex(row).GetTileType()).ToArray()).ToArray();
+		}
+
+		const string Matrix = "[['bar1','blank','red7','blank','bar2'],['bar3','blank','red7','blank','bar1'],['cherry','blank','red7','blank','x2']]";
+
+		[Fact]
+		public void TopDollarStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
+		{
+			var machine = SlotScene.Enter<TopDollar, SlotTile_TopDollar>("TOPDOLLAR", 10, Join);
+			long chips = SlotScene.Chips;
+			SlotScene.NextSpin("TOPDOLLAR", "{matrix: " + Matrix + ", wins: [{odd: 4, line: [0,0,0]}], fchips: 1200, winProgressive: false, bonus: []}");
+
+			SlotScene.Spin(machine);
+
+			Assert.Equal(1, SlotScene.SpinRequests);
+			Assert.Equal(chips - 300 + 1200, SlotScene.Chips);
+			Assert.Equal("1200", SlotScene.WinText);
+			int red7 = (int)TopDollarItemType.TDIT_RED7, blank = (int)TopDollarItemType.TDIT_BLANK;
+			Assert.Equal(new[] { (int)TopDollarItemType.TDIT_BAR1, blank, red7, blank, (int)TopDollarItemType.TDIT_BAR2 }, Reels(machine)[0]);
+			Assert.Equal(new[] { (int)TopDollarItemType.TDIT_CHERRY, blank, red7, blank, (int)TopDollarItemType.TDIT_X2 }, Reels(machine)[2]);
+
+			SlotScene.AutoSpin(machine, 2);
+			Assert.True(SlotScene.RefusesToSpinWithoutCredit(machine));
+		}
+
+		[Fact]
+		public void TopDollarBonusOffersEachRoundAndAddsTheTakenOfferToTheBalance()
+		{
+			var machine = SlotScene.Enter<TopDollar, SlotTile_TopDollar>("TOPDOLLAR", 10, Join);
+			long chips = SlotScene.Chips;
+			SlotScene.NextSpin("TOPDOLLAR", "{matrix: [['bar1','blank','red7','blank','bar2'],['bar3','blank','red7','blank','bar1'],['cherry','blank','bonus','blank','x2']],"
+				+ " wins: [], fchips: 0, winProgressive: false, bonus: [{symbols: ['5','10'], odd: 15, chips: 4500}, {symbols: ['2x','20','50'], odd: 140, chips: 42000},"
+				+ " {symbols: ['5'], odd: 5, chips: 1500}, {symbols: ['100'], odd: 100, chips: 30000}]}");
+			var bonus = machine.BonusMgr;
+
+			UnityHost.PointerDown(SlotScene.SpinButton);
+			UnityHost.PointerUp(SlotScene.SpinButton);
+			Assert.True(UnityHost.RunUntil(() => bonus.OfferGroup.activeSelf, 60f));
+			Assert.Equal("x15", bonus.CurOfferText.text);
+			Assert.Equal("3", bonus.OfferLeftText.text);
+			UnityHost.StepSeconds(1f);
+			UnityHost.Click(bonus.TryAgainBtn.gameObject);
+			Assert.True(UnityHost.RunUntil(() => bonus.CurOfferText.text == "x140", 60f));
+			Assert.Equal("2", bonus.OfferLeftText.text);
+			UnityHost.StepSeconds(1f);
+			UnityHost.Click(bonus.TakeOfferBtn.gameObject);
+			Assert.True(UnityHost.RunUntil(() => machine.IsInState("Idle"), 60f));
+
+			Assert.Equal(1, SlotScene.SpinRequests);
+			Assert.Equal("42000", bonus.WinChipsText.text);
+			Assert.Equal(chips - 300 + 42000, SlotScene.Chips);
+			Assert.Equal("42000", SlotScene.WinText);
+		}
+	}
+}
