@@ -1218,7 +1218,7 @@ public class FiveXSliding : SlotMachine
             }
             bGetResult = true;
 
-            WinChips = firstSpin.chips;
+            WinChips = spinResult.fchips;
             // The tier for the whole spin uses fchips from the response. That differs from the
             // per-spin chips used for effects, so bWinGame and the end-of-spin big-win check
             // follow this total.

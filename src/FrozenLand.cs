@@ -686,8 +686,6 @@ public class FrozenLand : SlotMachine
             DDSpinResult result = JsonHelper.DeserializeObject<DDSpinResult>((SimpleJson.JsonObject)spinResultData["result"]);
             User user = JsonHelper.DeserializeObject<User>((SimpleJson.JsonObject)spinResultData["user"]);
             LevelUpBonus levelUpBonus = JsonHelper.DeserializeObject<LevelUpBonus>((SimpleJson.JsonObject)spinResultData["expAndLevelAndBonus"]);
-            // WinChips holds only the first spin's chips. A sequence whose first spin won nothing
-            // skips the chip text update here, even if a respin won.
             if(WinChips > 0)
             {
                 if (updateUserChips)
@@ -997,7 +995,7 @@ public class FrozenLand : SlotMachine
                 curRespins = firstSpin.respins;
                 SetResultMatrix(firstSpin.matrix);
                 bGetResult = true;
-                WinChips = firstSpin.chips;
+                WinChips = spinResult.fchips;
                 // The multiple uses fchips over the whole response, including respins. It drives
                 // the big-win follow-ups in OnShowEffectEnd, while per-spin effects use each
                 // spin's own chips.

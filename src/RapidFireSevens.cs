@@ -529,7 +529,7 @@ public class RapidFireSevens : SlotMachine
                 // Wheel 2, tile index 2, is the cell checked for the bonus tile type before its
                 // effect is shown.
                 var bonusTile = this.lineList[2].GetTileByIndex(2) as SlotTile_RapidFireSevens;
-                if (bonusTile.GetTileType() == 6)
+                if (bonusTile.GetTileType() == (int)RapidFireSevensItemType.RFSIT_BONUS)
                 {
                     bonusTile.ShowBonusEffect(true);
                 }

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
+using Assets.Casino.SlotScripts.Common;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -40,6 +41,7 @@ namespace Casino.Tests
 			tournament.ResultManager = Add<TournamentResultManager>(tournament, "Result");
 			tournament.ResultManager.winManager = tournament.winManager;
 			Add<JackPotManager>(canvas, "JackPotPanel");
+			Add<ChallengeManager>(canvas, "challenge");
 			Add<Button>(Add<RectTransform>(Add<RectTransform>(Add<RectTransform>(null, "PopupCanvas"), "InfoPanel"), "Window"), "BtnClose");
 
 			var machineObject = new GameObject(slotId);
