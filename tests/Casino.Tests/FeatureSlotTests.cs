@@ -19,14 +19,6 @@ namespace Casino.Tests
 			return Enumerable.Range(top, 5).Select(i => wheel.GetTileByIndex(i).GetTileType()).ToArray();
 		}
 
-		/// <summary>A scene's frame animation: an image with blank frames.</summary>
-		static ImageAnimator Animation(Component parent, string name, int frames = 1)
-		{
-			var animation = Add<Image>(parent, name).gameObject.AddComponent<ImageAnimator>();
-			animation.sprites = Enumerable.Range(0, frames).Select(i => BlankSprite(name + i)).ToArray();
-			return animation;
-		}
-
 		/// <summary>The press and release of a button, routed to the handlers its EventTrigger names.</summary>
 		static void Route(Component button, System.Action pressed, System.Action released)
 		{
@@ -52,7 +44,7 @@ namespace Casino.Tests
 			{
 				Add<Image>(m.cellItemPrefab.transform, "Shape");
 				m.HighlightTile = Enumerable.Range(0, 3).Select(i => Object.Instantiate(m.cellItemPrefab, m.transform).GetComponent<SlotTile_FireRoll>()).ToArray();
-				m.MegaWinAnimator = Animation(m, "MegaWin");
+				m.MegaWinAnimator = SlotScene.Animation(m, "MegaWin");
 				var dice = m.RollDiceMgr = Add<RollDiceManager>(null, "RollDice");
 				dice.DicePrfb = UnityHost.CreatePrefab("Dice");
 				Fill(dice.DicePrfb.AddComponent<RollDiceController>());
@@ -62,8 +54,8 @@ namespace Casino.Tests
 				dice.FlyObjPreb.AddComponent<ImageAnimator>().sprites = Enumerable.Range(0, 64).Select(i => BlankSprite("Coin" + i)).ToArray();
 				dice.PostfixObj.AddComponent<Image>();
 				dice.PostfixSprs = Enumerable.Range(0, 4).Select(i => BlankSprite("Postfix" + i)).ToArray();
-				dice.HitBonusAnims = Enumerable.Range(0, 6).Select(i => Animation(Add<RectTransform>(dice, "Hit" + i), "Effect")).ToArray();
-				dice.FrameEffect = Animation(dice, "Frame");
+				dice.HitBonusAnims = Enumerable.Range(0, 6).Select(i => SlotScene.Animation(Add<RectTransform>(dice, "Hit" + i), "Effect")).ToArray();
+				dice.FrameEffect = SlotScene.Animation(dice, "Frame");
 				dice.RollNumAC = Enumerable.Range(2, 11).Select(i => AudioClip.Create("Roll" + i, 44100, 1, 44100, false)).ToArray();
 				dice.NormalRollBtn.transform.SetParent(dice.RollDiceCanvas.transform);
 				Route(dice.NormalRollBtn, dice.OnRollOnceButtonPressed, dice.OnRollOnceButtonReleased);
@@ -127,10 +119,10 @@ namespace Casino.Tests
 			{
 				var tile = m.cellItemPrefab.GetComponent<SlotTile_FrozenLand>();
 				Add<Image>(tile, "Shape");
-				tile.WildEffect = Animation(tile, "Wild");
-				tile.TwoXWildEffect = Animation(tile, "TwoXWild");
-				m.FrozenWheelArray = Enumerable.Range(0, 3).Select(i => Animation(m, "Frozen" + i)).ToArray();
-				m.MegaWinAnimator = Animation(m, "MegaWin");
+				tile.WildEffect = SlotScene.Animation(tile, "Wild");
+				tile.TwoXWildEffect = SlotScene.Animation(tile, "TwoXWild");
+				m.FrozenWheelArray = Enumerable.Range(0, 3).Select(i => SlotScene.Animation(m, "Frozen" + i)).ToArray();
+				m.MegaWinAnimator = SlotScene.Animation(m, "MegaWin");
 			});
 		}
 
@@ -188,7 +180,7 @@ namespace Casino.Tests
 			return SlotScene.Enter<FiveXSliding, SlotTile_FiveXSliding>("FIVEXSLIDING", (int)FiveXSlidingItemType.FXSIT_MAX, m =>
 			{
 				Add<Image>(m.cellItemPrefab.transform, "Shape");
-				m.RespinExpectEffect = Enumerable.Range(0, 3).Select(i => Animation(m, "RespinExpect" + i)).ToArray();
+				m.RespinExpectEffect = Enumerable.Range(0, 3).Select(i => SlotScene.Animation(m, "RespinExpect" + i)).ToArray();
 			});
 		}
 
@@ -252,10 +244,10 @@ namespace Casino.Tests
 			{
 				var tile = m.cellItemPrefab.GetComponent<SlotTile_RapidFireSevens>();
 				Add<Image>(tile, "Shape");
-				tile.BonusEffects = Animation(tile, "Bonus");
+				tile.BonusEffects = SlotScene.Animation(tile, "Bonus");
 				tile.BonusEffects.gameObject.SetActive(false);
-				m.FreespinTextAnim = Animation(m, "FreespinText");
-				m.MegaWinAnimator = Animation(m, "MegaWin");
+				m.FreespinTextAnim = SlotScene.Animation(m, "FreespinText");
+				m.MegaWinAnimator = SlotScene.Animation(m, "MegaWin");
 			});
 		}
 

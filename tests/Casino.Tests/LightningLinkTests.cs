@@ -28,24 +28,24 @@ namespace Casino.Tests
 			var slot = Add<RectTransform>(GameObject.Find("Canvas").transform, "SlotBG");
 			var front = Add<RectTransform>(slot, "MachineFront");
 			var respins = Add<RectTransform>(front, "RespinRemaining");
-			SlotScene.Effect(respins, "RespinEffect");
+			SlotScene.Animation(respins, "RespinEffect");
 			Add<Text>(Add<RectTransform>(respins, "RespinBG"), "RespinNum").transform.parent.gameObject.SetActive(false);
 			Add<RectTransform>(front, "RespinLine").gameObject.SetActive(false);
-			SlotScene.Effect(Add<RectTransform>(front, "Lighting"), "LightingAnim");
+			SlotScene.Animation(Add<RectTransform>(front, "Lighting"), "LightingAnim");
 			Add<Image>(slot, "FreespinBG").gameObject.SetActive(false);
 			Add<Text>(Add<RectTransform>(front, "RespinWinBoxPopUp"), "WinPopupText").transform.parent.gameObject.SetActive(false);
 			foreach (var jackpot in new[] { "Mini", "Minor", "Major", "MegaJackpot" })
 				Add<Text>(Add<RectTransform>(front, jackpot), jackpot + "Number");
 			var lightning = Add<RectTransform>(front, "LightningTrans");
-			SlotScene.Effect(lightning, "LightingTransAnim1");
-			SlotScene.Effect(lightning, "LightingTransAnim2");
+			SlotScene.Animation(lightning, "LightingTransAnim1");
+			SlotScene.Animation(lightning, "LightingTransAnim2");
 			var freespin = Add<RectTransform>(null, "FreespinCanvas");
 			Add<TextMeshProUGUI>(freespin, "FreespinMsg").gameObject.SetActive(false);
 			Add<Text>(Add<RectTransform>(freespin, "FreespinCountBG"), "FreespinCount").transform.parent.gameObject.SetActive(false);
 
 			var tile = machine.cellItemPrefab.GetComponent<SlotTile_LightningLink>();
-			tile.BonusEffect = SlotScene.Effect(tile, "BonusEffect");
-			tile.LightningEffect = SlotScene.Effect(tile, "LightningEffect");
+			tile.BonusEffect = SlotScene.Animation(tile, "BonusEffect");
+			tile.LightningEffect = SlotScene.Animation(tile, "LightningEffect");
 			tile.SubWheel = Add<SubSlotWheel>(tile, "SubWheel");
 			tile.SubWheel.SlotTilePrfb = SmallTile<SubSlotTile>("SubTile", symbols);
 			tile.SubWheel.gameObject.SetActive(false);
@@ -67,8 +67,8 @@ namespace Casino.Tests
 			Join(machine, 12);
 			var wheel = Add<BigSlotWheel>(GameObject.Find("Canvas/SlotBG/MachineFront").transform, "BigSlotWheel");
 			var tile = SmallTile<BigSlotTile>("BigTile", 12);
-			tile.BonusEffect = SlotScene.Effect(tile, "BonusEffect");
-			tile.LightningEffect = SlotScene.Effect(tile, "LightningEffect");
+			tile.BonusEffect = SlotScene.Animation(tile, "BonusEffect");
+			tile.LightningEffect = SlotScene.Animation(tile, "LightningEffect");
 			wheel.SlotTilePrfb = tile;
 			wheel.gameObject.SetActive(false);
 		}

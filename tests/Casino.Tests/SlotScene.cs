@@ -37,7 +37,7 @@ namespace Casino.Tests
 			inProgress.rank1 = Add<TournamentRankItem>(inProgress, "Rank1");
 			inProgress.rank2 = Add<TournamentRankItem>(inProgress, "Rank2");
 			inProgress.rank3 = Add<TournamentRankItem>(inProgress, "Rank3");
-			inProgress.RankChangeEffectArray = new[] { Effect(inProgress, "RankUp"), Effect(inProgress, "RankDown") };
+			inProgress.RankChangeEffectArray = new[] { Animation(inProgress, "RankUp"), Animation(inProgress, "RankDown") };
 			foreach (var effect in inProgress.RankChangeEffectArray) effect.gameObject.SetActive(false);
 			tournament.winManager = Add<TournamentWinManager>(tournament, "Win");
 			tournament.ResultManager = Add<TournamentResultManager>(tournament, "Result");
@@ -59,12 +59,12 @@ namespace Casino.Tests
 			return machine;
 		}
 
-		/// <summary>An effect of a machine's scene: an image animation of one blank frame.</summary>
-		public static ImageAnimator Effect(Component parent, string name)
+		/// <summary>A scene's frame animation: an image with blank frames.</summary>
+		public static ImageAnimator Animation(Component parent, string name, int frames = 1)
 		{
-			var effect = Add<Image>(parent, name).gameObject.AddComponent<ImageAnimator>();
-			effect.sprites = new[] { BlankSprite(name) };
-			return effect;
+			var animation = Add<Image>(parent, name).gameObject.AddComponent<ImageAnimator>();
+			animation.sprites = Enumerable.Range(0, frames).Select(i => BlankSprite(name + i)).ToArray();
+			return animation;
 		}
 
 		static int s_SpinRequests;

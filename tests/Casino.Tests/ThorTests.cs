@@ -1,22 +1,16 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
 	/// <summary>The spin of Thor, its nudges and the stack effect of a big win.</summary>
 	public class ThorTests
 	{
-		/// <summary>The overlay tiles that show a win on each reel's middle row, in the machine's scene.</summary>
-		internal static T[] HighlightTiles<T>(SlotMachine machine, int symbols) where T : SlotTileBase
+		/// <summary>The overlay tiles that show a win on each reel's middle row: copies of the tile prefab in the machine's scene.</summary>
+		internal static T[] HighlightTiles<T>(SlotMachine machine) where T : SlotTileBase
 		{
-			return Enumerable.Range(0, 3).Select(i =>
-			{
-				var tile = Add<T>(machine, "Highlight" + i);
-				tile.Sprites = Enumerable.Range(0, symbols).Select(s => BlankSprite("symbol" + s)).ToArray();
-				return tile;
-			}).ToArray();
+			return Enumerable.Range(0, 3).Select(i => Object.Instantiate(machine.cellItemPrefab, machine.transform).GetComponent<T>()).ToArray();
 		}
 
 		/// <summary>An effect for each reel, hidden.</summary>
@@ -24,7 +18,7 @@ namespace Casino.Tests
 		{
 			return Enumerable.Range(0, 3).Select(i =>
 			{
-				var effect = SlotScene.Effect(parent, name + i);
+				var effect = SlotScene.Animation(parent, name + i);
 				effect.gameObject.SetActive(false);
 				return effect;
 			}).ToArray();
@@ -33,7 +27,7 @@ namespace Casino.Tests
 		/// <summary>What Thor plays beyond the common objects: the win overlay tiles and the nudge, stack and hammer effects of each reel.</summary>
 		static void Join(Thor machine)
 		{
-			machine.HighlightTile = HighlightTiles<SlotTile_Thor>(machine, 10);
+			machine.HighlightTile = HighlightTiles<SlotTile_Thor>(machine);
 			machine.SlideUpEffects = Effects(machine, "SlideUp");
 			machine.SlideDownEffects = Effects(machine, "SlideDown");
 			machine.StackExpectEffect = Effects(machine, "StackExpect");

@@ -16,8 +16,8 @@ namespace Casino.Tests
 		/// </summary>
 		static void Join(TopDollar machine)
 		{
-			machine.HighlightTile = ThorTests.HighlightTiles<SlotTile_TopDollar>(machine, 10);
-			machine.MegaWinAnimator = SlotScene.Effect(machine, "MegaWin");
+			machine.HighlightTile = ThorTests.HighlightTiles<SlotTile_TopDollar>(machine);
+			machine.MegaWinAnimator = SlotScene.Animation(machine, "MegaWin");
 			machine.MegaWinAnimator.gameObject.SetActive(false);
 			var bonus = new GameObject("Bonus").AddComponent<BonusManager>();
 			bonus.transform.SetParent(GameObject.Find("Canvas").transform, false);
