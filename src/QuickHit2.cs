@@ -764,10 +764,8 @@ public class QuickHit2 : SlotMachine
 
                 // This undoes the hide done in CheckScatterWin for progressive tiers. The values
                 // are reloaded from the server so the next jackpot amount is shown.
-                if(_curHitJackpotIndex > 3)
+                if(_curHitJackpotIndex >= 3)
                 {
-                    // Because this check is > 3, only tier 4 is restored here. Tier 3 stays
-                    // inactive in the manager.
                     _jackpotItemMgr.ResetDataFromServer();
                     _jackpotItemMgr.SetItemActive(4-_curHitJackpotIndex, true);
                 }

@@ -32,5 +32,34 @@ namespace Casino.Tests
 			SlotScene.AutoSpin(machine, 2);
 			Assert.True(SlotScene.RefusesToSpinWithoutCredit(machine));
 		}
+
+		/// <summary>
+		/// The classic games that DoubleDiamond plays by SlotID, each with its own symbol table and
+		/// expect-win strategy: its top symbol (the one its strategy watches, where it has one) on three
+		/// rows of every reel stops where the reply puts it, as do the blanks, written either way.
+		/// </summary>
+		[Theory]
+		[InlineData("TRIPLEDOUBLEDIAMONDS", "td", (int)TripleDiamondItemType.TDIT_TRIPLEDIAMOND, (int)TripleDiamondItemType.TDIT_BLANK)]
+		[InlineData("WILDREDSEVENS", "r7", (int)FuFuFuItemType.WRIT_R7, (int)FuFuFuItemType.WRIT_BLANK)]
+		[InlineData("DOUBLEGOLD", "mb", (int)DoubleGoldItemType.IT_MB, (int)DoubleGoldItemType.IT_BLANK)]
+		[InlineData("TRIPLEREDHOTSEVENS", "tl", (int)TripleRedHotSevensItemType.IT_TL, (int)TripleRedHotSevensItemType.IT_BLANK)]
+		[InlineData("REDWHITEBLUE", "r7", (int)RedWhiteBlueItemType.RWBIT_R7, (int)RedWhiteBlueItemType.RWBIT_BLANK)]
+		[InlineData("FIVETIMEMADNESS", "x5", (int)FiveTimeMadnessItemType.FTMIT_X5, (int)FiveTimeMadnessItemType.FTMIT_BLANK)]
+		[InlineData("FUFUFU", "r7", (int)FuFuFuItemType.WRIT_R7, (int)FuFuFuItemType.WRIT_BLANK)]
+		public void ClassicGameStopsOnTheRepliedReels(string slotId, string symbol, int symbolId, int blank)
+		{
+			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>(slotId, blank + 1,
+				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			long chips = SlotScene.Chips;
+			string reel = "[\"~~\",\"" + symbol + "\",\"" + symbol + "\",\"" + symbol + "\",\"blank\"]";
+			SlotScene.NextSpin(slotId, "{matrix: [" + reel + "," + reel + "," + reel + "], wins: [{odd: 40, line: [0, 0, 0]}], fchips: 12000}");
+
+			SlotScene.Spin(machine);
+
+			Assert.Equal(chips - 300 + 12000, SlotScene.Chips);
+			Assert.Equal("12000", SlotScene.WinText);
+			foreach (var wheel in machine.GetComponentsInChildren<SlotWheel>())
+				Assert.Equal(new[] { blank, symbolId, symbolId, symbolId, blank }, Reel(wheel, 5));
+		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
+using Assets.Casino.SlotScripts.Common;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -36,10 +37,13 @@ namespace Casino.Tests
 			inProgress.rank1 = Add<TournamentRankItem>(inProgress, "Rank1");
 			inProgress.rank2 = Add<TournamentRankItem>(inProgress, "Rank2");
 			inProgress.rank3 = Add<TournamentRankItem>(inProgress, "Rank3");
+			inProgress.RankChangeEffectArray = new[] { Effect(inProgress, "RankUp"), Effect(inProgress, "RankDown") };
+			foreach (var effect in inProgress.RankChangeEffectArray) effect.gameObject.SetActive(false);
 			tournament.winManager = Add<TournamentWinManager>(tournament, "Win");
 			tournament.ResultManager = Add<TournamentResultManager>(tournament, "Result");
 			tournament.ResultManager.winManager = tournament.winManager;
 			Add<JackPotManager>(canvas, "JackPotPanel");
+			Add<ChallengeManager>(canvas, "challenge");
 			Add<Button>(Add<RectTransform>(Add<RectTransform>(Add<RectTransform>(null, "PopupCanvas"), "InfoPanel"), "Window"), "BtnClose");
 
 			var machineObject = new GameObject(slotId);
@@ -53,6 +57,14 @@ namespace Casino.Tests
 			sprites.SetValue(tile, Enumerable.Range(0, symbols).Select(i => BlankSprite("symbol" + i)).ToArray());
 			join?.Invoke(machine);
 			return machine;
+		}
+
+		/// <summary>An effect of a machine's scene: an image animation of one blank frame.</summary>
+		public static ImageAnimator Effect(Component parent, string name)
+		{
+			var effect = Add<Image>(parent, name).gameObject.AddComponent<ImageAnimator>();
+			effect.sprites = new[] { BlankSprite(name) };
+			return effect;
 		}
 
 		static int s_SpinRequests;
@@ -73,7 +85,10 @@ namespace Casino.Tests
 			string scene = EconomyController.Instance.GetSlotEconomy(slotId).clientResource;
 			TMachine machine = null;
 			UnityHost.RegisterScene(scene, () => machine = Content<TMachine, TTile>(slotId, symbols, join));
-			SceneManager.Instance.EnterSceneAsync(scene);
+			if (SceneManager.Instance.IsRemoteResource(scene))
+				UnityHost.LoadScene(scene); // a scene of a downloaded bundle: the download is the lobby's part
+			else
+				SceneManager.Instance.EnterSceneAsync(scene);
 			if (!UnityHost.RunUntil(() => machine != null && machine.IsInState("Idle")))
 				throw new TimeoutException("the slot scene " + scene + " did not come up");
 			return machine;
