@@ -44,7 +44,7 @@ namespace Casino.Tests
 			{
 				Add<Image>(m.cellItemPrefab.transform, "Shape");
 				m.HighlightTile = Enumerable.Range(0, 3).Select(i => Object.Instantiate(m.cellItemPrefab, m.transform).GetComponent<SlotTile_FireRoll>()).ToArray();
-				m.MegaWinAnimator = SlotScene.Animation(m, "MegaWin");
+				m.MegaWinAnimator = SlotScene.Effect(m, "MegaWin");
 				var dice = m.RollDiceMgr = Add<RollDiceManager>(null, "RollDice");
 				dice.DicePrfb = UnityHost.CreatePrefab("Dice");
 				Fill(dice.DicePrfb.AddComponent<RollDiceController>());
@@ -54,8 +54,8 @@ namespace Casino.Tests
 				dice.FlyObjPreb.AddComponent<ImageAnimator>().sprites = Enumerable.Range(0, 64).Select(i => BlankSprite("Coin" + i)).ToArray();
 				dice.PostfixObj.AddComponent<Image>();
 				dice.PostfixSprs = Enumerable.Range(0, 4).Select(i => BlankSprite("Postfix" + i)).ToArray();
-				dice.HitBonusAnims = Enumerable.Range(0, 6).Select(i => SlotScene.Animation(Add<RectTransform>(dice, "Hit" + i), "Effect")).ToArray();
-				dice.FrameEffect = SlotScene.Animation(dice, "Frame");
+				dice.HitBonusAnims = Enumerable.Range(0, 6).Select(i => SlotScene.Effect(Add<RectTransform>(dice, "Hit" + i), "Effect")).ToArray();
+				dice.FrameEffect = SlotScene.Effect(dice, "Frame");
 				dice.RollNumAC = Enumerable.Range(2, 11).Select(i => AudioClip.Create("Roll" + i, 44100, 1, 44100, false)).ToArray();
 				dice.NormalRollBtn.transform.SetParent(dice.RollDiceCanvas.transform);
 				Route(dice.NormalRollBtn, dice.OnRollOnceButtonPressed, dice.OnRollOnceButtonReleased);
@@ -119,10 +119,10 @@ namespace Casino.Tests
 			{
 				var tile = m.cellItemPrefab.GetComponent<SlotTile_FrozenLand>();
 				Add<Image>(tile, "Shape");
-				tile.WildEffect = SlotScene.Animation(tile, "Wild");
-				tile.TwoXWildEffect = SlotScene.Animation(tile, "TwoXWild");
-				m.FrozenWheelArray = Enumerable.Range(0, 3).Select(i => SlotScene.Animation(m, "Frozen" + i)).ToArray();
-				m.MegaWinAnimator = SlotScene.Animation(m, "MegaWin");
+				tile.WildEffect = SlotScene.Effect(tile, "Wild");
+				tile.TwoXWildEffect = SlotScene.Effect(tile, "TwoXWild");
+				m.FrozenWheelArray = Enumerable.Range(0, 3).Select(i => SlotScene.Effect(m, "Frozen" + i)).ToArray();
+				m.MegaWinAnimator = SlotScene.Effect(m, "MegaWin");
 			});
 		}
 
@@ -180,7 +180,7 @@ namespace Casino.Tests
 			return SlotScene.Enter<FiveXSliding, SlotTile_FiveXSliding>("FIVEXSLIDING", (int)FiveXSlidingItemType.FXSIT_MAX, m =>
 			{
 				Add<Image>(m.cellItemPrefab.transform, "Shape");
-				m.RespinExpectEffect = Enumerable.Range(0, 3).Select(i => SlotScene.Animation(m, "RespinExpect" + i)).ToArray();
+				m.RespinExpectEffect = Enumerable.Range(0, 3).Select(i => SlotScene.Effect(m, "RespinExpect" + i)).ToArray();
 			});
 		}
 
@@ -244,10 +244,10 @@ namespace Casino.Tests
 			{
 				var tile = m.cellItemPrefab.GetComponent<SlotTile_RapidFireSevens>();
 				Add<Image>(tile, "Shape");
-				tile.BonusEffects = SlotScene.Animation(tile, "Bonus");
+				tile.BonusEffects = SlotScene.Effect(tile, "Bonus");
 				tile.BonusEffects.gameObject.SetActive(false);
-				m.FreespinTextAnim = SlotScene.Animation(m, "FreespinText");
-				m.MegaWinAnimator = SlotScene.Animation(m, "MegaWin");
+				m.FreespinTextAnim = SlotScene.Effect(m, "FreespinText");
+				m.MegaWinAnimator = SlotScene.Effect(m, "MegaWin");
 			});
 		}
 

@@ -18,7 +18,7 @@ namespace Casino.Tests
 		{
 			return Enumerable.Range(0, 3).Select(i =>
 			{
-				var effect = SlotScene.Animation(parent, name + i);
+				var effect = SlotScene.Effect(parent, name + i);
 				effect.gameObject.SetActive(false);
 				return effect;
 			}).ToArray();
