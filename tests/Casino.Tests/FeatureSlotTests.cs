@@ -291,7 +291,7 @@ namespace Casino.Tests
 			SlotScene.Spin(machine);
 
 			Assert.Equal(1, SlotScene.SpinRequests);
-			Assert.True(wheels[2].Items.Any(t => ((SlotTile_RapidFireSevens)t).BonusEffects.gameObject.activeSelf));
+			Assert.Contains(wheels[2].Items, t => ((SlotTile_RapidFireSevens)t).BonusEffects.gameObject.activeSelf);
 			Assert.Equal(chips - 300 + 1500, SlotScene.Chips);
 			Assert.Equal("1500", SlotScene.WinText);
 			Assert.True(ShowsBalance());

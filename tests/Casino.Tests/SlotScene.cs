@@ -112,10 +112,14 @@ namespace Casino.Tests
 
 		/// <summary>
 		/// Holds the spin button until the machine has auto spun the given number of times, then
-		/// stops the auto spin with its button and runs frames until the machine is idle.
+		/// stops the auto spin with its button and runs frames until the machine is idle. The player
+		/// has rated the app and is not offered the big-win wheel, the two offers of a big win that
+		/// end an auto spin, since a random draw of the server stand-in may be one.
 		/// </summary>
 		public static void AutoSpin(SlotMachine machine, int spins)
 		{
+			UserController.Instance.RateAppComplete();
+			EconomyController.Instance.Economy.bigWinWheel.pricing.chance = -1;
 			int before = SpinRequests;
 			var spinButton = SpinButton;
 			UnityHost.PointerDown(spinButton);
