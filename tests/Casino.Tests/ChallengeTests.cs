@@ -5,7 +5,7 @@ using static Player.Scenes;
 
 namespace Casino.Tests
 {
-	/// <summary>A slot's challenge against the game-server stand-in, in the RapidFireSevens scene of the slot fixture with the challenge panel added.</summary>
+	/// <summary>A slot's challenge against the game-server stand-in, in the RapidFireSevens scene of the slot fixture.</summary>
 	public class ChallengeTests
 	{
 		static long Number(string text) { return long.Parse(text.Replace(",", "").Replace("+", "").Trim()); }
@@ -13,12 +13,9 @@ namespace Casino.Tests
 		[Fact]
 		public void ASpinThatReachesTheChallengesGoalWinsItsAwardAndTheNextLevel()
 		{
-			ChallengeManager challenge = null;
-			var machine = SlotScene.Enter<RapidFireSevens, SlotTile_RapidFireSevens>("RAPIDFIRESEVENS", 12, m =>
-			{
-				Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape");
-				challenge = Add<ChallengeManager>(GameObject.Find("Canvas").transform, "challenge");
-			});
+			var machine = SlotScene.Enter<RapidFireSevens, SlotTile_RapidFireSevens>("RAPIDFIRESEVENS", 12,
+				m => Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var challenge = GameObject.Find("Canvas/challenge").GetComponent<ChallengeManager>();
 			Assert.True(UnityHost.RunUntil(() => challenge.levelText.text != ""));
 			int level = int.Parse(challenge.levelText.text);
 			long goal = Number(challenge.descriptionGoalText.text), award = Number(challenge.descriptionAwardText.text);
