@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using static Player.Scenes;
 
 namespace Casino.Tests
@@ -21,7 +20,7 @@ namespace Casino.Tests
 		public static GameServer.Server Server { get; private set; }
 
 		/// <summary>Lines of the server's log, one per request, since the login.</summary>
-		public static readonly List<string> Requests = new List<string>();
+		static readonly List<string> Requests = new List<string>();
 
 		public static void Content()
 		{

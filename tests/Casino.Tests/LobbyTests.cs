@@ -28,7 +28,7 @@ namespace Casino.Tests
 			tiles.Single(t => t.gameName == "DoubleGold").gameObject.SendMessage("OnClickItem");
 			Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "DoubleGold"));
 		}
-	
+
 		[Fact]
 		public void AGameOpensOnlyOnceThePlayerHasBothItsLevelAndItsVipTier()
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
@@ -36,6 +37,8 @@ namespace Casino.Tests
 			Assert.Equal(Application.version, Storage.Instance.Get("Build_Version"));
 		}
 
+		static string Date(DateTime time) { return time.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture); }
+
 		[Fact]
 		public void TheRatingPromptWaitsADayAfterTheAwardTwentyFourDaysAfterACancelAndForANewBuildOnceRated()
 		{
@@ -45,9 +48,9 @@ namespace Casino.Tests
 			var stamps = user.User.awardTimeStamps;
 			Assert.True(user.CanRateApp());
 
-			stamps.lastRatingAwardTimeStamp = DateTime.UtcNow.AddHours(-23).ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			stamps.lastRatingAwardTimeStamp = Date(DateTime.UtcNow.AddHours(-23));
 			Assert.False(user.CanRateApp());
-			stamps.lastRatingAwardTimeStamp = DateTime.UtcNow.AddHours(-25).ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			stamps.lastRatingAwardTimeStamp = Date(DateTime.UtcNow.AddHours(-25));
 			Assert.True(user.CanRateApp());
 
 			user.CancelRate();
@@ -68,7 +71,7 @@ namespace Casino.Tests
 			AppClient.StoreType = AppClient.ios;
 			try
 			{
-				var lobby = LobbyScene.LogIn();
+				LobbyScene.LogIn();
 				Assert.True(UnityHost.RunUntil(() => { lock (log) return log.Contains("Restore purchases: False"); }));
 				long chips = LobbyScene.Chips;
 

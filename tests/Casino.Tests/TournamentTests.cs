@@ -12,25 +12,27 @@ namespace Casino.Tests
 		[Fact]
 		public void AWinInTheTournamentRanksThePlayerTheEndPaysThePrizeAndTheNextStartsHalfAMinuteLater()
 		{
-			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
-				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
-			var tournament = GameObject.Find("Canvas/Tournamnent").GetComponent<TournamentManager>();
-			var inProgress = tournament.InProgressManager;
-			Assert.True(UnityHost.RunUntil(() => inProgress.TournamentPanelObject.activeSelf));
-			Assert.Equal("300,000", inProgress.PricePoolText.text);
-			Assert.Equal("300 - 3,000", inProgress.BetRangeText.text);
-			long points = long.Parse(inProgress.rank1.PointText.text.Replace(",", ""));
-			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
-				[""blank"",""bar2"",""blank"",""red7"",""blank""], [""blank"",""bar3"",""blank"",""red7"",""blank""]],
-				wins: [{odd: 20, line: [0, 0, 0]}], fchips: 6000, winProgressive: false}");
-
-			SlotScene.Spin(machine);
-
-			Assert.True(UnityHost.RunUntil(() => inProgress.rank1.PointText.text == (points + 6000).ToString("#,##0")));
-			Assert.Equal("#1", inProgress.rank1.RankText.text);
-			FirstScene.Server.TournamentClock = TimeSpan.FromMinutes(10);
+			// A day ahead, the tournament has no other entrant from the other tests' guests.
+			FirstScene.Server.TournamentClock = TimeSpan.FromDays(1);
 			try
 			{
+				var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
+					m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+				var tournament = GameObject.Find("Canvas/Tournamnent").GetComponent<TournamentManager>();
+				var inProgress = tournament.InProgressManager;
+				Assert.True(UnityHost.RunUntil(() => inProgress.TournamentPanelObject.activeSelf));
+				Assert.Equal("300,000", inProgress.PricePoolText.text);
+				Assert.Equal("300 - 3,000", inProgress.BetRangeText.text);
+				Assert.Equal("0", inProgress.rank1.PointText.text);
+				SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
+					[""blank"",""bar2"",""blank"",""red7"",""blank""], [""blank"",""bar3"",""blank"",""red7"",""blank""]],
+					wins: [{odd: 20, line: [0, 0, 0]}], fchips: 6000, winProgressive: false}");
+
+				SlotScene.Spin(machine);
+
+				Assert.True(UnityHost.RunUntil(() => inProgress.rank1.PointText.text == "6,000"));
+				Assert.Equal("#1", inProgress.rank1.RankText.text);
+				FirstScene.Server.TournamentClock += TimeSpan.FromMinutes(10);
 				Assert.True(UnityHost.RunUntil(() => tournament.ResultManager.gameObject.activeSelf));
 				Assert.False(inProgress.gameObject.activeSelf);
 				Assert.Equal("1st", tournament.ResultManager.FinalRankText.text);
