@@ -8,8 +8,9 @@ namespace Player
 {
 	/// <summary>
 	/// The start example: it plays the host's part that Unity's player plays on a phone. It points
-	/// the game at a gateway and an asset-bundle folder on this machine (--gateway, --assets, or
-	/// CASINO_GATEWAY, CASINO_ASSETS), loads the first scene and runs frames. A line typed as
+	/// the game at a gateway, an asset-bundle folder and the Facebook profiles on this machine
+	/// (--gateway, --assets, --graph, or CASINO_GATEWAY, CASINO_ASSETS, CASINO_GRAPH), loads the first
+	/// scene and runs frames. A line typed as
 	/// "&lt;object&gt; &lt;method&gt;" sends that message to the object, as a button's click would;
 	/// "quit" ends the run.
 	/// </summary>
@@ -19,13 +20,17 @@ namespace Player
 		{
 			string gateway = Environment.GetEnvironmentVariable("CASINO_GATEWAY") ?? "http://127.0.0.1:5001/gateway";
 			string assets = Environment.GetEnvironmentVariable("CASINO_ASSETS") ?? "http://127.0.0.1:5001/assetbundle/";
+			string graph = Environment.GetEnvironmentVariable("CASINO_GRAPH") ?? "http://127.0.0.1:5001/graph/";
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--gateway") gateway = args[i + 1];
 				if (args[i] == "--assets") assets = args[i + 1];
+				if (args[i] == "--graph") graph = args[i + 1];
 			}
 			AppClient.HttpGatewayEndpoint = gateway;
 			AppClient.AssetBundleURI = assets;
+			AppClient.FacebookProfileApi = graph + "{0}?access_token={1}";
+			AppClient.FacebookProfilePicApi = graph + "{0}/picture?type=small";
 			Console.WriteLine("[player] gateway " + gateway + "; type \"<object> <method>\" or \"quit\"");
 
 			var lines = new ConcurrentQueue<string>();
