@@ -78,20 +78,33 @@ namespace AssetBundles
     }
 
     /// <summary>
-    /// Loads a level once its bundle and the bundle's dependencies are loaded. Done at once when a
-    /// download failed.
+    /// Loads an asset once its bundle and the bundle's dependencies are loaded. Done at once when a
+    /// download failed, with no asset.
     /// </summary>
-    public class AssetBundleLoadLevelOperation : AssetBundleLoadOperation
+    public class AssetBundleLoadAssetOperationFull : AssetBundleLoadAssetOperation
     {
         protected string m_AssetBundleName;
-        protected string m_LevelName;
+        protected string m_AssetName;
         protected string m_DownloadingError;
+        protected Type m_Type;
         protected AsyncOperation m_Request;
 
-        public AssetBundleLoadLevelOperation(string assetbundleName, string levelName)
+        public AssetBundleLoadAssetOperationFull(string bundleName, string assetName, Type type)
         {
-            m_AssetBundleName = assetbundleName;
-            m_LevelName = levelName;
+            m_AssetBundleName = bundleName;
+            m_AssetName = assetName;
+            m_Type = type;
+        }
+
+        public override T GetAsset<T>()
+        {
+            return m_Request != null && m_Request.isDone ? (m_Request as AssetBundleRequest)?.asset as T : null;
+        }
+
+        /// <summary>Starts loading from the bundle once it is there.</summary>
+        protected virtual AsyncOperation Load(LoadedAssetBundle bundle)
+        {
+            return bundle.m_AssetBundle.LoadAssetAsync(m_AssetName, m_Type);
         }
 
         public override bool Update()
@@ -102,7 +115,7 @@ namespace AssetBundles
             LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(m_AssetBundleName, out m_DownloadingError);
             if (bundle != null)
             {
-                m_Request = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(m_LevelName);
+                m_Request = Load(bundle);
                 return false;
             }
 
@@ -127,58 +140,19 @@ namespace AssetBundles
     }
 
     /// <summary>
-    /// Loads an asset once its bundle and the bundle's dependencies are loaded. Done at once when a
-    /// download failed, with no asset.
+    /// Loads a level once its bundle and the bundle's dependencies are loaded. Done at once when a
+    /// download failed.
     /// </summary>
-    public class AssetBundleLoadAssetOperationFull : AssetBundleLoadAssetOperation
+    public class AssetBundleLoadLevelOperation : AssetBundleLoadAssetOperationFull
     {
-        protected string m_AssetBundleName;
-        protected string m_AssetName;
-        protected string m_DownloadingError;
-        protected Type m_Type;
-        protected AssetBundleRequest m_Request;
-
-        public AssetBundleLoadAssetOperationFull(string bundleName, string assetName, Type type)
+        public AssetBundleLoadLevelOperation(string assetbundleName, string levelName)
+            : base(assetbundleName, levelName, null)
         {
-            m_AssetBundleName = bundleName;
-            m_AssetName = assetName;
-            m_Type = type;
         }
 
-        public override T GetAsset<T>()
+        protected override AsyncOperation Load(LoadedAssetBundle bundle)
         {
-            return m_Request != null && m_Request.isDone ? m_Request.asset as T : null;
-        }
-
-        public override bool Update()
-        {
-            if (m_Request != null)
-                return false;
-
-            LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(m_AssetBundleName, out m_DownloadingError);
-            if (bundle != null)
-            {
-                m_Request = bundle.m_AssetBundle.LoadAssetAsync(m_AssetName, m_Type);
-                return false;
-            }
-
-            return true;
-        }
-
-        public override bool IsDone()
-        {
-            if (m_Request == null && m_DownloadingError != null)
-            {
-                Debug.LogError(m_DownloadingError);
-                return true;
-            }
-
-            return m_Request != null && m_Request.isDone;
-        }
-
-        public override float Progress()
-        {
-            return m_Request != null ? m_Request.progress : 0;
+            return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(m_AssetName);
         }
     }
 }
