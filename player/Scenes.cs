@@ -13,17 +13,28 @@ namespace Player
 {
 	/// <summary>
 	/// The content of the scenes that this tree has no scene files for, as the host registers it:
-	/// the first scene's objects joined as the scene joins them, and the Login scene. Art is blank:
-	/// empty images and texts, silent clips.
+	/// the first scene's objects joined as the scene joins them, the Login scene, the Lobby and
+	/// every slot scene of the lobby's map (SlotScenes.cs). Art is blank: empty images and texts,
+	/// silent clips.
 	/// </summary>
-	public static class Scenes
+	public static partial class Scenes
 	{
 		public static void Register()
 		{
 			UnityHost.RegisterScene("Init", BuildInit);
 			UnityHost.RegisterScene("Login", () => new GameObject("Login").AddComponent<LoginSceneManager>());
 			UnityHost.RegisterScene("Loading", () => { });
-			UnityHost.RegisterScene("Lobby", () => { });
+			UnityHost.RegisterScene("Lobby", BuildLobby);
+			// SceneManager's own map names the scenes that come from an asset bundle; a prefab's
+			// copy of it is asked, the live one being made by the Init scene.
+			var router = UnityHost.CreatePrefab("SceneManager").AddComponent<SceneManager>();
+			foreach (var (scene, content) in SlotScenes)
+			{
+				if (router.IsRemoteResource(scene))
+					UnityHost.RegisterBundledScene(scene, content);
+				else
+					UnityHost.RegisterScene(scene, content);
+			}
 		}
 
 		/// <summary>A child object with the component T, its scene references filled with blank objects (see Fill).</summary>
@@ -137,6 +148,39 @@ namespace Player
 			foreach (Transform child in data.transform)
 				child.gameObject.SetActive(false);
 			data.dailyAwardManager.FlyEffect = FlyEffect(data);
+		}
+
+		/// <summary>The scenes of the lobby's map (LobbySceneManager.InitGameTypeMap), in its order: a tile prefab each, named after its scene.</summary>
+		static readonly string[] Games =
+		{
+			"DoubleDiamond", "DoubleGold", "TripleDiamond", "TripleRedHotSeven", "WildRedSeven", "RedWhiteBlue", "RedHotRespin",
+			"FiveTimeMadness", "FiveTimeRespin", "DavinciDiamond3", "QuickHit", "LightningLink", "FuFuFu", "LightningLinkBigWheel",
+			"TripleRedHotSevensFreespin", "FiveXSliding", "RapidFireSevens", "FrozenLand", "QuickHitMegaDiamond", "Thor", "TopDollar",
+			"DoubleGoldJackPot", "FireRoll",
+		};
+
+		/// <summary>
+		/// The Lobby scene: LobbySceneManager with the objects it reads, the leaderboard hidden until
+		/// its button, and a tile prefab for each game of its map, the tile's lock and download marks
+		/// hidden as a finished scene has them, with a jackpot displayer.
+		/// </summary>
+		public static void BuildLobby()
+		{
+			var lobby = new GameObject("Lobby").AddComponent<LobbySceneManager>();
+			lobby.GameTypeItemPrfbArray = Games.Select(Tile).ToArray();
+			Fill(lobby);
+			lobby.RankWindow.SetActive(false);
+		}
+
+		static GameObject Tile(string game)
+		{
+			var prefab = UnityHost.CreatePrefab(game);
+			var tile = prefab.AddComponent<GameTypeItem>();
+			Add<GameTypeJackPotDisplayer>(tile, "JackPotDisplayer");
+			Fill(tile);
+			foreach (var mark in new Component[] { tile.lockBigImage, tile.lockSmallImage, tile.lockLevel, tile.DownloadIcon, tile.DownloadingProgressGroup.transform })
+				mark.gameObject.SetActive(false);
+			return prefab;
 		}
 	}
 }

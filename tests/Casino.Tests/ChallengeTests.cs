@@ -1,7 +1,6 @@
 using Assets.Casino.SlotScripts.Common;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
@@ -11,8 +10,7 @@ namespace Casino.Tests
 		[Fact]
 		public void ASpinThatReachesTheChallengesGoalWinsItsAwardAndTheNextLevel()
 		{
-			var machine = SlotScene.Enter<RapidFireSevens, SlotTile_RapidFireSevens>("RAPIDFIRESEVENS", 12,
-				m => Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var machine = SlotScene.Enter<RapidFireSevens>("RAPIDFIRESEVENS");
 			var challenge = GameObject.Find("Canvas/challenge").GetComponent<ChallengeManager>();
 			Assert.True(UnityHost.RunUntil(() => challenge.levelText.text == "1"));
 			Assert.Equal("100K", challenge.goalText.text);

@@ -12,8 +12,7 @@ namespace Casino.Tests
 		[Fact]
 		public void DoubleDiamondStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
-				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var machine = SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
 				[""blank"",""bar2"",""blank"",""red7"",""blank""], [""blank"",""bar3"",""blank"",""red7"",""blank""]],
@@ -48,8 +47,7 @@ namespace Casino.Tests
 		[InlineData("FUFUFU", "r7", (int)FuFuFuItemType.WRIT_R7, (int)FuFuFuItemType.WRIT_BLANK)]
 		public void ClassicGameStopsOnTheRepliedReels(string slotId, string symbol, int symbolId, int blank)
 		{
-			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>(slotId, blank + 1,
-				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var machine = SlotScene.Enter<DoubleDiamond>(slotId);
 			long chips = SlotScene.Chips;
 			string reel = "[\"~~\",\"" + symbol + "\",\"" + symbol + "\",\"" + symbol + "\",\"blank\"]";
 			SlotScene.NextSpin(slotId, "{matrix: [" + reel + "," + reel + "," + reel + "], wins: [{odd: 40, line: [0, 0, 0]}], fchips: 12000}");

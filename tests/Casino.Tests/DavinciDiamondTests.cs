@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
@@ -9,13 +8,6 @@ namespace Casino.Tests
 	public class DavinciDiamondTests
 	{
 		const string Slot = "DAVINCIDIAMOND";
-
-		/// <summary>What the scene gives DavinciDiamond beyond the common objects: the tile's shape.</summary>
-		static DavinciDiamond Enter()
-		{
-			return SlotScene.Enter<DavinciDiamond, SlotTile_Davinci>(Slot, 11,
-				m => Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
-		}
 
 		/// <summary>The symbol ids that each column shows from the top.</summary>
 		static int[][] Board(DavinciDiamond machine)
@@ -39,7 +31,7 @@ namespace Casino.Tests
 		[Fact]
 		public void DavinciDiamondDropsTheRepliedBoardCascadesPaysAutoSpinsAndWantsCredit()
 		{
-			var machine = Enter();
+			var machine = SlotScene.Enter<DavinciDiamond>(Slot);
 			long chips = SlotScene.Chips;
 			// f4 across the middle row of three columns wins; those cells vanish and one symbol drops into each column.
 			string win = Step(Board1, 900, "{odd: 60, line: [1,1,1,1,1,3]}");
@@ -64,7 +56,7 @@ namespace Casino.Tests
 		[Fact]
 		public void DavinciDiamondPlaysTheFreeSpinsOfTheReplyThenGivesBackTheBoard()
 		{
-			var machine = Enter();
+			var machine = SlotScene.Enter<DavinciDiamond>(Slot);
 			long chips = SlotScene.Chips;
 			string award = Step(Board1, 0, freespin: "{count: 2, matrix: [[0,0,1],[0,0,0],[0,0,1],[0,0,0],[0,0,1]]}");
 			string free1 = Step(@"[[""f7"",""f7"",""f7""], [""f6"",""f6"",""f6""], [""f5"",""f5"",""f5""], [""f4"",""f4"",""f4""], [""m1"",""m1"",""m1""]]", 0);

@@ -1,9 +1,7 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
@@ -19,53 +17,16 @@ namespace Casino.Tests
 			return Enumerable.Range(top, 5).Select(i => wheel.GetTileByIndex(i).GetTileType()).ToArray();
 		}
 
-		/// <summary>The press and release of a button, routed to the handlers its EventTrigger names.</summary>
-		static void Route(Component button, System.Action pressed, System.Action released)
-		{
-			var trigger = button.gameObject.AddComponent<EventTrigger>();
-			foreach (var (type, action) in new[] { (EventTriggerType.PointerDown, pressed), (EventTriggerType.PointerUp, released) })
-			{
-				var entry = new EventTrigger.Entry { eventID = type, callback = new EventTrigger.TriggerEvent() };
-				entry.callback.AddListener(data => action());
-				trigger.triggers.Add(entry);
-			}
-		}
-
 		/// <summary>Whether the player bar comes to show the balance of the reply.</summary>
 		static bool ShowsBalance()
 		{
 			return UnityHost.RunUntil(() => PlayerDataManager.Instance.ChipsText.text == SlotScene.Chips.ToString("#,##0"), 3f);
 		}
 
-		/// <summary>The FireRoll scene: its win highlight tiles, big-win effects and the dice bonus board.</summary>
-		static FireRoll EnterFireRoll()
-		{
-			return SlotScene.Enter<FireRoll, SlotTile_FireRoll>("FIREROLL", (int)FireRollItemType.FRIT_MAX, m =>
-			{
-				Add<Image>(m.cellItemPrefab.transform, "Shape");
-				m.HighlightTile = Enumerable.Range(0, 3).Select(i => Object.Instantiate(m.cellItemPrefab, m.transform).GetComponent<SlotTile_FireRoll>()).ToArray();
-				m.MegaWinAnimator = SlotScene.Effect(m, "MegaWin");
-				var dice = m.RollDiceMgr = Add<RollDiceManager>(null, "RollDice");
-				dice.DicePrfb = UnityHost.CreatePrefab("Dice");
-				Fill(dice.DicePrfb.AddComponent<RollDiceController>());
-				dice.FlyObjPreb = UnityHost.CreatePrefab("FlyCoin");
-				dice.FlyObjPreb.AddComponent<RectTransform>();
-				dice.FlyObjPreb.AddComponent<Image>();
-				dice.FlyObjPreb.AddComponent<ImageAnimator>().sprites = Enumerable.Range(0, 64).Select(i => BlankSprite("Coin" + i)).ToArray();
-				dice.PostfixObj.AddComponent<Image>();
-				dice.PostfixSprs = Enumerable.Range(0, 4).Select(i => BlankSprite("Postfix" + i)).ToArray();
-				dice.HitBonusAnims = Enumerable.Range(0, 6).Select(i => SlotScene.Effect(Add<RectTransform>(dice, "Hit" + i), "Effect")).ToArray();
-				dice.FrameEffect = SlotScene.Effect(dice, "Frame");
-				dice.RollNumAC = Enumerable.Range(2, 11).Select(i => AudioClip.Create("Roll" + i, 44100, 1, 44100, false)).ToArray();
-				dice.NormalRollBtn.transform.SetParent(dice.RollDiceCanvas.transform);
-				Route(dice.NormalRollBtn, dice.OnRollOnceButtonPressed, dice.OnRollOnceButtonReleased);
-			});
-		}
-
 		[Fact]
 		public void FireRollStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = EnterFireRoll();
+			var machine = SlotScene.Enter<FireRoll>("FIREROLL");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("FIREROLL", @"{matrix: [[""blank"",""bar1"",""r7"",""x2"",""blank""], [""bar2"",""blank"",""r7"",""blank"",""bar3""],
 				[""blank"",""x5"",""r7"",""blank"",""blank""]], wins: [{odd: 2, line: [0, 0, 0]}], fchips: 600, winProgressive: false,
@@ -88,7 +49,7 @@ namespace Casino.Tests
 		[Fact]
 		public void FireRollRollsTheRepliedDiceAndPaysTheirBonus()
 		{
-			var machine = EnterFireRoll();
+			var machine = SlotScene.Enter<FireRoll>("FIREROLL");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("FIREROLL", @"{matrix: [[""blank"",""bar1"",""blank"",""x2"",""blank""], [""bar2"",""blank"",""r7"",""blank"",""bar3""],
 				[""blank"",""x5"",""bonus"",""blank"",""blank""]], wins: [], fchips: 1500, winProgressive: false,
@@ -113,23 +74,10 @@ namespace Casino.Tests
 			Assert.True(ShowsBalance());
 		}
 
-		static FrozenLand EnterFrozenLand()
-		{
-			return SlotScene.Enter<FrozenLand, SlotTile_FrozenLand>("FROZENLAND", (int)FrozenLandItemType.FLIT_MAX, m =>
-			{
-				var tile = m.cellItemPrefab.GetComponent<SlotTile_FrozenLand>();
-				Add<Image>(tile, "Shape");
-				tile.WildEffect = SlotScene.Effect(tile, "Wild");
-				tile.TwoXWildEffect = SlotScene.Effect(tile, "TwoXWild");
-				m.FrozenWheelArray = Enumerable.Range(0, 3).Select(i => SlotScene.Effect(m, "Frozen" + i)).ToArray();
-				m.MegaWinAnimator = SlotScene.Effect(m, "MegaWin");
-			});
-		}
-
 		[Fact]
 		public void FrozenLandStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = EnterFrozenLand();
+			var machine = SlotScene.Enter<FrozenLand>("FROZENLAND");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("FROZENLAND", @"{firstSpin: {matrix: [[""blank"",""bar1"",""blank"",""r7"",""blank""], [""b7"",""blank"",""bar2"",""blank"",""bar3""],
 				[""blank"",""r7"",""blank"",""x2"",""blank""]], chips: 600, wins: [{odd: 2, line: [1, 1, 1]}], respins: []}, fchips: 600, winProgressive: false}");
@@ -152,7 +100,7 @@ namespace Casino.Tests
 		[Fact]
 		public void FrozenLandFreezesTheWildReelsAndRespinsTheOthers()
 		{
-			var machine = EnterFrozenLand();
+			var machine = SlotScene.Enter<FrozenLand>("FROZENLAND");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("FROZENLAND", @"{firstSpin: {matrix: [[""blank"",""bar1"",""wild"",""r7"",""blank""], [""b7"",""blank"",""bar2"",""blank"",""bar3""],
 				[""blank"",""r7"",""blank"",""bar1"",""blank""]], chips: 0, wins: [], respins: [
@@ -175,19 +123,10 @@ namespace Casino.Tests
 			Assert.False(machine.FrozenWheelArray[1].gameObject.activeSelf);
 		}
 
-		static FiveXSliding EnterFiveXSliding()
-		{
-			return SlotScene.Enter<FiveXSliding, SlotTile_FiveXSliding>("FIVEXSLIDING", (int)FiveXSlidingItemType.FXSIT_MAX, m =>
-			{
-				Add<Image>(m.cellItemPrefab.transform, "Shape");
-				m.RespinExpectEffect = Enumerable.Range(0, 3).Select(i => SlotScene.Effect(m, "RespinExpect" + i)).ToArray();
-			});
-		}
-
 		[Fact]
 		public void FiveXSlidingStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = EnterFiveXSliding();
+			var machine = SlotScene.Enter<FiveXSliding>("FIVEXSLIDING");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("FIVEXSLIDING", @"{firstSpin: {matrix: [[""blank"",""x5"",""blank"",""bar3"",""blank""], [""wr"",""blank"",""x5"",""blank"",""x3""],
 				[""blank"",""x1"",""blank"",""white7bar"",""blank""]], chips: 600, wins: [{odd: 2, line: [-1, -1, -1]}], respins: []}, fchips: 600, odd: 2}");
@@ -213,7 +152,7 @@ namespace Casino.Tests
 		[Fact]
 		public void FiveXSlidingNudgesToTheMiddleRowAndRespinsTheOuterReels()
 		{
-			var machine = EnterFiveXSliding();
+			var machine = SlotScene.Enter<FiveXSliding>("FIVEXSLIDING");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("FIVEXSLIDING", @"{firstSpin: {originMatrix: [[""blank"",""red7"",""blank"",""x5"",""blank""], [""blank"",""x5"",""blank"",""x3"",""blank""],
 				[""blank"",""x1"",""blank"",""red7"",""blank""]], matrix: [[""bar2"",""blank"",""red7"",""blank"",""x5""], [""blank"",""x5"",""blank"",""x3"",""blank""],
@@ -238,23 +177,10 @@ namespace Casino.Tests
 			Assert.Equal(new[] { x5, blank, (int)FiveXSlidingItemType.FXSIT_WR, blank, (int)FiveXSlidingItemType.FXSIT_X1 }, Rows(wheels[2], 1));
 		}
 
-		static RapidFireSevens EnterRapidFireSevens()
-		{
-			return SlotScene.Enter<RapidFireSevens, SlotTile_RapidFireSevens>("RAPIDFIRESEVENS", (int)RapidFireSevensItemType.RFSIT_BLANK + 1, m =>
-			{
-				var tile = m.cellItemPrefab.GetComponent<SlotTile_RapidFireSevens>();
-				Add<Image>(tile, "Shape");
-				tile.BonusEffects = SlotScene.Effect(tile, "Bonus");
-				tile.BonusEffects.gameObject.SetActive(false);
-				m.FreespinTextAnim = SlotScene.Effect(m, "FreespinText");
-				m.MegaWinAnimator = SlotScene.Effect(m, "MegaWin");
-			});
-		}
-
 		[Fact]
 		public void RapidFireSevensStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = EnterRapidFireSevens();
+			var machine = SlotScene.Enter<RapidFireSevens>("RAPIDFIRESEVENS");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("RAPIDFIRESEVENS", @"{firstSpin: {matrix: [[""blank"",""bar1"",""blank"",""r7"",""blank""], [""bar2"",""blank"",""bar1"",""blank"",""x2""],
 				[""blank"",""wd"",""blank"",""bar3"",""blank""]], wins: [{odd: 2, line: [-1, 0, -1]}], fchips: 600, chips: 600, winProgressive: false},
@@ -278,7 +204,7 @@ namespace Casino.Tests
 		[Fact]
 		public void RapidFireSevensPlaysTheRepliedFreeSpinsAfterTheBonus()
 		{
-			var machine = EnterRapidFireSevens();
+			var machine = SlotScene.Enter<RapidFireSevens>("RAPIDFIRESEVENS");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("RAPIDFIRESEVENS", @"{firstSpin: {matrix: [[""blank"",""bar1"",""blank"",""r7"",""blank""], [""bar2"",""blank"",""bar1"",""blank"",""x2""],
 				[""blank"",""wd"",""bonus"",""bar3"",""blank""]], wins: [], fchips: 0, chips: 0, winProgressive: false}, freeSpins: [
@@ -300,24 +226,12 @@ namespace Casino.Tests
 			Assert.Equal(new[] { blank, (int)RapidFireSevensItemType.RFSIT_WILDRED, bar3, blank, (int)RapidFireSevensItemType.RFSIT_BAR1 }, Rows(wheels[2], 0));
 		}
 
-		static TripleRedHotSevensFreespin EnterTripleRedHotSevensFreespin()
-		{
-			return SlotScene.Enter<TripleRedHotSevensFreespin, SlotTile_TripleRedHotSevensFreespin>("TRIPLEREDHOTSEVENSFREESPIN",
-				(int)TripleRedHotSevensFreespinItemType.TRHSFIT_BLANK + 1, m =>
-			{
-				Add<Image>(m.cellItemPrefab.transform, "Shape");
-				var freespin = Add<Canvas>(null, "FreespinCanvas");
-				Add<TMPro.TextMeshProUGUI>(freespin, "FreespinMsg");
-				Add<Text>(Add<RectTransform>(freespin, "FreespinCountBG"), "FreespinCount");
-			});
-		}
-
 		static string FreespinCount { get { return GameObject.Find("FreespinCanvas").transform.Find("FreespinCountBG/FreespinCount").GetComponent<Text>().text; } }
 
 		[Fact]
 		public void TripleRedHotSevensFreespinStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = EnterTripleRedHotSevensFreespin();
+			var machine = SlotScene.Enter<TripleRedHotSevensFreespin>("TRIPLEREDHOTSEVENSFREESPIN");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("TRIPLEREDHOTSEVENSFREESPIN", @"{firstSpin: {matrix: [[""blank"",""t7"",""blank"",""d7"",""blank""], [""s7"",""blank"",""t7"",""blank"",""b7""],
 				[""blank"",""t7"",""blank"",""w7"",""blank""]], wins: [{odd: 2, line: [-1, 0, -1]}], chips: 600, winProgressive: false, freeSpinCount: 0, multiplier: 1},
@@ -344,7 +258,7 @@ namespace Casino.Tests
 		[Fact]
 		public void TripleRedHotSevensFreespinAwardsFreeSpinsForScattersAndPlaysThem()
 		{
-			var machine = EnterTripleRedHotSevensFreespin();
+			var machine = SlotScene.Enter<TripleRedHotSevensFreespin>("TRIPLEREDHOTSEVENSFREESPIN");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("TRIPLEREDHOTSEVENSFREESPIN", @"{firstSpin: {matrix: [[""blank"",""bn"",""blank"",""d7"",""blank""], [""s7"",""blank"",""bn"",""blank"",""b7""],
 				[""blank"",""t7"",""bn"",""w7"",""blank""]], wins: [], chips: 0, winProgressive: false, freeSpinCount: 2, multiplier: 1}, freeSpins: [

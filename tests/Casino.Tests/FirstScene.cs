@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using AssetBundles;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.PomeloClient;
@@ -24,29 +28,44 @@ namespace Casino.Tests
 		public static void Build(string gateway = null, bool keepStorage = false, string assets = null)
 		{
 			UnityHost.Reset();
+			ForgetAssetBundles();
 			PomeloClient.Instance.disconnect();
 			if (!keepStorage) PlayerPrefs.DeleteAll();
 			AppClient.AssetBundleURI = assets ?? "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/";
 			AppClient.HttpGatewayEndpoint = gateway ?? "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/gateway";
 			Scenes.Register();
-			UnityHost.RegisterBundledScene("LightningLink", () => { });
 			UnityHost.LoadScene("Init");
 			UnityHost.Step();
 			UnityHost.Step();
 		}
 
 		/// <summary>
+		/// A new run has no asset bundle: the game's AssetBundleManager keeps its bundles, downloads
+		/// and errors in statics, which outlive a test's restart, so they are emptied here.
+		/// </summary>
+		static void ForgetAssetBundles()
+		{
+			foreach (var field in typeof(AssetBundleManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+			{
+				if (field.GetValue(null) is Dictionary<string, LoadedAssetBundle> loaded)
+					foreach (var bundle in loaded.Values) bundle.m_AssetBundle.Unload(false);
+				(field.GetValue(null) as IDictionary)?.Clear();
+				(field.GetValue(null) as IList)?.Clear();
+			}
+			AssetBundleManager.AssetBundleManifestObject = null;
+		}
+
+		/// <summary>
 		/// A start with no stored login, and the guest login of the Login scene, up to the lobby:
 		/// against the shared server stand-in or the given one, which also serves the asset
-		/// bundles and the Facebook profiles; lobby is the Lobby scene's content, if the test builds it.
+		/// bundles and the Facebook profiles.
 		/// </summary>
-		public static void LogInAsGuest(GameServer.Server server = null, Action lobby = null)
+		public static void LogInAsGuest(GameServer.Server server = null)
 		{
 			server = server ?? Server;
 			AppClient.FacebookProfileApi = server.GraphUrl + "{0}?access_token={1}";
 			AppClient.FacebookProfilePicApi = server.GraphUrl + "{0}/picture?type=small";
 			Build(server.GatewayUrl, assets: server.AssetBundleUrl);
-			if (lobby != null) UnityHost.RegisterScene("Lobby", lobby);
 			GameObject.Find("Login").SendMessage("OnClickGuestLoginButton");
 			if (!UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby")) throw new TimeoutException("no lobby after the guest login");
 		}

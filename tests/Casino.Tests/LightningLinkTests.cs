@@ -1,56 +1,13 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
 	/// <summary>The spin of LightningLink and of LightningLink2 (the big wheel), their free spins and the lightning respin.</summary>
 	public class LightningLinkTests
 	{
-		/// <summary>A prefab of a small reel's tile, with a blank sprite for each symbol id.</summary>
-		static T SmallTile<T>(string name, int symbols) where T : SlotTileBase
-		{
-			var tile = Fill(UnityHost.CreatePrefab(name).AddComponent<T>());
-			tile.Sprites = Enumerable.Range(0, symbols).Select(i => BlankSprite(name + i)).ToArray();
-			return tile;
-		}
-
-		/// <summary>
-		/// What these machines' InitBotData finds beyond the common objects (the panels under
-		/// Canvas/SlotBG, the FreespinCanvas), the popups hidden; the tile's effects and its small
-		/// respin reel, hidden until a respin rolls it.
-		/// </summary>
-		static void Join(SlotMachine machine, int symbols)
-		{
-			var slot = Add<RectTransform>(GameObject.Find("Canvas").transform, "SlotBG");
-			var front = Add<RectTransform>(slot, "MachineFront");
-			var respins = Add<RectTransform>(front, "RespinRemaining");
-			SlotScene.Effect(respins, "RespinEffect");
-			Add<Text>(Add<RectTransform>(respins, "RespinBG"), "RespinNum").transform.parent.gameObject.SetActive(false);
-			Add<RectTransform>(front, "RespinLine").gameObject.SetActive(false);
-			SlotScene.Effect(Add<RectTransform>(front, "Lighting"), "LightingAnim");
-			Add<Image>(slot, "FreespinBG").gameObject.SetActive(false);
-			Add<Text>(Add<RectTransform>(front, "RespinWinBoxPopUp"), "WinPopupText").transform.parent.gameObject.SetActive(false);
-			foreach (var jackpot in new[] { "Mini", "Minor", "Major", "MegaJackpot" })
-				Add<Text>(Add<RectTransform>(front, jackpot), jackpot + "Number");
-			var lightning = Add<RectTransform>(front, "LightningTrans");
-			SlotScene.Effect(lightning, "LightingTransAnim1");
-			SlotScene.Effect(lightning, "LightingTransAnim2");
-			var freespin = Add<RectTransform>(null, "FreespinCanvas");
-			Add<TextMeshProUGUI>(freespin, "FreespinMsg").gameObject.SetActive(false);
-			Add<Text>(Add<RectTransform>(freespin, "FreespinCountBG"), "FreespinCount").transform.parent.gameObject.SetActive(false);
-
-			var tile = machine.cellItemPrefab.GetComponent<SlotTile_LightningLink>();
-			tile.BonusEffect = SlotScene.Effect(tile, "BonusEffect");
-			tile.LightningEffect = SlotScene.Effect(tile, "LightningEffect");
-			tile.SubWheel = Add<SubSlotWheel>(tile, "SubWheel");
-			tile.SubWheel.SlotTilePrfb = SmallTile<SubSlotTile>("SubTile", symbols);
-			tile.SubWheel.gameObject.SetActive(false);
-		}
-
 		/// <summary>The symbol ids of each reel's three rows, from the left reel.</summary>
 		static int[][] Reels(SlotMachine machine)
 		{
@@ -59,18 +16,6 @@ namespace Casino.Tests
 					.Select(w => Enumerable.Range(0, 3).Select(row => w.GetTileByIndex(row).GetTileType()).ToArray()).ToArray();
 			return machine.GetComponentsInChildren<SlotWheel_LightningLink>().OrderBy(w => w.idx)
 				.Select(w => Enumerable.Range(0, 3).Select(row => w.GetTileByIdx(row).GetTileType()).ToArray()).ToArray();
-		}
-
-		/// <summary>LightningLink2's scene: LightningLink's objects and the big wheel that free spins show, hidden until then.</summary>
-		static void JoinBigWheel(SlotMachine machine)
-		{
-			Join(machine, 12);
-			var wheel = Add<BigSlotWheel>(GameObject.Find("Canvas/SlotBG/MachineFront").transform, "BigSlotWheel");
-			var tile = SmallTile<BigSlotTile>("BigTile", 12);
-			tile.BonusEffect = SlotScene.Effect(tile, "BonusEffect");
-			tile.LightningEffect = SlotScene.Effect(tile, "LightningEffect");
-			wheel.SlotTilePrfb = tile;
-			wheel.gameObject.SetActive(false);
 		}
 
 		/// <summary>A matrix of the reply from its reels split by "|", their cells by spaces; "-" is an empty cell.</summary>
@@ -100,7 +45,7 @@ namespace Casino.Tests
 		[Fact]
 		public void LightningLinkStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = SlotScene.Enter<LightningLink, SlotTile_LightningLink>("LIGHTNINGLINK", 13, m => Join(m, 13));
+			var machine = SlotScene.Enter<LightningLink>("LIGHTNINGLINK");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("LIGHTNINGLINK", Reply(Spin("deer a k | deer q j | deer ten nine | owl a k | bunny q j", 600, "[{line: [0,0,0,1,1,3]}]"), 600));
 
@@ -120,7 +65,7 @@ namespace Casino.Tests
 		[Fact]
 		public void LightningLinkPlaysTheFreeSpinsItsScattersWinWithoutAskingTheServer()
 		{
-			var machine = SlotScene.Enter<LightningLink, SlotTile_LightningLink>("LIGHTNINGLINK", 13, m => Join(m, 13));
+			var machine = SlotScene.Enter<LightningLink>("LIGHTNINGLINK");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("LIGHTNINGLINK", Reply(
 				Spin("a k q | bonus j ten | nine bonus a | k q bonus | j ten nine", 300, freeSpins: 2,
@@ -141,7 +86,7 @@ namespace Casino.Tests
 		[Fact]
 		public void LightningLinkRespinsDropBallsAndPayTheirValues()
 		{
-			var machine = SlotScene.Enter<LightningLink, SlotTile_LightningLink>("LIGHTNINGLINK", 13, m => Join(m, 13));
+			var machine = SlotScene.Enter<LightningLink>("LIGHTNINGLINK");
 			long chips = SlotScene.Chips;
 			string respin = "{count: 1, ballCount: 7, matrix: " + Matrix("50 - 50 | - 100 - | 50 50 - | - - mini | 50 - -")
 				+ ", dropMatrix: " + Matrix("- - - | - ball - | - - - | - - - | - - -") + "}";
@@ -164,7 +109,7 @@ namespace Casino.Tests
 		[Fact]
 		public void LightningLink2StopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = SlotScene.Enter<LightningLink2, SlotTile_LightningLink2>("LIGHTNINGLINKBIGWHEEL", 12, JoinBigWheel);
+			var machine = SlotScene.Enter<LightningLink2>("LIGHTNINGLINKBIGWHEEL");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("LIGHTNINGLINKBIGWHEEL", Reply(Spin("major1 minor1 minor2 | major1 minor3 minor4 | major1 minor5 wild | major2 minor1 minor2 | major3 minor3 minor4",
 				900, "[{line: [0,0,0,1,1,3]}]"), 900));
@@ -185,7 +130,7 @@ namespace Casino.Tests
 		[Fact]
 		public void LightningLink2FreeSpinsRollTheBigWheelOnTheMiddleReelsResult()
 		{
-			var machine = SlotScene.Enter<LightningLink2, SlotTile_LightningLink2>("LIGHTNINGLINKBIGWHEEL", 12, JoinBigWheel);
+			var machine = SlotScene.Enter<LightningLink2>("LIGHTNINGLINKBIGWHEEL");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("LIGHTNINGLINKBIGWHEEL", Reply(
 				Spin("minor1 minor2 minor3 | bonus minor4 minor5 | minor1 bonus minor2 | minor3 minor4 bonus | minor5 minor1 minor2", 300, freeSpins: 1,

@@ -49,7 +49,6 @@ namespace Casino.Tests
 		public void AGameFromABundleDownloadsOnTheFirstTapAndIsEnteredOnTheNext()
 		{
 			var lobby = LobbyScene.LogIn();
-			UnityHost.RegisterBundledScene("LightningLinkBigWheel", () => new GameObject("BigWheel"));
 			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
 			UserController.Instance.User.player.level = 18;
 			var tile = LobbyScene.Tiles(lobby).Single(t => t.gameName == "LightningLinkBigWheel");
@@ -62,7 +61,7 @@ namespace Casino.Tests
 			Assert.Equal(1, LobbyScene.Sent("GET /assetbundle/lightninglinkbigwheel"));
 
 			tile.gameObject.SendMessage("OnClickItem");
-			Assert.True(UnityHost.RunUntil(() => GameObject.Find("BigWheel") != null));
+			Assert.True(UnityHost.RunUntil(() => GameObject.Find("LIGHTNINGLINKBIGWHEEL") != null));
 			Assert.Equal("LightningLinkBigWheel", UnityHost.ActiveScene);
 		}
 

@@ -1,23 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
 	/// <summary>RedHotRespin and FIVETIMERESPIN, which it plays by SlotID, with their respins, against the game-server stand-in.</summary>
 	public class RedHotRespinTests
 	{
-		/// <summary>What the scene gives RedHotRespin beyond the common objects: the tile's shape, an anticipation effect per reel.</summary>
-		static RedHotRespin Enter(string slotId, int symbols)
-		{
-			return SlotScene.Enter<RedHotRespin, SlotTile_Respin>(slotId, symbols, m =>
-			{
-				Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape");
-				m.RespinExpectEffect = Enumerable.Range(0, 3).Select(i => SlotScene.Effect(m, "RespinExpect" + i)).ToArray();
-			});
-		}
-
 		/// <summary>The symbol ids of each reel's result cells, by the row each tile stands in.</summary>
 		static int[][] Reels(RedHotRespin machine)
 		{
@@ -39,7 +28,7 @@ namespace Casino.Tests
 		[Fact]
 		public void RedHotRespinStopsOnTheRepliedReelsPaysAutoSpinsThroughARespinAndWantsCredit()
 		{
-			var machine = Enter("REDHOTRESPIN", 10);
+			var machine = SlotScene.Enter<RedHotRespin>("REDHOTRESPIN");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("REDHOTRESPIN", "{matrix: " + Sevens + ", wins: [{odd: 2, line: [-1, -1, -1]}], chips: 600, respin: null}");
 
@@ -61,7 +50,7 @@ namespace Casino.Tests
 		[Fact]
 		public void RedHotRespinRespinsTheOuterReelsAndHoldsTheMiddleOne()
 		{
-			var machine = Enter("REDHOTRESPIN", 10);
+			var machine = SlotScene.Enter<RedHotRespin>("REDHOTRESPIN");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("REDHOTRESPIN", RespinSpin);
 
@@ -79,7 +68,7 @@ namespace Casino.Tests
 		[Fact]
 		public void FiveTimeRespinPlaysEachRespinOfTheReplyAutoSpinsAndWantsCredit()
 		{
-			var machine = Enter("FIVETIMERESPIN", 11);
+			var machine = SlotScene.Enter<RedHotRespin>("FIVETIMERESPIN");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("FIVETIMERESPIN", @"{matrix: [[""blank"",""wild"",""blank"",""bar1"",""blank""], [""blank"",""wildr"",""blank"",""r7"",""blank""],
 				[""blank"",""bar2"",""blank"",""bar1"",""blank""]], wins: [], chips: 0, respin: [

@@ -9,7 +9,7 @@ namespace Casino.Tests
 		static T BuildMachine<T>() where T : SlotMachine
 		{
 			T machine = null;
-			UnityHost.Build(() => machine = SlotScene.Content<T, SlotTile>("DOUBLEDIAMONDS", 8));
+			UnityHost.Build(() => machine = Player.Scenes.Slot<T, SlotTile>("DOUBLEDIAMONDS", 8));
 			return machine;
 		}
 

@@ -1,100 +1,53 @@
 using System;
-using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
-using Assets.Casino.SlotScripts.Common;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
 	/// <summary>
-	/// A slot scene as a test builds it, the scene files not being in the tree: the objects that
-	/// SlotMachine.InitBotData and the machine's Start find, with blank art, and a tile prefab with a
-	/// blank sprite for each symbol id.
+	/// A slot of the start example's scenes (Player.Scenes), entered as the game enters it, against
+	/// the game-server stand-in: the spins a test gives, the taps on its buttons, what it reads.
 	/// </summary>
 	static class SlotScene
 	{
-		/// <summary>Creates the scene's objects and the machine (Awake runs once all of them are there).</summary>
-		public static TMachine Content<TMachine, TTile>(string slotId, int symbols, Action<TMachine> join = null)
-			where TMachine : SlotMachine where TTile : Component
-		{
-			var canvas = Add<Canvas>(null, "Canvas");
-			var bot = Add<RectTransform>(canvas, "Bot");
-			foreach (var name in new[] { "BtnSpin", "BtnAutoSpin", "BuyCreditBtn", "BetPlusBtn", "BetMinusBtn", "BetInfoBtn" })
-				Add<Image>(bot, name).gameObject.AddComponent<Button>().gameObject.AddComponent<EventTrigger>();
-			Add<Text>(Add<RectTransform>(bot, "BetBox"), "BetText");
-			Add<Text>(Add<RectTransform>(bot, "WinBox"), "WinText");
-			Add<Text>(Add<RectTransform>(bot, "WinBoxPopUp"), "WinPopupText");
-			CoinEffect(canvas);
-			var tournament = Add<TournamentManager>(canvas, "Tournamnent");
-			var inProgress = tournament.InProgressManager = Add<TournamentInProgresManager>(tournament, "InProgress");
-			inProgress.rank1 = Add<TournamentRankItem>(inProgress, "Rank1");
-			inProgress.rank2 = Add<TournamentRankItem>(inProgress, "Rank2");
-			inProgress.rank3 = Add<TournamentRankItem>(inProgress, "Rank3");
-			inProgress.RankChangeEffectArray = new[] { Effect(inProgress, "RankUp"), Effect(inProgress, "RankDown") };
-			foreach (var effect in inProgress.RankChangeEffectArray) effect.gameObject.SetActive(false);
-			tournament.winManager = Add<TournamentWinManager>(tournament, "Win");
-			tournament.ResultManager = Add<TournamentResultManager>(tournament, "Result");
-			tournament.ResultManager.winManager = tournament.winManager;
-			Add<JackPotManager>(canvas, "JackPotPanel");
-			Add<ChallengeManager>(canvas, "challenge");
-			Add<Button>(Add<RectTransform>(Add<RectTransform>(Add<RectTransform>(null, "PopupCanvas"), "InfoPanel"), "Window"), "BtnClose");
-
-			var machineObject = new GameObject(slotId);
-			Add<RectTransform>(machineObject.transform, "PanelTopLeft").localPosition = new Vector3(-300, 200);
-			Add<RectTransform>(machineObject.transform, "PanelRightBottom").localPosition = new Vector3(300, -200);
-			var machine = Fill(machineObject.AddComponent<TMachine>());
-			machine.SlotID = slotId;
-			machine.cellItemPrefab = UnityHost.CreatePrefab("Tile");
-			var tile = Fill(machine.cellItemPrefab.AddComponent<TTile>());
-			var sprites = tile.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).First(f => f.FieldType == typeof(Sprite[]));
-			sprites.SetValue(tile, Enumerable.Range(0, symbols).Select(i => BlankSprite("symbol" + i)).ToArray());
-			join?.Invoke(machine);
-			return machine;
-		}
-
-		/// <summary>An effect of a machine's scene: an image animation of one blank frame.</summary>
-		public static ImageAnimator Effect(Component parent, string name)
-		{
-			var effect = Add<Image>(parent, name).gameObject.AddComponent<ImageAnimator>();
-			effect.sprites = new[] { BlankSprite(name) };
-			return effect;
-		}
-
 		static int s_SpinRequests;
 
 		/// <summary>Spin requests that the server stand-in has answered since the slot was entered.</summary>
 		public static int SpinRequests { get { return s_SpinRequests; } }
 
-		/// <summary>Logs in as a new guest and enters the slot from the lobby, as a tap on its tile does; the machine is returned idle.</summary>
-		public static TMachine Enter<TMachine, TTile>(string slotId, int symbols, Action<TMachine> join = null)
-			where TMachine : SlotMachine where TTile : Component
+		/// <summary>
+		/// Logs in as a new guest and enters the slot from the lobby as the game does, once the lobby
+		/// has started: EnterSceneAsync, a scene of a bundle downloading on the first call. The
+		/// machine is returned idle.
+		/// </summary>
+		public static TMachine Enter<TMachine>(string slotId) where TMachine : SlotMachine
 		{
 			// The guest of a device of its own, so that no level-up or challenge award that earlier
 			// tests' spins earned falls in this test's spins.
-			FirstScene.Build(FirstScene.Server.GatewayUrl);
+			FirstScene.Build(FirstScene.Server.GatewayUrl, assets: FirstScene.Server.AssetBundleUrl);
 			UserController.Instance.DeviceId = Guid.NewGuid().ToString("N");
 			GameObject.Find("Login").SendMessage("OnClickGuestLoginButton");
-			if (!UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby")) throw new TimeoutException("no lobby after the guest login");
+			if (!UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby" && GameObject.Find("Lobby").GetComponent<LobbySceneManager>().hasGetDailyAwards))
+				throw new TimeoutException("no lobby after the guest login");
 			s_SpinRequests = 0;
 			FirstScene.Server.Log = line =>
 			{
 				if (line.StartsWith(Assets.Casino.Scripts.Common.AppClient.SlotSpinRoute)) Interlocked.Increment(ref s_SpinRequests);
 			};
 			string scene = EconomyController.Instance.GetSlotEconomy(slotId).clientResource;
+			var scenes = SceneManager.Instance;
+			if (scenes.IsRemoteResource(scene) && !scenes.IsDownloaded(scene))
+			{
+				scenes.EnterSceneAsync(scene);
+				if (!UnityHost.RunUntil(() => scenes.IsDownloaded(scene))) throw new TimeoutException("no bundle of " + scene);
+			}
+			scenes.EnterSceneAsync(scene);
 			TMachine machine = null;
-			UnityHost.RegisterScene(scene, () => machine = Content<TMachine, TTile>(slotId, symbols, join));
-			if (SceneManager.Instance.IsRemoteResource(scene))
-				UnityHost.LoadScene(scene); // a scene of a downloaded bundle: the download is the lobby's part
-			else
-				SceneManager.Instance.EnterSceneAsync(scene);
-			if (!UnityHost.RunUntil(() => machine != null && machine.IsInState("Idle")))
+			if (!UnityHost.RunUntil(() => (machine = GameObject.Find(slotId)?.GetComponent<TMachine>()) != null && machine.IsInState("Idle")))
 				throw new TimeoutException("the slot scene " + scene + " did not come up");
 			return machine;
 		}

@@ -7,34 +7,6 @@ namespace Casino.Tests
 	/// <summary>The spin of Thor, its nudges and the stack effect of a big win.</summary>
 	public class ThorTests
 	{
-		/// <summary>The overlay tiles that show a win on each reel's middle row: copies of the tile prefab in the machine's scene.</summary>
-		internal static T[] HighlightTiles<T>(SlotMachine machine) where T : SlotTileBase
-		{
-			return Enumerable.Range(0, 3).Select(i => Object.Instantiate(machine.cellItemPrefab, machine.transform).GetComponent<T>()).ToArray();
-		}
-
-		/// <summary>An effect for each reel, hidden.</summary>
-		static ImageAnimator[] Effects(Component parent, string name)
-		{
-			return Enumerable.Range(0, 3).Select(i =>
-			{
-				var effect = SlotScene.Effect(parent, name + i);
-				effect.gameObject.SetActive(false);
-				return effect;
-			}).ToArray();
-		}
-
-		/// <summary>What Thor plays beyond the common objects: the win overlay tiles and the nudge, stack and hammer effects of each reel.</summary>
-		static void Join(Thor machine)
-		{
-			machine.HighlightTile = HighlightTiles<SlotTile_Thor>(machine);
-			machine.SlideUpEffects = Effects(machine, "SlideUp");
-			machine.SlideDownEffects = Effects(machine, "SlideDown");
-			machine.StackExpectEffect = Effects(machine, "StackExpect");
-			machine.HammerEffectIA = Effects(machine, "Hammer");
-			machine.HammerOverlayIA = Effects(machine, "HammerOverlay");
-		}
-
 		/// <summary>The symbol ids of the five rows that each reel shows, from the left reel.</summary>
 		static int[][] Reels(Thor machine)
 		{
@@ -57,7 +29,7 @@ namespace Casino.Tests
 		[Fact]
 		public void ThorStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = SlotScene.Enter<Thor, SlotTile_Thor>("THOR", 10, Join);
+			var machine = SlotScene.Enter<Thor>("THOR");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("THOR", "{matrix: " + Matrix(Sevens) + ", wins: [{odd: 5, line: [0,0,0]}], chips: 1500, fchips: 1500, winProgressive: false}");
 
@@ -79,7 +51,7 @@ namespace Casino.Tests
 		[Fact]
 		public void ThorNudgesAReelFromTheOriginOntoTheRepliedMatrix()
 		{
-			var machine = SlotScene.Enter<Thor, SlotTile_Thor>("THOR", 10, Join);
+			var machine = SlotScene.Enter<Thor>("THOR");
 			SlotScene.NextSpin("THOR", "{matrix: " + Matrix(Nudged) + ", originMatrix: " + Matrix(Origin)
 				+ ", wins: [{odd: 6, line: [0,0,0]}], chips: 1800, fchips: 1800, winProgressive: false}");
 
@@ -94,7 +66,7 @@ namespace Casino.Tests
 		[Fact]
 		public void ThorRocksTheStackAndHammersTheNudgeOfABigWin()
 		{
-			var machine = SlotScene.Enter<Thor, SlotTile_Thor>("THOR", 10, Join);
+			var machine = SlotScene.Enter<Thor>("THOR");
 			SlotScene.NextSpin("THOR", "{matrix: " + Matrix(Nudged) + ", originMatrix: " + Matrix(Origin)
 				+ ", wins: [{odd: 30, line: [0,0,0]}], chips: 9000, fchips: 9000, winProgressive: false}");
 

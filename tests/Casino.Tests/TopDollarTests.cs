@@ -1,36 +1,12 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
-using static Player.Scenes;
 
 namespace Casino.Tests
 {
 	/// <summary>The spin of TopDollar and its pick bonus, whose win the machine adds to the balance with addChips.</summary>
 	public class TopDollarTests
 	{
-		/// <summary>
-		/// What TopDollar plays beyond the common objects: the win overlay tiles, the big win effect
-		/// and the bonus window, hidden, with its twelve dollar images and its buttons joined to it
-		/// as the scene joins them.
-		/// </summary>
-		static void Join(TopDollar machine)
-		{
-			machine.HighlightTile = ThorTests.HighlightTiles<SlotTile_TopDollar>(machine);
-			machine.MegaWinAnimator = SlotScene.Effect(machine, "MegaWin");
-			machine.MegaWinAnimator.gameObject.SetActive(false);
-			var bonus = new GameObject("Bonus").AddComponent<BonusManager>();
-			bonus.transform.SetParent(GameObject.Find("Canvas").transform, false);
-			bonus.DollarImages = Enumerable.Range(0, 12).Select(i => Add<Image>(bonus, "Dollar" + i)).ToArray();
-			bonus.TakeOfferBtn = Add<Image>(bonus, "TakeOffer").gameObject.AddComponent<Button>();
-			bonus.TryAgainBtn = Add<Image>(bonus, "TryAgain").gameObject.AddComponent<Button>();
-			machine.BonusMgr = Fill(bonus);
-			bonus.TakeOfferBtn.onClick.AddListener(bonus.OnTakeOfferBtnClicked);
-			bonus.TryAgainBtn.onClick.AddListener(bonus.OnTryAgainBtnClicked);
-			foreach (var hidden in new[] { bonus.Window.gameObject, bonus.MaskBG, bonus.OfferGroup, bonus.WinChipsGroup })
-				hidden.SetActive(false);
-		}
-
 		/// <summary>The symbol ids of the five rows that each reel shows, from the left reel.</summary>
 		static int[][] Reels(TopDollar machine)
 		{
@@ -43,7 +19,7 @@ namespace Casino.Tests
 		[Fact]
 		public void TopDollarStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = SlotScene.Enter<TopDollar, SlotTile_TopDollar>("TOPDOLLAR", 10, Join);
+			var machine = SlotScene.Enter<TopDollar>("TOPDOLLAR");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("TOPDOLLAR", "{matrix: " + Matrix + ", wins: [{odd: 4, line: [0,0,0]}], fchips: 1200, winProgressive: false, bonus: []}");
 
@@ -63,7 +39,7 @@ namespace Casino.Tests
 		[Fact]
 		public void TopDollarBonusOffersEachRoundAndAddsTheTakenOfferToTheBalance()
 		{
-			var machine = SlotScene.Enter<TopDollar, SlotTile_TopDollar>("TOPDOLLAR", 10, Join);
+			var machine = SlotScene.Enter<TopDollar>("TOPDOLLAR");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("TOPDOLLAR", "{matrix: [['bar1','blank','red7','blank','bar2'],['bar3','blank','red7','blank','bar1'],['cherry','blank','bonus','blank','x2']],"
 				+ " wins: [], fchips: 0, winProgressive: false, bonus: [{symbols: ['5','10'], odd: 15, chips: 4500}, {symbols: ['2x','20','50'], odd: 140, chips: 42000},"

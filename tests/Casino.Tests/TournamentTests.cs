@@ -16,8 +16,7 @@ namespace Casino.Tests
 			FirstScene.Server.TournamentClock = TimeSpan.FromDays(1);
 			try
 			{
-				var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
-					m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+				var machine = SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
 				var tournament = GameObject.Find("Canvas/Tournamnent").GetComponent<TournamentManager>();
 				var inProgress = tournament.InProgressManager;
 				Assert.True(UnityHost.RunUntil(() => inProgress.TournamentPanelObject.activeSelf));
