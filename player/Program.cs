@@ -12,10 +12,15 @@ namespace Player
 	/// (--gateway, --assets, --graph, or CASINO_GATEWAY, CASINO_ASSETS, CASINO_GRAPH), loads the first
 	/// scene and runs frames. A line typed as
 	/// "&lt;object&gt; &lt;method&gt;" sends that message to the object, as a button's click would;
-	/// "quit" ends the run.
+	/// "press &lt;object&gt;" and "release &lt;object&gt;" put a finger on it and lift it (its
+	/// EventTrigger's PointerDown and PointerUp); "key &lt;KeyCode&gt;" presses the key for a
+	/// frame; "quit" ends the run.
 	/// </summary>
 	static class Program
 	{
+		/// <summary>The key that a "key" line holds down for one frame.</summary>
+		static KeyCode? s_Key;
+
 		static void Main(string[] args)
 		{
 			string gateway = Environment.GetEnvironmentVariable("CASINO_GATEWAY") ?? "http://127.0.0.1:5001/gateway";
@@ -31,7 +36,7 @@ namespace Player
 			AppClient.AssetBundleURI = assets;
 			AppClient.FacebookProfileApi = graph + "{0}?access_token={1}";
 			AppClient.FacebookProfilePicApi = graph + "{0}/picture?type=small";
-			Console.WriteLine("[player] gateway " + gateway + "; type \"<object> <method>\" or \"quit\"");
+			Console.WriteLine("[player] gateway " + gateway + "; type \"<object> <method>\", \"press <object>\", \"release <object>\", \"key <KeyCode>\" or \"quit\"");
 
 			var lines = new ConcurrentQueue<string>();
 			new Thread(() =>
@@ -44,6 +49,8 @@ namespace Player
 			UnityHost.LoadScene("Init");
 			UnityHost.Run(() =>
 			{
+				if (s_Key != null) UnityHost.SetKey(s_Key.Value, false);
+				s_Key = null;
 				while (lines.TryDequeue(out var line)) Send(line.Trim());
 				return true;
 			});
@@ -57,13 +64,25 @@ namespace Player
 				UnityHost.Quit();
 				return;
 			}
-			var target = parts.Length == 2 ? GameObject.Find(parts[0]) : null;
+			if (parts.Length == 2 && parts[0] == "key" && Enum.TryParse(parts[1], out KeyCode key))
+			{
+				UnityHost.SetKey(key, true);
+				s_Key = key;
+				return;
+			}
+			bool pointer = parts.Length == 2 && (parts[0] == "press" || parts[0] == "release");
+			var target = parts.Length == 2 ? GameObject.Find(parts[pointer ? 1 : 0]) : null;
 			if (target == null)
 			{
 				Console.WriteLine("[player] no active object for \"" + line + "\"");
 				return;
 			}
-			target.SendMessage(parts[1]);
+			if (!pointer)
+				target.SendMessage(parts[1]);
+			else if (parts[0] == "press")
+				UnityHost.PointerDown(target);
+			else
+				UnityHost.PointerUp(target);
 		}
 	}
 }
