@@ -122,12 +122,13 @@ public class NumberCounter : MonoBehaviour
 
     Debug.Log("Start Num:" + nd.StartNum + "; Target Num:" + nd.TargetNum);
 
-    // Stop removed any prior entry, so this normally holds; the coroutine starts before the entry
-    // is added.
+    // Stop removed any prior entry, so this normally holds. The entry is added before the
+    // coroutine starts: a count of no duration ends inside StartCoroutine and removes it there.
     if (!NumUpdateMap.ContainsKey(inNumText))
     {
-      nd.CoroutineHandler = StartCoroutine(CountTo(nd));
       NumUpdateMap.Add(inNumText, nd);
+      nd.CoroutineHandler = StartCoroutine(CountTo(nd));
+      if (NumUpdateMap.ContainsKey(inNumText)) NumUpdateMap[inNumText] = nd;
     }
   }
 
