@@ -1072,10 +1072,10 @@ public class LightningLink2 : SlotMachine
 				JsonHelper.DeserializeObject<LevelUpBonus>((JsonObject)spinResultData["expAndLevelAndBonus"]);
 
 			// WinChips is set from the response, so the balance counts up here only when this
-			// response has a win.
+			// response has a win, to the reply's balance (UpdateUser below has not run yet).
 			if (WinChips > 0)
 			{
-				PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips, true,
+				PlayerDataManager.Instance.UpdatePlayerChipsText(userData.player.chips, true,
 					time);
 			}
 

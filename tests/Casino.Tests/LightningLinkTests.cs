@@ -174,6 +174,7 @@ namespace Casino.Tests
 			Assert.Equal(1, SlotScene.SpinRequests);
 			Assert.Equal(chips - 300 + 900, SlotScene.Chips);
 			Assert.Equal("900", SlotScene.WinText);
+			Assert.True(UnityHost.RunUntil(() => PlayerDataManager.Instance.ChipsText.text == (chips - 300 + 900).ToString("#,##0")));
 			var reels = Reels(machine);
 			Assert.Equal(new[] { Id("major1"), Id("minor1"), Id("minor2") }, reels[0]);
 			Assert.Equal(new[] { Id("major3"), Id("minor3"), Id("minor4") }, reels[4]);
