@@ -57,8 +57,8 @@ public class RHRSlotMachineAutoSpin : SlotMachineStateBase<RedHotRespin>
     }
 
     /// <summary>
-    /// Checks respin first, so a stop request made during a spin that triggers a respin is deferred
-    /// until the respins finish.
+    /// Checks respin first; a stop request made during a spin that triggers a respin goes with it
+    /// to AutoRespin, which carries it out when the respins finish.
     /// </summary>
     public override void OnSpinEnd()
     {
@@ -66,6 +66,7 @@ public class RHRSlotMachineAutoSpin : SlotMachineStateBase<RedHotRespin>
 
         if (this.CurSlotMachine.bNeedRespin == true)
         {
+            RHRSlotMachineAutoRespin.bStopAutoSpin = bStopAutoSpin;
             this.CurSlotMachine.GoToState("AutoRespin");
         }
         else if (bStopAutoSpin == true)

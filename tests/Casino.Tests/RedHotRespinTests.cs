@@ -59,6 +59,23 @@ namespace Casino.Tests
 		}
 
 		[Fact]
+		public void AStopPressedDuringAnAutoSpinThatBringsARespinEndsTheAutoSpinAfterTheRespin()
+		{
+			var machine = Enter("REDHOTRESPIN", 10);
+			SlotScene.NextSpin("REDHOTRESPIN", RespinSpin);
+			var spinButton = SlotScene.SpinButton;
+			UnityHost.PointerDown(spinButton);
+			Assert.True(UnityHost.RunUntil(() => machine.IsInState("AutoSpin")));
+			UnityHost.PointerUp(spinButton);
+
+			UnityHost.Click(GameObject.Find("Canvas/Bot/BtnAutoSpin"));
+
+			Assert.True(UnityHost.RunUntil(() => machine.IsInState("Idle"), 60f));
+			Assert.Equal(1, SlotScene.SpinRequests);
+			Assert.Equal("1200", SlotScene.WinText);
+		}
+
+		[Fact]
 		public void RedHotRespinRespinsTheOuterReelsAndHoldsTheMiddleOne()
 		{
 			var machine = Enter("REDHOTRESPIN", 10);
