@@ -155,12 +155,14 @@ public class PlayerDataManager : MonoBehaviour
 
     /// <summary>
     /// Opens the level-up window, with the chips the new level brings, when the level has risen
-    /// since the bar last showed it.
+    /// since the bar last showed it; the bar counts up to the balance, which holds those chips
+    /// (the machines count it up only after a win).
     /// </summary>
     public void ShowLevelUpWindow(LevelUpBonus levelUpBonus)
     {
         if (levelUpBonus.level > shownLevel)
         {
+            UpdatePlayerChipsText(UserController.Instance.User.player.chips, true);
             LevelUpText.text = levelUpBonus.level.ToString();
             LevelUpBonusText.text = levelUpBonus.bonus.ToString("#,##0");
             LevelUpWindow.SetActive(true);

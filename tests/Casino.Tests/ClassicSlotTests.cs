@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Casino.Tests
@@ -31,6 +32,23 @@ namespace Casino.Tests
 
 			SlotScene.AutoSpin(machine, 2);
 			Assert.True(SlotScene.RefusesToSpinWithoutCredit(machine));
+		}
+
+		[Fact]
+		public void ALosingSpinThatLevelsUpShowsTheLevelBonusInThePlayerBar()
+		{
+			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
+				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			long chips = SlotScene.Chips;
+			for (int i = 0; i < 4; i++) UnityHost.Click(GameObject.Find("Canvas/Bot/BetPlusBtn"));
+			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
+				[""blank"",""bar2"",""blank"",""bar1"",""blank""], [""blank"",""red7"",""blank"",""bar3"",""blank""]], wins: [], fchips: 0}");
+
+			SlotScene.Spin(machine);
+
+			Assert.Equal("20,000", PlayerDataManager.Instance.LevelUpBonusText.text);
+			Assert.Equal(chips - 6000 + 20000, SlotScene.Chips);
+			Assert.True(UnityHost.RunUntil(() => PlayerDataManager.Instance.ChipsText.text == (chips - 6000 + 20000).ToString("#,##0")));
 		}
 
 		/// <summary>
