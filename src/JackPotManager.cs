@@ -3,9 +3,11 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// The jackpot panel of a slot machine (Canvas/JackPotPanel). Its meter shows the slot's jackpot,
-/// growing at its progressive rate and scaled by the bet; a jackpot win shows for the seconds the
-/// machine gives, or until the machine cancels it. A slot without an enabled jackpot hides the panel.
+/// The jackpot panel of a slot machine (Canvas/JackPotPanel). Its meter shows the slot's jackpot
+/// as the server gives it (JackpotItemManager: at start, every 20 s and after a jackpot win, which
+/// restarts it), growing at its progressive rate in between and scaled by the bet; a jackpot win
+/// shows for the seconds the machine gives, or until the machine cancels it. A slot without an
+/// enabled jackpot hides the panel.
 /// </summary>
 public class JackPotManager : MonoBehaviour, IJackPotManager
 {
@@ -13,8 +15,7 @@ public class JackPotManager : MonoBehaviour, IJackPotManager
 	public GameObject WinEffect;
 	public TextMeshProUGUI WinLabel;
 
-	private JackPot _jackPot;
-	private JackpotItem _meter;
+	private JackpotItemManager _meter;
 
 	public void SetEconomy(SlotEconomy slotEconomy)
 	{
@@ -23,24 +24,18 @@ public class JackPotManager : MonoBehaviour, IJackPotManager
 		{
 			return;
 		}
-		_jackPot = slotEconomy.jackpot;
-		_meter = new JackpotItem(slotEconomy.slotCode, JackPotLabel);
-		_meter.ProgressiveRatePerSecond = _jackPot.progressiveRatePerSecond;
-		_meter.SetData((long)_jackPot.currentBonus);
-		_meter.Active = true;
+		_meter = new JackpotItemManager(slotEconomy.slotCode);
+		_meter.AddItem(slotEconomy.slotCode, JackPotLabel);
+		_meter.Start();
 	}
 
-	/// <summary>
-	/// The same rule as JackpotItemManager.UpdateBet: whole multiples of the qualifying bet, from 2 up.
-	/// </summary>
 	public void UpdateBet(long totalBet)
 	{
 		if (_meter == null)
 		{
 			return;
 		}
-		float factor = totalBet / _jackPot.qualifyBet;
-		_meter.MultiFactor = factor < 2 ? 1 : factor;
+		_meter.UpdateBet(totalBet);
 	}
 
 	public void ShowJackPotWin(long chips, float seconds)
@@ -49,6 +44,7 @@ public class JackPotManager : MonoBehaviour, IJackPotManager
 		WinLabel.text = chips.ToString("#,##0");
 		WinEffect.SetActive(true);
 		StartCoroutine(HideWinAfter(seconds));
+		_meter?.ResetDataFromServer();
 	}
 
 	System.Collections.IEnumerator HideWinAfter(float seconds)

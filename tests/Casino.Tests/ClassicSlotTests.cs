@@ -51,6 +51,25 @@ namespace Casino.Tests
 			Assert.True(UnityHost.RunUntil(() => PlayerDataManager.Instance.ChipsText.text == (chips - 6000 + 20000).ToString("#,##0")));
 		}
 
+		[Fact]
+		public void TheJackpotPanelShowsTheServersJackpotAndReadsItAgainWhenAWinRestartsIt()
+		{
+			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
+				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var panel = GameObject.Find("Canvas/JackPotPanel").GetComponent<JackPotManager>();
+			System.Func<long> meter = () => long.Parse("0" + panel.JackPotLabel.text.Replace(",", ""));
+			Assert.True(UnityHost.RunUntil(() => meter() >= 5000000));
+			UnityHost.StepSeconds(10f);
+			long before = meter();
+			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
+				[""blank"",""bar2"",""blank"",""red7"",""blank""], [""blank"",""bar3"",""blank"",""red7"",""blank""]],
+				wins: [{odd: 2, line: [0, 0, 0]}], fchips: 600, winProgressive: true}");
+
+			SlotScene.Spin(machine);
+
+			Assert.True(UnityHost.RunUntil(() => meter() < before));
+		}
+
 		/// <summary>
 		/// The classic games that DoubleDiamond plays by SlotID, each with its own symbol table and
 		/// expect-win strategy: its top symbol (the one its strategy watches, where it has one) on three
