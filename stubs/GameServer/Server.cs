@@ -108,6 +108,7 @@ namespace GameServer
 				{
 					Log?.Invoke("GET " + context.Request.Url.AbsolutePath);
 					var bytes = Encoding.UTF8.GetBytes(bundle);
+					response.ContentLength64 = bytes.Length;
 					response.OutputStream.Write(bytes, 0, bytes.Length);
 				}
 				else if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.StartsWith("/graph/")

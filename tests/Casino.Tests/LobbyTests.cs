@@ -1,4 +1,7 @@
 using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
 using Assets.Casino.Scripts.Controller;
 using UnityEngine;
 using Xunit;
@@ -64,6 +67,40 @@ namespace Casino.Tests
 			tile.gameObject.SendMessage("OnClickItem");
 			Assert.True(UnityHost.RunUntil(() => GameObject.Find("BigWheel") != null));
 			Assert.Equal("LightningLinkBigWheel", UnityHost.ActiveScene);
+		}
+
+		[Fact]
+		public void ATilesDownloadBarShowsTheShareOfTheBundleReadSoFar()
+		{
+			var lobby = LobbyScene.LogIn();
+			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
+			UserController.Instance.User.player.level = 18;
+			var tile = LobbyScene.Tiles(lobby).Single(t => t.gameName == "DavinciDiamond3");
+			// A bundle source that sends a quarter of the bundle, then the rest when told.
+			using var source = new HttpListener();
+			string url = "http://127.0.0.1:" + LocalSocketServer.ClosedPort() + "/";
+			source.Prefixes.Add(url);
+			source.Start();
+			var rest = new ManualResetEventSlim();
+			Task.Run(async () =>
+			{
+				var response = (await source.GetContextAsync()).Response;
+				var bundle = System.Text.Encoding.UTF8.GetBytes("DavinciDiamond3".PadRight(40, '\n'));
+				response.ContentLength64 = bundle.Length;
+				response.OutputStream.Write(bundle, 0, 10);
+				rest.Wait(10000);
+				response.OutputStream.Write(bundle, 10, 30);
+				response.Close();
+			});
+			AssetBundles.AssetBundleManager.SetSourceAssetBundleURL(url);
+
+			tile.gameObject.SendMessage("OnClickItem");
+
+			Assert.True(UnityHost.RunUntil(() => tile.DownloadProgressText.text == "25%"));
+			Assert.True(tile.DownloadingProgressGroup.activeSelf);
+			Assert.Equal(0.25f, tile.DownloadingProgressBar.fillAmount);
+			rest.Set();
+			Assert.True(UnityHost.RunUntil(() => !tile.DownloadIcon.gameObject.activeSelf && !tile.DownloadingProgressGroup.activeSelf));
 		}
 
 		/// <summary>The number a tile's jackpot meter shows.</summary>

@@ -1,11 +1,13 @@
 // Stand-in for the Unity engine's web requests and asset bundles: WWW and UnityWebRequest do
-// real HTTP on a worker thread and are done on a later frame; a coroutine waits on them with
-// `yield return`. An asset bundle here is the downloaded file itself: loading it makes the scenes
+// real HTTP on a worker thread and are done on a later frame (WWW's progress is the bytes read
+// so far over the length); a coroutine waits on them with `yield return`. An asset bundle here is the downloaded file itself: loading it makes the scenes
 // it names loadable by name, as in Unity; the scenes' content comes from the host.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -14,14 +16,24 @@ namespace UnityEngine
 	{
 		internal static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-		internal static async Task<(byte[] body, long code, string error)> Get(string url)
+		/// <summary>progress, if given, hears the bytes read so far over the length as they come, where the reply gives its length.</summary>
+		internal static async Task<(byte[] body, long code, string error)> Get(string url, Action<float> progress = null)
 		{
 			try
 			{
-				using (var response = await Client.GetAsync(url).ConfigureAwait(false))
+				using (var timeout = new CancellationTokenSource(Client.Timeout))
+				using (var response = await Client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, timeout.Token).ConfigureAwait(false))
+				using (var stream = await response.Content.ReadAsStreamAsync(timeout.Token).ConfigureAwait(false))
 				{
-					var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					return (body, (long)response.StatusCode,
+					var body = new MemoryStream();
+					var buffer = new byte[16384];
+					long length = response.Content.Headers.ContentLength ?? 0;
+					for (int n; (n = await stream.ReadAsync(buffer, 0, buffer.Length, timeout.Token).ConfigureAwait(false)) > 0;)
+					{
+						body.Write(buffer, 0, n);
+						if (length > 0) progress?.Invoke((float)body.Length / length);
+					}
+					return (body.ToArray(), (long)response.StatusCode,
 						response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
 				}
 			}
@@ -35,13 +47,14 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		volatile bool m_Done;
+		volatile float m_Progress;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
 
 		public WWW(string url)
 		{
 			this.url = url;
-			Http.Get(url).ContinueWith(t =>
+			Http.Get(url, read => m_Progress = read).ContinueWith(t =>
 			{
 				(m_Bytes, _, m_Error) = t.Result;
 				m_Done = true;
@@ -50,7 +63,7 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return m_Done; } }
-		public float progress { get { return m_Done ? 1f : 0f; } }
+		public float progress { get { return m_Done ? 1f : m_Progress; } }
 		public override bool keepWaiting { get { return !m_Done; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
