@@ -20,6 +20,11 @@ namespace GameServer
 		/// <summary>How far the tournaments' clock runs ahead of this machine's: a test moves it on to end a tournament.</summary>
 		public TimeSpan TournamentClock { get; set; }
 
+		/// <summary>Where the tournaments' clock stands still, if set, in place of this machine's time: the tests stop it inside a period, so that no period ends during their run unless TournamentClock moves it on.</summary>
+		public DateTime? TournamentTime { get; set; }
+
+		DateTime TournamentNow() { return (TournamentTime ?? DateTime.UtcNow) + TournamentClock; }
+
 		public Server()
 		{
 			for (int i = 0; i < Economy.Slots.GetLength(0); i++)
@@ -226,7 +231,7 @@ namespace GameServer
 			}
 			string code = Economy.Slots[slot, 0];
 			int group = Economy.GroupOf((long?)msg["betLevel"] ?? 0);
-			var now = DateTime.UtcNow + TournamentClock;
+			var now = TournamentNow();
 			var start = new DateTime(now.Ticks - now.Ticks % TimeSpan.FromMinutes(10).Ticks, DateTimeKind.Utc);
 			string id = code + "-" + group + "-" + start.ToString("yyyyMMddHHmm");
 			if (!tournaments.TryGetValue(id, out var tournament))
@@ -234,7 +239,7 @@ namespace GameServer
 				tournaments[id] = tournament = new Tournament
 				{
 					Id = id, SlotId = code, GroupId = group, Start = start, End = start.AddMinutes(10), TotalPrize = Economy.GroupBets[group - 1] * 100,
-					Now = () => DateTime.UtcNow + TournamentClock,
+					Now = TournamentNow,
 				};
 			}
 			if (!tournament.Entries.ContainsKey(player))

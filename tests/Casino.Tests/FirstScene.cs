@@ -10,12 +10,15 @@ namespace Casino.Tests
 	/// <summary>The first scene as the start example builds it, pointed at the game-server stand-in or at a closed port.</summary>
 	static class FirstScene
 	{
+		/// <summary>Where the tests' servers stop the tournaments' clock: five minutes into a period, so that a run crosses no period's end.</summary>
+		public static readonly DateTime TournamentTime = DateTime.UtcNow.Date.AddMinutes(5);
+
 		/// <summary>The game-server stand-in on a free port of this machine, shared by the tests that log in.</summary>
 		public static readonly GameServer.Server Server = StartServer();
 
 		static GameServer.Server StartServer()
 		{
-			var server = new GameServer.Server();
+			var server = new GameServer.Server { TournamentTime = FirstScene.TournamentTime };
 			server.Start();
 			return server;
 		}

@@ -44,7 +44,7 @@ namespace Casino.Tests
 		public static LobbySceneManager LogIn()
 		{
 			Server?.Stop();
-			Server = new GameServer.Server();
+			Server = new GameServer.Server { TournamentTime = FirstScene.TournamentTime };
 			Server.Start();
 			lock (Requests) Requests.Clear();
 			Server.Log = line => { lock (Requests) Requests.Add(line); };
