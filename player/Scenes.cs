@@ -129,6 +129,13 @@ namespace Player
 			data.easterOfferManager = Add<EasterOfferManager>(data, "EasterOffer");
 			data.easterOfferManager.ShopItemPrfb = UnityHost.CreatePrefab("ShopItem");
 			Fill(data.easterOfferManager.ShopItemPrfb.AddComponent<ShopItem>());
+			// The shop and the timely offer: the festival offer's component and rows, asking their own routes.
+			foreach (var (window, route) in new[] { (data.ShopWindow, AppClient.ListShopGoods), (data.TimelyOfferWindow, AppClient.ListTimelyOfferV2) })
+			{
+				var offer = Fill(window.AddComponent<EasterOfferManager>());
+				offer.ShopItemPrfb = data.easterOfferManager.ShopItemPrfb;
+				offer.Route = route;
+			}
 			data.settingManager = Add<SettingManager>(data, "Setting");
 			data.ratingManager = Add<RatingManager>(data, "Rating");
 			data.outOfCreditManager = Add<OutOfCreditManager>(data, "OutOfCredit");

@@ -1,19 +1,30 @@
 using System.Collections.Generic;
+using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
+using Assets.Casino.Scripts.PomeloClient;
+using SimpleJson;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The festival offer: one ShopItem row per good of the shop; a tap on a row buys that good.
+/// The festival offer, and the shop and the timely offer that ask their Route for their goods: one
+/// ShopItem row per good of the shop; a tap on a row buys that good.
 /// </summary>
 public class EasterOfferManager : MonoBehaviour
 {
     public GameObject ShopItemPrfb;
     public GridLayoutGroup ShopItemGrid;
+    public string Route = AppClient.ListFestivalShop;
 
     private Shop shop;
     private readonly List<GameObject> rows = new List<GameObject>();
+
+    /// <summary>Opens with the goods of the shop (the reply's deal) that Route answers.</summary>
+    public void Open()
+    {
+        PomeloConnector.Instance.Execute(Route, new JsonObject(), data => Open(JsonHelper.DeserializeObject<Shop>(data["deal"])));
+    }
 
     public void Open(Shop shop)
     {
@@ -37,7 +48,7 @@ public class EasterOfferManager : MonoBehaviour
             item.SetTotalText(good.chips);
             item.SetPriceText(good.price);
             rows.Add(go);
-            AnalyticsManager.LogPresentOffer(good.id, "festival", good.price);
+            AnalyticsManager.LogPresentOffer(good.id, good.id.Split('_')[0], good.price);
         }
 
         gameObject.SetActive(true);

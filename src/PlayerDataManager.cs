@@ -172,14 +172,18 @@ public class PlayerDataManager : MonoBehaviour
         shownLevel = levelUpBonus.level;
     }
 
+    /// <summary>
+    /// The shop and the timely offer open with the goods that their window's EasterOfferManager
+    /// asks its route for.
+    /// </summary>
     public void OnClickBuyButton()
     {
-        ShopWindow.SetActive(true);
+        ShopWindow.GetComponent<EasterOfferManager>().Open();
     }
 
     public void OpenTimelyOffer()
     {
-        TimelyOfferWindow.SetActive(true);
+        TimelyOfferWindow.GetComponent<EasterOfferManager>().Open();
     }
 
     /// <summary>

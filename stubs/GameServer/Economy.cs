@@ -89,17 +89,19 @@ namespace GameServer
 			return Vips[VipIndex(points)].dailyBonus;
 		}
 
-		public static JObject Shop(Player player)
+		/// <summary>A shop of the goods of the given product ids (those of the client's store), each priced by the id's first number in cents.</summary>
+		public static JObject Shop(Player player, params string[] ids)
 		{
 			int i = VipIndex(player.Vip);
 			var next = Vips[Math.Min(i + 1, Vips.Length - 1)];
 			var goods = new JArray();
-			foreach (int cents in new[] { 199, 499, 999, 1999, 4999, 9999 })
+			foreach (string id in ids)
 			{
+				int cents = int.Parse(id.Split('_')[1]);
 				long chips = cents * 1000L;
 				goods.Add(new JObject
 				{
-					["id"] = "festival_" + cents, ["price"] = cents / 100.0, ["originalPrice"] = cents * 2 / 100.0, ["bonus"] = "100%",
+					["id"] = id, ["price"] = cents / 100.0, ["originalPrice"] = cents * 2 / 100.0, ["bonus"] = "100%",
 					["originalChips"] = chips, ["chips"] = chips * 2, ["vipPoint"] = cents / 10, ["count"] = 1,
 				});
 			}

@@ -75,7 +75,11 @@ namespace GameServer
 				case "user.awardHandler.getUserHourlyAward": return HourlyAward(player);
 				case "user.awardHandler.getUserAdsAward": return Award(player, 1000L + 100L * player.Level);
 				case "user.awardHandler.getUserRatingAward": return RatingAward(player);
-				case "user.purchaseHandler.listFestivalShop": return Reply(new JObject { ["deal"] = Economy.Shop(player) });
+				case "user.purchaseHandler.listFestivalShop":
+					return Reply(new JObject { ["deal"] = Economy.Shop(player, "festival_199", "festival_499", "festival_999", "festival_1999", "festival_4999", "festival_9999") });
+				case "user.purchaseHandler.listShopGoods":
+					return Reply(new JObject { ["deal"] = Economy.Shop(player, "shop_199_4", "shop_499_12", "shop_999_28", "shop_1999_120", "shop_4999_400", "shop_9999_1000") });
+				case "user.purchaseHandler.listTimelyOfferV2": return Reply(new JObject { ["deal"] = Economy.Shop(player, "deal_299", "deal_999", "deal_2999") });
 				case "slot.slotHandler.getAllJackPotBonus":
 					return Reply(new JObject { ["result"] = new JArray(jackpots.Values.Select(j => j.Result())) });
 				case "slot.slotHandler.getJackpotBonus": return JackpotBonus(msg);

@@ -33,7 +33,9 @@ namespace Casino.Tests
 			daily.gameObject.SendMessage("Collect");
 
 			Assert.False(daily.gameObject.activeSelf);
-			Assert.True(PlayerDataManager.Instance.TimelyOfferWindow.activeSelf);
+			var offer = PlayerDataManager.Instance.TimelyOfferWindow.GetComponent<EasterOfferManager>();
+			Assert.True(UnityHost.RunUntil(() => offer.gameObject.activeSelf));
+			Assert.Equal("$9.99", offer.ShopItemGrid.GetComponentsInChildren<ShopItem>()[1].Price.text);
 			UnityHost.StepSeconds(1.5f);
 			Assert.Equal(Thousands(chips + 10000), LobbyScene.ChipsText);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
@@ -63,7 +64,7 @@ namespace Casino.Tests
 		}
 
 		[Fact]
-		public void TheStoreAnswersUnpaidSoABuyGrantsNothingAndOnIosTheLobbyRestoresPurchases()
+		public void TheStoreAnswersUnpaidSoABuyFromTheWheelOrAShopRowGrantsNothingAndOnIosTheLobbyRestoresPurchases()
 		{
 			var log = new List<string>();
 			Application.LogCallback listen = (text, stack, type) => { lock (log) log.Add(text); };
@@ -80,6 +81,17 @@ namespace Casino.Tests
 
 				UnityHost.StepSeconds(1f);
 				lock (log) Assert.Contains("Purchase of wheel_1999 failed: PaymentDeclined", log);
+				Assert.Equal(chips, LobbyScene.Chips);
+
+				// The shop lists the server's goods, and a tap on a row buys its good, unpaid too.
+				PlayerDataManager.Instance.OnClickBuyButton();
+				var shop = PlayerDataManager.Instance.ShopWindow.GetComponent<EasterOfferManager>();
+				Assert.True(UnityHost.RunUntil(() => shop.gameObject.activeSelf));
+				var rows = shop.ShopItemGrid.GetComponentsInChildren<ShopItem>();
+				Assert.Equal(new[] { "$1.99", "$4.99", "$9.99", "$19.99", "$49.99", "$99.99" }, rows.Select(r => r.Price.text));
+				rows[2].Click();
+				UnityHost.StepSeconds(1f);
+				lock (log) Assert.Contains("Purchase of shop_999_28 failed: PaymentDeclined", log);
 				Assert.Equal(chips, LobbyScene.Chips);
 			}
 			finally
