@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Casino.Tests
@@ -31,6 +32,42 @@ namespace Casino.Tests
 
 			SlotScene.AutoSpin(machine, 2);
 			Assert.True(SlotScene.RefusesToSpinWithoutCredit(machine));
+		}
+
+		[Fact]
+		public void ALosingSpinThatLevelsUpShowsTheLevelBonusInThePlayerBar()
+		{
+			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
+				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			long chips = SlotScene.Chips;
+			for (int i = 0; i < 4; i++) UnityHost.Click(GameObject.Find("Canvas/Bot/BetPlusBtn"));
+			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
+				[""blank"",""bar2"",""blank"",""bar1"",""blank""], [""blank"",""red7"",""blank"",""bar3"",""blank""]], wins: [], fchips: 0}");
+
+			SlotScene.Spin(machine);
+
+			Assert.Equal("20,000", PlayerDataManager.Instance.LevelUpBonusText.text);
+			Assert.Equal(chips - 6000 + 20000, SlotScene.Chips);
+			Assert.True(UnityHost.RunUntil(() => PlayerDataManager.Instance.ChipsText.text == (chips - 6000 + 20000).ToString("#,##0")));
+		}
+
+		[Fact]
+		public void TheJackpotPanelShowsTheServersJackpotAndReadsItAgainWhenAWinRestartsIt()
+		{
+			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
+				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var panel = GameObject.Find("Canvas/JackPotPanel").GetComponent<JackPotManager>();
+			System.Func<long> meter = () => long.Parse("0" + panel.JackPotLabel.text.Replace(",", ""));
+			Assert.True(UnityHost.RunUntil(() => meter() >= 5000000));
+			UnityHost.StepSeconds(10f);
+			long before = meter();
+			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
+				[""blank"",""bar2"",""blank"",""red7"",""blank""], [""blank"",""bar3"",""blank"",""red7"",""blank""]],
+				wins: [{odd: 2, line: [0, 0, 0]}], fchips: 600, winProgressive: true}");
+
+			SlotScene.Spin(machine);
+
+			Assert.True(UnityHost.RunUntil(() => meter() < before));
 		}
 
 		/// <summary>
