@@ -1,7 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the store billing: no store and no payment.
 // UnityPurchasing.Initialize calls the listener's OnInitialized at once with a controller whose
-// products are the builder's, each available to purchase and with no receipt (OnInitializeFailed
-// with NoProductsAvailable if the builder has none). Every purchase is answered unpaid:
+// products are the builder's (OnInitializeFailed with NoProductsAvailable if the builder has none). Every purchase is answered unpaid:
 // OnPurchaseFailed with PaymentDeclined (ProductUnavailable for an id the builder did not add),
 // so ProcessPurchase is never called. Restoring transactions answers false.
 using System;
@@ -10,74 +9,26 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Consumable }
 
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Pending }
 
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum InitializationFailureReason { NoProductsAvailable }
 
-	public enum PurchaseFailureReason
-	{
-		PurchasingUnavailable,
-		ExistingPurchasePending,
-		ProductUnavailable,
-		SignatureInvalid,
-		UserCancelled,
-		PaymentDeclined,
-		DuplicateTransaction,
-		Unknown
-	}
-
-	/// <summary>Store names for IDs.</summary>
-	public static class AppleAppStore { public const string Name = "AppleAppStore"; }
-
-	public static class GooglePlay { public const string Name = "GooglePlay"; }
-
-	public static class AmazonApps { public const string Name = "AmazonApps"; }
-
-	/// <summary>A product's id in particular stores, where it differs from the product id.</summary>
-	public class IDs : IEnumerable<KeyValuePair<string, string>>
-	{
-		readonly Dictionary<string, string> m_Ids = new Dictionary<string, string>();
-
-		public void Add(string id, params string[] stores)
-		{
-			foreach (var store in stores) m_Ids[store] = id;
-		}
-
-		public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return m_Ids.GetEnumerator(); }
-
-		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
-	}
+	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
 	public class ProductDefinition
 	{
 		public string id { get; private set; }
-		public string storeSpecificId { get; private set; }
-		public ProductType type { get; private set; }
 
-		public ProductDefinition(string id, string storeSpecificId, ProductType type)
-		{
-			this.id = id;
-			this.storeSpecificId = storeSpecificId;
-			this.type = type;
-		}
+		public ProductDefinition(string id) { this.id = id; }
 	}
 
 	public class Product
 	{
-		internal Product(ProductDefinition definition, bool availableToPurchase)
-		{
-			this.definition = definition;
-			this.availableToPurchase = availableToPurchase;
-		}
+		internal Product(ProductDefinition definition) { this.definition = definition; }
 
 		public ProductDefinition definition { get; private set; }
-		public bool availableToPurchase { get; private set; }
-		/// <summary>Always false: nothing is ever bought here.</summary>
-		public bool hasReceipt { get { return false; } }
-		public string receipt { get { return null; } }
-		public string transactionID { get { return null; } }
 	}
 
 	public class ProductCollection
@@ -85,8 +36,6 @@ namespace UnityEngine.Purchasing
 		readonly Product[] m_Products;
 
 		internal ProductCollection(Product[] products) { m_Products = products; }
-
-		public Product[] all { get { return m_Products; } }
 
 		/// <summary>The product with that id, or null.</summary>
 		public Product WithID(string id) { return m_Products.FirstOrDefault(p => p.definition.id == id); }
@@ -112,7 +61,6 @@ namespace UnityEngine.Purchasing
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
 		void InitiatePurchase(string productId);
-		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IStoreExtension { }
@@ -145,12 +93,10 @@ namespace UnityEngine.Purchasing
 		public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
 
 		/// <summary>Adding an id again replaces the earlier definition.</summary>
-		public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
-
-		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
+		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
 			m_Products.RemoveAll(p => p.id == id);
-			m_Products.Add(new ProductDefinition(id, id, type));
+			m_Products.Add(new ProductDefinition(id));
 			return this;
 		}
 	}
@@ -159,7 +105,7 @@ namespace UnityEngine.Purchasing
 	{
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			var products = builder.m_Products.Select(d => new Product(d, true)).ToArray();
+			var products = builder.m_Products.Select(d => new Product(d)).ToArray();
 			if (products.Length == 0)
 			{
 				listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
@@ -185,7 +131,7 @@ namespace UnityEngine.Purchasing
 			{
 				if (product == null || products.WithID(product.definition.id) == null)
 				{
-					var unknown = product ?? new Product(new ProductDefinition("", "", ProductType.Consumable), false);
+					var unknown = product ?? new Product(new ProductDefinition(""));
 					Debug.Log("[purchasing] unknown product " + unknown.definition.id);
 					m_Listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable);
 					return;
@@ -197,11 +143,9 @@ namespace UnityEngine.Purchasing
 			public void InitiatePurchase(string productId)
 			{
 				var product = products.WithID(productId)
-					?? new Product(new ProductDefinition(productId, productId, ProductType.Consumable), false);
+					?? new Product(new ProductDefinition(productId));
 				InitiatePurchase(product);
 			}
-
-			public void ConfirmPendingPurchase(Product product) { }
 		}
 
 		sealed class ExtensionProvider : IExtensionProvider, IAppleExtensions
