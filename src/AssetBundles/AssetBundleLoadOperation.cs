@@ -78,8 +78,7 @@ namespace AssetBundles
     }
 
     /// <summary>
-    /// Loads an asset once its bundle and the bundle's dependencies are loaded. Done at once when a
-    /// download failed, with no asset.
+    /// Loads an asset once its bundle is loaded. Done at once when a download failed, with no asset.
     /// </summary>
     public class AssetBundleLoadAssetOperationFull : AssetBundleLoadAssetOperation
     {
@@ -140,8 +139,7 @@ namespace AssetBundles
     }
 
     /// <summary>
-    /// Loads a level once its bundle and the bundle's dependencies are loaded. Done at once when a
-    /// download failed.
+    /// Loads a level once its bundle is loaded. Done at once when a download failed.
     /// </summary>
     public class AssetBundleLoadLevelOperation : AssetBundleLoadAssetOperationFull
     {

@@ -45,8 +45,7 @@ namespace AssetBundles
 
     /// <summary>
     /// Downloads asset bundles with WWW from the source URL (the bundle's name appended) and keeps
-    /// them loaded. Initialize loads the manifest first, which names each bundle's dependencies;
-    /// bundles are downloaded only after it. A download that fails is kept as an error until
+    /// them loaded. Initialize loads the manifest first; bundles are downloaded only after it. A download that fails is kept as an error until
     /// LoadLevelAsync has answered null for it.
     /// </summary>
     public class AssetBundleManager : MonoBehaviour
@@ -59,7 +58,6 @@ namespace AssetBundles
         static Dictionary<string, LoadedAssetBundle> m_LoadedAssetBundles = new Dictionary<string, LoadedAssetBundle>();
         static Dictionary<string, WWW> m_DownloadingWWWs = new Dictionary<string, WWW>();
         static Dictionary<string, string> m_DownloadingErrors = new Dictionary<string, string>();
-        static Dictionary<string, string[]> m_Dependencies = new Dictionary<string, string[]>();
         static List<AssetBundleLoadOperation> m_InProgressOperations = new List<AssetBundleLoadOperation>();
 
         public static AssetBundleManifest AssetBundleManifestObject
@@ -108,7 +106,7 @@ namespace AssetBundles
         }
 
         /// <summary>
-        /// Starts the download of the bundle and of its dependencies, unless loaded or under way.
+        /// Starts the download of the bundle, unless loaded or under way.
         /// </summary>
         public static void LoadAssetBundle(string assetBundleName, bool isLoadingAssetBundleManifest)
         {
@@ -118,55 +116,21 @@ namespace AssetBundles
                 return;
             }
 
-            if (!LoadAssetBundleInternal(assetBundleName) && !isLoadingAssetBundleManifest)
-            {
-                string[] dependencies = m_AssetBundleManifest.GetAllDependencies(assetBundleName);
-                m_Dependencies[assetBundleName] = dependencies;
-                foreach (var dependency in dependencies)
-                {
-                    LoadAssetBundleInternal(dependency);
-                }
-            }
-        }
-
-        /// <summary>
-        /// True when there was nothing to start.
-        /// </summary>
-        static bool LoadAssetBundleInternal(string assetBundleName)
-        {
             if (m_LoadedAssetBundles.ContainsKey(assetBundleName) || m_DownloadingWWWs.ContainsKey(assetBundleName))
-                return true;
+                return;
 
             m_DownloadingErrors.Remove(assetBundleName);
             m_DownloadingWWWs.Add(assetBundleName, new WWW(m_BaseDownloadingURL + assetBundleName));
-            return false;
         }
 
         /// <summary>
-        /// The bundle once it and its dependencies are loaded, else null, with the error of a failed
-        /// download.
+        /// The bundle once it is loaded, else null, with the error of a failed download.
         /// </summary>
         public static LoadedAssetBundle GetLoadedAssetBundle(string assetBundleName, out string error)
         {
-            if (m_DownloadingErrors.TryGetValue(assetBundleName, out error))
-                return null;
-
-            LoadedAssetBundle bundle;
-            if (!m_LoadedAssetBundles.TryGetValue(assetBundleName, out bundle))
-                return null;
-
-            string[] dependencies;
-            if (m_Dependencies.TryGetValue(assetBundleName, out dependencies))
-            {
-                foreach (var dependency in dependencies)
-                {
-                    if (m_DownloadingErrors.TryGetValue(dependency, out error))
-                        return null;
-                    if (!m_LoadedAssetBundles.ContainsKey(dependency))
-                        return null;
-                }
-            }
-
+            LoadedAssetBundle bundle = null;
+            if (!m_DownloadingErrors.TryGetValue(assetBundleName, out error))
+                m_LoadedAssetBundles.TryGetValue(assetBundleName, out bundle);
             return bundle;
         }
 

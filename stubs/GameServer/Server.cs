@@ -131,9 +131,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// An asset bundle as the engine stand-in reads one: "AssetBundles" is the manifest, naming a
-		/// bundle per slot scene (its name in lower case, with no dependencies), and each of those
-		/// bundles holds its scene. Null for any other name.
+		/// An asset bundle as the engine stand-in reads one: "AssetBundles" is the manifest, and a
+		/// bundle per slot scene (its name in lower case) holds its scene. Null for any other name.
 		/// </summary>
 		static string AssetBundle(string name)
 		{
@@ -144,7 +143,7 @@ namespace GameServer
 			}
 			if (name == "AssetBundles")
 			{
-				return "manifest\n" + string.Join("\n", scenes.ConvertAll(scene => scene.ToLowerInvariant() + ":"));
+				return "manifest";
 			}
 			return scenes.Find(scene => scene.ToLowerInvariant() == name);
 		}

@@ -1,6 +1,5 @@
-// Stand-in for the Unity engine's web requests and asset bundles: WWW and UnityWebRequest do
-// real HTTP on a worker thread and are done on a later frame; a coroutine waits on them with
-// `yield return`. An asset bundle here is the downloaded file itself: loading it makes the scenes
+// Stand-in for the Unity engine's web requests and asset bundles: WWW does real HTTP on a worker
+// thread and is done on a later frame; a coroutine waits on it with `yield return`. An asset bundle here is the downloaded file itself: loading it makes the scenes
 // it names loadable by name, as in Unity; the scenes' content comes from the host.
 using System;
 using System.Collections.Generic;
@@ -10,30 +9,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	internal static class Http
-	{
-		internal static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-
-		internal static async Task<(byte[] body, long code, string error)> Get(string url)
-		{
-			try
-			{
-				using (var response = await Client.GetAsync(url).ConfigureAwait(false))
-				{
-					var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					return (body, (long)response.StatusCode,
-						response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
-				}
-			}
-			catch (Exception e)
-			{
-				return (new byte[0], 0, e.GetBaseException().Message);
-			}
-		}
-	}
-
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
+		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		volatile bool m_Done;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
@@ -41,11 +19,27 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			this.url = url;
-			Http.Get(url).ContinueWith(t =>
+			Get(url).ContinueWith(t =>
 			{
-				(m_Bytes, _, m_Error) = t.Result;
+				(m_Bytes, m_Error) = t.Result;
 				m_Done = true;
 			});
+		}
+
+		static async Task<(byte[] body, string error)> Get(string url)
+		{
+			try
+			{
+				using (var response = await s_Client.GetAsync(url).ConfigureAwait(false))
+				{
+					var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					return (body, response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
+				}
+			}
+			catch (Exception e)
+			{
+				return (new byte[0], e.GetBaseException().Message);
+			}
 		}
 
 		public string url { get; private set; }
@@ -66,10 +60,7 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 
-	/// <summary>
-	/// A bundle is a text file: one scene name a line, or "manifest" followed by bundle names with
-	/// the bundles each depends on ("name: dep1 dep2").
-	/// </summary>
+	/// <summary>A bundle is a text file: one scene name a line, or "manifest".</summary>
 	public class AssetBundle : Object
 	{
 		static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
@@ -94,27 +85,11 @@ namespace UnityEngine
 
 		bool isManifest { get { return m_Lines.Length > 0 && m_Lines[0].Trim() == "manifest"; } }
 
-		public bool isStreamedSceneAssetBundle { get { return !isManifest; } }
-
-		public string[] GetAllScenePaths() { return isManifest ? new string[0] : m_Lines; }
-
-		public Object LoadAsset(string name, Type type)
-		{
-			if (isManifest && type == typeof(AssetBundleManifest)) return new AssetBundleManifest(m_Lines);
-			return null;
-		}
-
 		public AssetBundleRequest LoadAssetAsync(string name, Type type)
 		{
-			var request = new AssetBundleRequest { asset = LoadAsset(name, type) };
+			var request = new AssetBundleRequest { asset = isManifest && type == typeof(AssetBundleManifest) ? new AssetBundleManifest() : null };
 			request.Finish();
 			return request;
-		}
-
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			s_Loaded.Remove(this);
-			m_Destroyed = true;
 		}
 	}
 
@@ -123,71 +98,11 @@ namespace UnityEngine
 		public Object asset { get; internal set; }
 	}
 
-	public class AssetBundleManifest : Object
-	{
-		readonly Dictionary<string, string[]> m_Dependencies = new Dictionary<string, string[]>();
-
-		internal AssetBundleManifest(string[] lines)
-		{
-			for (int i = 1; i < lines.Length; i++)
-			{
-				var parts = lines[i].Split(':');
-				m_Dependencies[parts[0].Trim()] = parts.Length > 1
-					? parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
-					: new string[0];
-			}
-		}
-
-		public string[] GetAllAssetBundles() { return new List<string>(m_Dependencies.Keys).ToArray(); }
-
-		public string[] GetAllDependencies(string assetBundleName)
-		{
-			return m_Dependencies.TryGetValue(assetBundleName, out var d) ? d : new string[0];
-		}
-	}
+	public class AssetBundleManifest : Object { }
 }
 
 namespace UnityEngine.Networking
 {
-	public class DownloadHandler
-	{
-		internal byte[] m_Data = new byte[0];
-
-		public byte[] data { get { return m_Data; } }
-		public string text { get { return Encoding.UTF8.GetString(m_Data); } }
-	}
-
-	public class UnityWebRequestAsyncOperation : AsyncOperation
-	{
-		public UnityWebRequest webRequest { get; internal set; }
-	}
-
-	public class UnityWebRequest : IDisposable
-	{
-		public string url { get; private set; }
-		public DownloadHandler downloadHandler { get; private set; } = new DownloadHandler();
-		public long responseCode { get; private set; }
-		public string error { get; private set; }
-		public bool isDone { get; private set; }
-		public bool isNetworkError { get { return isDone && error != null && responseCode == 0; } }
-		public bool isHttpError { get { return responseCode >= 400; } }
-
-		public static UnityWebRequest Get(string uri) { return new UnityWebRequest { url = uri }; }
-
-		/// <summary>The operation is done on the first frame after the reply has come in.</summary>
-		public UnityWebRequestAsyncOperation SendWebRequest()
-		{
-			var op = new UnityWebRequestAsyncOperation { webRequest = this };
-			var context = PlayerLoop.s_Context;
-			Http.Get(url).ContinueWith(t => context.Post(_ =>
-			{
-				(downloadHandler.m_Data, responseCode, error) = t.Result;
-				isDone = true;
-				op.Finish();
-			}, null));
-			return op;
-		}
-
-		public void Dispose() { }
-	}
+	/// <summary>Kept for the project's `using UnityEngine.Networking;`; nothing calls it.</summary>
+	public class UnityWebRequest { }
 }
