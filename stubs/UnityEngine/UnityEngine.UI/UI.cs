@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI package (UnityEngine.UI): graphics keep their colour, sprite and text;
-// a Button runs its onClick listeners on a click while interactable; Slider, Toggle, ScrollRect
-// and GridLayoutGroup keep their values. Nothing is laid out or drawn.
+// a Button runs its onClick listeners on a click while interactable; Slider and ScrollRect keep
+// their values. Nothing is laid out or drawn.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -10,8 +10,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField] Color m_Color = Color.white;
-		public bool raycastTarget = true;
-		public Material material;
 
 		public virtual Color color
 		{
@@ -24,18 +22,9 @@ namespace UnityEngine.UI
 		public virtual void SetNativeSize() { }
 	}
 
-	public abstract class MaskableGraphic : Graphic { }
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
 		public Sprite sprite;
-		public Sprite overrideSprite;
-		public Type type;
-		public FillMethod fillMethod;
-		public bool preserveAspect;
 		[SerializeField] float m_FillAmount = 1f;
 
 		public float fillAmount
@@ -51,16 +40,10 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class RawImage : MaskableGraphic
-	{
-		public Texture texture;
-	}
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] string m_Text = "";
 		public int fontSize = 14;
-		public TextAnchor alignment;
 
 		public virtual string text
 		{
@@ -72,7 +55,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -88,67 +70,21 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
-	{
-		[Serializable]
-		public class ToggleEvent : UnityEvent<bool> { }
-
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		[SerializeField] bool m_IsOn;
-
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set
-			{
-				if (m_IsOn == value) return;
-				m_IsOn = value;
-				onValueChanged.Invoke(value);
-			}
-		}
-
-		public void OnPointerClick(PointerEventData eventData)
-		{
-			if (interactable && isActiveAndEnabled) isOn = !isOn;
-		}
-	}
-
 	public class Slider : Selectable
 	{
-		[Serializable]
-		public class SliderEvent : UnityEvent<float> { }
-
-		public SliderEvent onValueChanged = new SliderEvent();
-		public float minValue;
-		public float maxValue = 1f;
 		[SerializeField] float m_Value;
 
 		public float value
 		{
 			get { return m_Value; }
-			set
-			{
-				var v = Mathf.Clamp(value, minValue, maxValue);
-				if (v == m_Value) return;
-				m_Value = v;
-				onValueChanged.Invoke(v);
-			}
+			set { m_Value = Mathf.Clamp01(value); }
 		}
 	}
 
 	public class ScrollRect : UIBehaviour
 	{
-		public RectTransform content;
 		public float horizontalNormalizedPosition;
-		public float verticalNormalizedPosition = 1f;
 	}
 
-	public abstract class LayoutGroup : UIBehaviour { }
-
-	public class GridLayoutGroup : LayoutGroup
-	{
-		public Vector2 cellSize = new Vector2(100f, 100f);
-		public Vector2 spacing;
-		public int constraintCount = 2;
-	}
+	public class GridLayoutGroup : UIBehaviour { }
 }
