@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (Component, Behaviour, MonoBehaviour): components on a game
-// object, the enabled flag, coroutines and Invoke.
+// object, the enabled flag and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,25 +22,11 @@ namespace UnityEngine
 			set { m_GameObject.name = value; }
 		}
 
-		public string tag
-		{
-			get { return m_GameObject.tag; }
-			set { m_GameObject.tag = value; }
-		}
-
-		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
-
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-
-		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
 		/// <summary>Whether the component may run its life cycle now.</summary>
 		internal virtual bool IsLive { get { return !m_Destroyed && m_GameObject.activeInHierarchy; } }
@@ -86,12 +72,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-			return StartCoroutine((IEnumerator)m.Invoke(this, null));
-		}
-
 		public void StopCoroutine(IEnumerator routine)
 		{
 			if (routine == null) return;
@@ -107,18 +87,6 @@ namespace UnityEngine
 		public void StopAllCoroutines()
 		{
 			foreach (var co in m_Coroutines.ToArray()) co.Stop();
-		}
-
-		/// <summary>Calls the named method of this behaviour after time seconds.</summary>
-		public void Invoke(string methodName, float time)
-		{
-			StartCoroutine(InvokeLater(methodName, time));
-		}
-
-		IEnumerator InvokeLater(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			PlayerLoop.SendMessage(this, methodName);
 		}
 	}
 }

@@ -90,8 +90,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -101,24 +99,6 @@ namespace UnityEngine
 		public bool MoveNext() { return keepWaiting; }
 
 		public virtual void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-
-		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-
-		public override bool keepWaiting { get { return !m_Predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-
-		public override bool keepWaiting { get { return m_Predicate(); } }
 	}
 
 	/// <summary>A scene load or other operation that finishes on a later frame.</summary>
@@ -131,15 +111,10 @@ namespace UnityEngine
 
 		public float progress { get { return m_Progress; } }
 
-		public bool allowSceneActivation { get; set; } = true;
-
-		public event Action<AsyncOperation> completed;
-
 		internal void Finish()
 		{
 			m_Progress = 1f;
 			m_IsDone = true;
-			completed?.Invoke(this);
 		}
 	}
 }

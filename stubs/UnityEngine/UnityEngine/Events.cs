@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 		[NonSerialized] readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
 	}
 
@@ -26,8 +24,6 @@ namespace UnityEngine.Events
 		[NonSerialized] readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		public void Invoke(T0 arg0) { foreach (var c in m_Calls.ToArray()) c(arg0); }
 	}
 }
@@ -54,7 +50,7 @@ namespace UnityEngine.EventSystems
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+	public enum EventTriggerType { PointerDown, PointerUp, PointerClick }
 
 	public class UIBehaviour : MonoBehaviour { }
 

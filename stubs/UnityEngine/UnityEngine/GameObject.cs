@@ -19,12 +19,7 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 
-		public GameObject(string name) : this(name, PlayerLoop.s_CreatingAsset) { }
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
+		public GameObject(string name) : this(name, false) { }
 
 		internal GameObject(string name, bool asset)
 		{
@@ -51,8 +46,6 @@ namespace UnityEngine
 				return p == null || p.gameObject.activeInHierarchy;
 			}
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -110,16 +103,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (var t = m_Transform; t != null; t = t.m_Parent)
-			{
-				var c = t.gameObject.GetComponent<T>();
-				if (c != null) return c;
-			}
-			return default(T);
 		}
 
 		/// <summary>Calls the named method on every behaviour of the object that has one; an error if none has.</summary>

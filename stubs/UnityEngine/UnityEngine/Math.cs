@@ -11,18 +11,12 @@ namespace UnityEngine
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-		public static Vector2 zero { get { return new Vector2(0, 0); } }
-		public static Vector2 one { get { return new Vector2(1, 1); } }
 		public float magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).magnitude < 1e-5f; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
-		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
 		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 
@@ -43,10 +37,8 @@ namespace UnityEngine
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 		public static Vector3 down { get { return new Vector3(0, -1, 0); } }
-		public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-		public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 
 		public float magnitude { get { return Mathf.Sqrt(x * x + y * y + z * z); } }
 		public Vector3 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }
@@ -64,7 +56,6 @@ namespace UnityEngine
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 
 		public override bool Equals(object o) { return o is Vector3 v && this == v; }
@@ -130,18 +121,6 @@ namespace UnityEngine
 			return AngleAxis(Mathf.Acos(Mathf.Clamp(d, -1f, 1f)) * Mathf.Rad2Deg, axis);
 		}
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				float sinX = 2f * (w * x - y * z);
-				float ex = Mathf.Abs(sinX) >= 1f ? Mathf.Sign(sinX) * 90f : Mathf.Asin(sinX) * Mathf.Rad2Deg;
-				float ey = Mathf.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y)) * Mathf.Rad2Deg;
-				float ez = Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg;
-				return new Vector3(Mathf.Repeat(ex, 360f), Mathf.Repeat(ey, 360f), Mathf.Repeat(ez, 360f));
-			}
-		}
-
 		public override bool Equals(object o) { return o is Quaternion q && this == q; }
 		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode() ^ w.GetHashCode(); }
 	}
@@ -155,13 +134,9 @@ namespace UnityEngine
 
 		public static Color red { get { return new Color(1, 0, 0); } }
 		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color blue { get { return new Color(0, 0, 1); } }
 		public static Color white { get { return new Color(1, 1, 1); } }
-		public static Color black { get { return new Color(0, 0, 0); } }
-		public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
 		public static Color grey { get { return gray; } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -186,14 +161,6 @@ namespace UnityEngine
 		public byte r, g, b, a;
 
 		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-
-		public static implicit operator Color32(Color c)
-		{
-			return new Color32((byte)Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255f), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255f),
-				(byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255f));
-		}
 	}
 
 	[Serializable]
@@ -203,11 +170,6 @@ namespace UnityEngine
 
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-		public float xMin { get { return x; } }
-		public float yMin { get { return y; } }
-		public float xMax { get { return x + width; } }
-		public float yMax { get { return y + height; } }
-		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 		public Vector2 size { get { return new Vector2(width, height); } }
 	}
 
@@ -222,29 +184,20 @@ namespace UnityEngine
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 	}
 
 	public static class Random
 	{
 		static System.Random s_Random = new System.Random();
-
-		public static void InitState(int seed) { s_Random = new System.Random(seed); }
 
 		/// <summary>An int from min up to, not including, max (min when max is not above it).</summary>
 		public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
@@ -259,13 +212,6 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-		}
 	}
 
 	/// <summary>Hermite curve through its keys, held flat before the first and after the last; an empty curve is 0.</summary>
@@ -275,14 +221,6 @@ namespace UnityEngine
 		public Keyframe[] keys = new Keyframe[0];
 
 		public AnimationCurve() { }
-
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-		{
-			float s = (v1 - v0) / (t1 - t0);
-			return new AnimationCurve(new Keyframe(t0, v0, 0, s), new Keyframe(t1, v1, s, 0));
-		}
 
 		public float Evaluate(float time)
 		{
@@ -308,8 +246,6 @@ namespace UnityEngine
 	{
 		public Color color;
 		public float time;
-
-		public GradientColorKey(Color color, float time) { this.color = color; this.time = time; }
 	}
 
 	/// <summary>Colours blended between keys; white when it has none.</summary>

@@ -55,7 +55,8 @@ namespace UnityEngine
 			get { return m_Done && m_Error == null ? AssetBundle.LoadFromMemory(m_Bytes) : null; }
 		}
 
-		public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
+		/// <summary>Nothing decodes the image here: the texture keeps its size.</summary>
+		public void LoadImageIntoTexture(Texture2D texture) { }
 
 		public void Dispose() { }
 	}

@@ -20,8 +20,6 @@ namespace UnityEngine
 			set { m_Name = value; }
 		}
 
-		public int GetInstanceID() { return m_InstanceId; }
-
 		public override int GetHashCode() { return m_InstanceId; }
 
 		/// <summary>As in Unity, an object equals itself, destroyed or not, and null once destroyed.</summary>
@@ -59,12 +57,6 @@ namespace UnityEngine
 			PlayerLoop.ScheduleDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (IsNull(obj)) return;
-			PlayerLoop.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -91,11 +83,6 @@ namespace UnityEngine
 			return Cloner.Instantiate(original, null, true, position, rotation);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, true, position, rotation);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Instantiate((Object)original);
@@ -106,19 +93,9 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original, parent);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent, worldPositionStays);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
 		}
 
 		/// <summary>Components of the type on active game objects of the scene, in creation order.</summary>
@@ -132,8 +109,6 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) { return FindAll(type).FirstOrDefault(); }
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
 		/// <summary>The array's element type is the requested type, as in Unity, so it can be cast to T[].</summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -142,8 +117,6 @@ namespace UnityEngine
 			Array.Copy(found, result, found.Length);
 			return result;
 		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
@@ -156,12 +129,6 @@ namespace UnityEngine
 	public sealed class HeaderAttribute : Attribute
 	{
 		public HeaderAttribute(string header) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : Attribute
-	{
-		public RangeAttribute(float min, float max) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]

@@ -16,7 +16,6 @@ namespace UnityEngine
 		static readonly List<(Object obj, float at)> s_PendingDestroy = new List<(Object, float)>();
 		static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 		static List<Component> s_DeferredAwake;
-		internal static bool s_CreatingAsset;
 		internal static string s_PendingScene;
 		internal static AsyncOperation s_PendingSceneOp;
 		internal static string s_ActiveScene = "";
@@ -218,7 +217,6 @@ namespace UnityEngine
 			try
 			{
 				Time.Advance(deltaTime);
-				Input.BeginFrame();
 				if (s_PendingScene != null)
 				{
 					var name = s_PendingScene;
@@ -248,13 +246,6 @@ namespace UnityEngine
 			{
 				System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
 			}
-		}
-
-		internal static void Pause(bool paused)
-		{
-			foreach (var go in SceneObjects())
-				foreach (var c in go.m_Components.ToArray())
-					if (c.m_Awoken) SendMessage(c, "OnApplicationPause", paused);
 		}
 
 		internal static void Reset()

@@ -1,13 +1,12 @@
 // Stand-in for the Unity engine's rendering and audio objects: nothing is drawn or heard. Sprites,
 // textures and clips are plain records; an AudioSource plays for its clip's length on game time;
-// Animator and Animation keep their parameters and the clip asked for; Camera, Canvas and
-// LineRenderer keep their fields.
+// Animator, Animation and LineRenderer take their calls and do nothing; Camera and Canvas are
+// plain components.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
+	public enum TextureFormat { ARGB32 }
 
 	public class Texture : Object
 	{
@@ -20,11 +19,6 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-
-		/// <summary>Keeps the encoded image; the size stays as made, since nothing decodes it here.</summary>
-		public byte[] encoded;
-
-		public bool LoadImage(byte[] data) { encoded = data; return data != null && data.Length > 0; }
 	}
 
 	public class Sprite : Object
@@ -47,17 +41,11 @@ namespace UnityEngine
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return Create(texture, rect, pivot, 100f);
-		}
-
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-		{
 			return new Sprite
 			{
 				texture = texture,
 				rect = rect,
 				pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-				pixelsPerUnit = pixelsPerUnit,
 			};
 		}
 	}
@@ -67,13 +55,7 @@ namespace UnityEngine
 		public Vector3 center, size;
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-
-		public Vector3 extents { get { return size * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
 	}
-
-	public class Material : Object { }
 
 	public class AudioClip : Object
 	{
@@ -92,8 +74,6 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1f;
 		public float pitch = 1f;
-		public bool mute;
-		public bool playOnAwake = true;
 		[NonSerialized] bool m_Playing;
 		[NonSerialized] float m_StartedAt;
 
@@ -109,83 +89,29 @@ namespace UnityEngine
 		}
 
 		public void Stop() { m_Playing = false; }
-
-		public void Pause() { m_Playing = false; }
-
-		public void PlayOneShot(AudioClip oneShot) { }
 	}
 
 	public class Animator : Behaviour
 	{
-		[NonSerialized] readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
-		public float speed = 1f;
-
-		public void SetBool(string name, bool value) { m_Parameters[name] = value; }
-		public bool GetBool(string name) { return m_Parameters.TryGetValue(name, out var v) && (bool)v; }
-		public void SetInteger(string name, int value) { m_Parameters[name] = value; }
-		public int GetInteger(string name) { return m_Parameters.TryGetValue(name, out var v) ? (int)v : 0; }
-		public void SetFloat(string name, float value) { m_Parameters[name] = value; }
-		public void SetTrigger(string name) { m_Parameters[name] = true; }
-		public void Play(string stateName) { m_Parameters["@state"] = stateName; }
-	}
-
-	public class AnimationClip : Object
-	{
-		public float length;
+		public void SetBool(string name, bool value) { }
+		public void SetInteger(string name, int value) { }
 	}
 
 	public class Animation : Behaviour
 	{
-		public AnimationClip clip;
-		[NonSerialized] string m_Playing;
+		public bool Play() { return true; }
 
-		public bool isPlaying { get { return m_Playing != null; } }
-
-		public bool Play() { m_Playing = clip != null ? clip.name : ""; return true; }
-
-		public bool Play(string animation) { m_Playing = animation; return true; }
-
-		public void Stop() { m_Playing = null; }
+		public void Stop() { }
 	}
 
-	public class Camera : Behaviour
-	{
-		public float orthographicSize = 5f;
-		public static Camera main { get { return FindObjectOfType<Camera>(); } }
-	}
+	public class Camera : Behaviour { }
 
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-	public class Canvas : Behaviour
-	{
-		public RenderMode renderMode;
-		public Camera worldCamera;
-		public int sortingOrder;
-		public float scaleFactor = 1f;
-	}
-
-	public class CanvasGroup : Behaviour
-	{
-		public float alpha = 1f;
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
-	}
+	public class Canvas : Behaviour { }
 
 	public class LineRenderer : Component
 	{
-		public Color startColor = Color.white, endColor = Color.white;
-		public float startWidth = 1f, endWidth = 1f;
 		public bool enabled = true;
-		[NonSerialized] Vector3[] m_Positions = new Vector3[2];
 
-		public int positionCount
-		{
-			get { return m_Positions.Length; }
-			set { Array.Resize(ref m_Positions, value); }
-		}
-
-		public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-
-		public Vector3 GetPosition(int index) { return m_Positions[index]; }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 }

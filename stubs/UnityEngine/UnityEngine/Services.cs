@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine's static services: Time, Input (nothing pressed unless the host
-// says so), Debug (to standard output), Application, Screen, SystemInfo, PlayerPrefs (kept in a
+// Stand-in for the Unity engine's static services: Time, Input (nothing is pressed), Debug (to standard output), Application, Screen, SystemInfo, PlayerPrefs (kept in a
 // file under Application.persistentDataPath), Resources (files under a Resources folder beside
 // the program) and immediate-mode GUI as no-ops.
 using System;
@@ -13,29 +12,21 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
-
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
 
 		internal static void Advance(float dt)
 		{
-			unscaledDeltaTime = dt;
-			unscaledTime += dt;
-			deltaTime = dt * timeScale;
-			time += deltaTime;
+			unscaledDeltaTime = deltaTime = dt;
+			time += dt;
 			frameCount++;
 		}
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledDeltaTime = unscaledTime = 0f;
-			timeScale = 1f;
+			time = deltaTime = unscaledDeltaTime = 0f;
 			frameCount = 0;
 		}
 	}
@@ -44,26 +35,9 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> s_Previous = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> s_Current = new HashSet<KeyCode>();
-
-		internal static void SetKey(KeyCode key, bool down)
-		{
-			if (down) s_Held.Add(key); else s_Held.Remove(key);
-		}
-
-		internal static void BeginFrame()
-		{
-			s_Previous.Clear();
-			s_Previous.UnionWith(s_Current);
-			s_Current.Clear();
-			s_Current.UnionWith(s_Held);
-		}
-
-		public static bool GetKey(KeyCode key) { return s_Current.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return s_Current.Contains(key) && !s_Previous.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !s_Current.Contains(key) && s_Previous.Contains(key); }
+		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -77,14 +51,11 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(LogType.Log, message?.ToString() ?? "Null"); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message?.ToString() ?? "Null"); }
 		public static void LogError(object message) { Write(LogType.Error, message?.ToString() ?? "Null"); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
-
-	public enum RuntimePlatform { WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 
 	public static class Application
 	{
@@ -111,16 +82,11 @@ namespace UnityEngine
 				}
 				return s_PersistentDataPath;
 			}
-			internal set { s_PersistentDataPath = value; }
 		}
 
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 
 		public static string version { get; internal set; } = "1.0";
-
-		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
-
-		public static bool isEditor { get { return false; } }
 
 		public static int targetFrameRate { get; set; } = -1;
 
@@ -132,8 +98,6 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
 
 		public static void OpenURL(string url) { Debug.Log("[engine] open url: " + url); }
-
-		public static void Quit() { UnityHost.Quit(); }
 	}
 
 	public static class Screen
@@ -188,8 +152,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out var v) ? v : defaultValue;
 		}
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
 		public static void DeleteKey(string key) { Values.Remove(key); }
 
 		public static void DeleteAll() { Values.Clear(); }
@@ -204,8 +166,6 @@ namespace UnityEngine
 		public TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
-
-		public byte[] bytes { get { return m_Bytes; } }
 	}
 
 	/// <summary>Loads text assets from the Resources folder beside the program; anything else the tree does not ship is null.</summary>

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform m_Parent;
@@ -83,13 +81,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public bool IsChildOf(Transform p)
-		{
-			for (var t = this; t != null; t = t.m_Parent)
-				if (t == p) return true;
-			return false;
-		}
-
 		public Vector3 position
 		{
 			get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
@@ -100,18 +91,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent == null ? localRotation : m_Parent.rotation * localRotation; }
 			set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale
@@ -125,8 +104,6 @@ namespace UnityEngine
 			return m_Parent == null ? local : m_Parent.TransformPoint(local);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var local = (m_Parent == null ? p : m_Parent.InverseTransformPoint(p)) - localPosition;
@@ -134,20 +111,7 @@ namespace UnityEngine
 			return new Vector3(Div(local.x, localScale.x), Div(local.y, localScale.y), Div(local.z, localScale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		}
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
-		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
-
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Translate(Vector3 translation) { position += rotation * translation; }
 
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 	}
@@ -157,21 +121,11 @@ namespace UnityEngine
 	{
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-
-		public enum Axis { Horizontal, Vertical }
 
 		public Vector2 anchoredPosition
 		{
 			get { return new Vector2(localPosition.x, localPosition.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
-
-		public Vector3 anchoredPosition3D
-		{
-			get { return localPosition; }
-			set { localPosition = value; }
 		}
 
 		/// <summary>The lower-left corner relative to the anchors; setting it resizes, keeping the upper-right corner.</summary>
@@ -201,12 +155,6 @@ namespace UnityEngine
 		public Rect rect
 		{
 			get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
-			else sizeDelta = new Vector2(sizeDelta.x, size);
 		}
 	}
 }

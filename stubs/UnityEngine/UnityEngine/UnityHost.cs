@@ -1,9 +1,8 @@
 // Stand-in for the Unity player itself: the host API with which a program or a test plays the
 // engine's part. It registers each scene's content, loads the first scene, and runs frames in
 // real time or steps them on simulated time, with the main-thread SynchronizationContext drained
-// each frame. It also stands in for the player's input: keys, pointer presses and clicks.
+// each frame. It also stands in for the player's input: pointer presses and clicks.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine.EventSystems;
@@ -13,17 +12,6 @@ namespace UnityEngine
 	public static class UnityHost
 	{
 		static bool s_Quit;
-
-		/// <summary>Exceptions that game code threw during frames (Unity logs them and goes on).</summary>
-		public static readonly List<string> Exceptions = new List<string>();
-
-		static UnityHost()
-		{
-			Application.logMessageReceived += (text, stack, type) =>
-			{
-				if (type == LogType.Exception) lock (Exceptions) Exceptions.Add(text);
-			};
-		}
 
 		/// <summary>The content of a scene: code that creates its objects; Awake runs once it has returned.</summary>
 		public static void RegisterScene(string name, Action content) { PlayerLoop.s_Scenes[name] = content; }
@@ -91,9 +79,6 @@ namespace UnityEngine
 
 		public static void Quit() { s_Quit = true; }
 
-		/// <summary>Sends OnApplicationPause(paused) to every object, as the player does when the app goes to the background.</summary>
-		public static void Pause(bool paused) { PlayerLoop.Pause(paused); }
-
 		/// <summary>Raised by Reset: the plug-ins' stand-ins drop what they hold, as a new run of the app finds them.</summary>
 		internal static event Action Restarting;
 
@@ -103,10 +88,7 @@ namespace UnityEngine
 			Restarting?.Invoke();
 			PlayerLoop.Reset();
 			PlayerPrefs.Reload();
-			lock (Exceptions) Exceptions.Clear();
 		}
-
-		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 
 		public static void PointerDown(GameObject target) { Pointer(target, EventTriggerType.PointerDown); }
 
