@@ -1,7 +1,6 @@
 // Stand-in for the Chartboost SDK (ChartboostSDK): no network. Caching an interstitial or a
 // rewarded video for a location succeeds at once; showing one uses it up (with auto-caching on, a
-// fresh one is cached straight away), then an interstitial raises didCloseInterstitial and a
-// rewarded video raises didCompleteRewardedVideo. Showing with nothing cached does nothing. A new
+// fresh one is cached straight away), then a rewarded video raises didCompleteRewardedVideo. Showing with nothing cached does nothing. A new
 // run of the app (UnityHost.Reset) finds nothing cached and no listeners.
 using System;
 using System.Collections.Generic;
@@ -56,7 +55,6 @@ namespace ChartboostSDK
 		static readonly HashSet<CBLocation> s_RewardedVideos = new HashSet<CBLocation>();
 		static bool s_AutoCacheAds;
 
-		public static event Action<CBLocation> didCloseInterstitial;
 		public static event Action<CBLocation, int> didCompleteRewardedVideo;
 
 		static Chartboost()
@@ -66,7 +64,6 @@ namespace ChartboostSDK
 				s_Interstitials.Clear();
 				s_RewardedVideos.Clear();
 				s_AutoCacheAds = false;
-				didCloseInterstitial = null;
 				didCompleteRewardedVideo = null;
 			};
 		}
@@ -87,7 +84,6 @@ namespace ChartboostSDK
 			if (!s_Interstitials.Contains(location)) return;
 			if (!s_AutoCacheAds) s_Interstitials.Remove(location);
 			Debug.Log("[chartboost] interstitial shown at " + location);
-			didCloseInterstitial?.Invoke(location);
 		}
 
 		public static bool hasRewardedVideo(CBLocation location) { return s_RewardedVideos.Contains(location); }

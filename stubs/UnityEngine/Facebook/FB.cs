@@ -10,13 +10,10 @@ namespace Facebook.Unity
 {
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public delegate void InitDelegate();
-
 	public interface IResult
 	{
 		string Error { get; }
 		bool Cancelled { get; }
-		string RawResult { get; }
 	}
 
 	public interface IAppRequestResult : IResult { }
@@ -52,8 +49,6 @@ namespace Facebook.Unity
 
 		public bool Cancelled { get { return false; } }
 
-		public string RawResult { get { return "{}"; } }
-
 		public AccessToken AccessToken { get; private set; }
 
 		public override string ToString() { return m_Call + ": done"; }
@@ -68,11 +63,7 @@ namespace Facebook.Unity
 
 		public static bool IsInitialized { get { return s_Initialized; } }
 
-		public static void Init(InitDelegate onInitComplete = null)
-		{
-			s_Initialized = true;
-			onInitComplete?.Invoke();
-		}
+		public static void Init() { s_Initialized = true; }
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{

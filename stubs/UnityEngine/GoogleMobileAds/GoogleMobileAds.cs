@@ -1,7 +1,7 @@
 // Stand-in for the Google Mobile Ads plug-in (GoogleMobileAds.Api, AdMob): no network. Loading an
-// ad succeeds at once; showing an interstitial uses it up and raises OnAdClosed; showing a
-// rewarded video uses it up and raises OnAdOpening, OnAdStarted and OnAdRewarded, in that order.
-// Showing with nothing loaded does nothing.
+// ad succeeds at once; showing an interstitial uses it up; showing a rewarded video uses it up
+// and raises OnAdOpening, OnAdStarted and OnAdRewarded, in that order. Showing with nothing
+// loaded does nothing.
 using System;
 using UnityEngine;
 
@@ -16,18 +16,12 @@ namespace GoogleMobileAds.Api
 	}
 
 	/// <summary>What a rewarded video grants.</summary>
-	public class Reward : EventArgs
-	{
-		public string Type { get; set; }
-		public double Amount { get; set; }
-	}
+	public class Reward : EventArgs { }
 
 	public class InterstitialAd
 	{
 		readonly string m_AdUnitId;
 		bool m_Loaded;
-
-		public event EventHandler<EventArgs> OnAdClosed;
 
 		public InterstitialAd(string adUnitId) { m_AdUnitId = adUnitId; }
 
@@ -40,7 +34,6 @@ namespace GoogleMobileAds.Api
 			if (!m_Loaded) return;
 			m_Loaded = false;
 			Debug.Log("[admob] interstitial shown: " + m_AdUnitId);
-			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		}
 	}
 
@@ -76,7 +69,7 @@ namespace GoogleMobileAds.Api
 			Debug.Log("[admob] rewarded video shown");
 			OnAdOpening?.Invoke(this, EventArgs.Empty);
 			OnAdStarted?.Invoke(this, EventArgs.Empty);
-			OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+			OnAdRewarded?.Invoke(this, new Reward());
 		}
 	}
 }

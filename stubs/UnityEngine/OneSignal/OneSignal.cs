@@ -8,7 +8,7 @@ public class OSNotificationOpenedResult { }
 
 public static class OneSignal
 {
-	public enum OSInFocusDisplayOption { None, InAppAlert, Notification }
+	public enum OSInFocusDisplayOption { InAppAlert, Notification }
 
 	public delegate void NotificationOpened(OSNotificationOpenedResult result);
 
@@ -18,13 +18,8 @@ public static class OneSignal
 	public sealed class UnityBuilder
 	{
 		internal string appId;
-		internal NotificationOpened notificationOpenedDelegate;
 
-		public UnityBuilder HandleNotificationOpened(NotificationOpened inNotificationOpenedDelegate)
-		{
-			notificationOpenedDelegate = inNotificationOpenedDelegate;
-			return this;
-		}
+		public UnityBuilder HandleNotificationOpened(NotificationOpened inNotificationOpenedDelegate) { return this; }
 
 		public void EndInit()
 		{

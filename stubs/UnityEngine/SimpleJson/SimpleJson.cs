@@ -3,7 +3,6 @@
 // come back as JsonObject, JsonArray, string, bool, null, long (integers) or double (any other
 // number); strings that look like dates stay strings. ToString of an object or array is its JSON.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -21,57 +20,9 @@ namespace SimpleJson
 		public override string ToString() { return SimpleJson.SerializeObject(this); }
 	}
 
-	/// <summary>A JSON object: names to parsed values, in the order they were added.</summary>
-	public class JsonObject : IDictionary<string, object>
+	/// <summary>A JSON object: names to parsed values; a missing name throws KeyNotFoundException.</summary>
+	public class JsonObject : Dictionary<string, object>
 	{
-		readonly Dictionary<string, object> m_Members = new Dictionary<string, object>();
-
-		/// <summary>A missing name throws KeyNotFoundException, as a dictionary does.</summary>
-		public object this[string key]
-		{
-			get { return m_Members[key]; }
-			set { m_Members[key] = value; }
-		}
-
-		public ICollection<string> Keys { get { return m_Members.Keys; } }
-
-		public ICollection<object> Values { get { return m_Members.Values; } }
-
-		public int Count { get { return m_Members.Count; } }
-
-		public bool IsReadOnly { get { return false; } }
-
-		public void Add(string key, object value) { m_Members.Add(key, value); }
-
-		public void Add(KeyValuePair<string, object> item) { m_Members.Add(item.Key, item.Value); }
-
-		public bool ContainsKey(string key) { return m_Members.ContainsKey(key); }
-
-		public bool Contains(KeyValuePair<string, object> item)
-		{
-			return ((ICollection<KeyValuePair<string, object>>)m_Members).Contains(item);
-		}
-
-		public bool TryGetValue(string key, out object value) { return m_Members.TryGetValue(key, out value); }
-
-		public bool Remove(string key) { return m_Members.Remove(key); }
-
-		public bool Remove(KeyValuePair<string, object> item)
-		{
-			return ((ICollection<KeyValuePair<string, object>>)m_Members).Remove(item);
-		}
-
-		public void Clear() { m_Members.Clear(); }
-
-		public void CopyTo(KeyValuePair<string, object>[] array, int arrayIndex)
-		{
-			((ICollection<KeyValuePair<string, object>>)m_Members).CopyTo(array, arrayIndex);
-		}
-
-		public IEnumerator<KeyValuePair<string, object>> GetEnumerator() { return m_Members.GetEnumerator(); }
-
-		IEnumerator IEnumerable.GetEnumerator() { return m_Members.GetEnumerator(); }
-
 		/// <summary>The object as JSON text.</summary>
 		public override string ToString() { return SimpleJson.SerializeObject(this); }
 	}
