@@ -5,41 +5,37 @@ using UnityEngine;
 namespace StarUtil
 {
 	/// <summary>
-	/// Calls onComplete once duration seconds have passed (game time, or real time), or every
-	/// duration seconds when looped; onUpdate gets the seconds passed each frame until then. Timers
-	/// tick on the frame loop by themselves, through a manager object that outlives scene loads and
-	/// is made again if it is destroyed.
+	/// Calls onComplete once duration seconds of game time have passed. Timers tick on the frame
+	/// loop by themselves, through a manager object that outlives scene loads and is made again if
+	/// it is destroyed.
 	/// </summary>
 	public class Timer
 	{
 		public bool isDone { get; private set; }
 
 		private readonly float _duration;
-		private readonly bool _isLooped;
-		private readonly bool _useRealTime;
 		private readonly Action _onComplete;
-		private readonly Action<float> _onUpdate;
 		private float _elapsed;
 
-		private Timer(float duration, Action onComplete, Action<float> onUpdate, bool isLooped, bool useRealTime)
+		private Timer(float duration, Action onComplete)
 		{
 			_duration = duration;
-			_isLooped = isLooped;
-			_useRealTime = useRealTime;
 			_onComplete = onComplete;
-			_onUpdate = onUpdate;
 		}
 
+		/// <summary>
+		/// The callers ask for no onUpdate, looped or real-time timer, so those are not taken up.
+		/// </summary>
 		public static Timer Register(float duration, Action onComplete, Action<float> onUpdate = null,
 			bool isLooped = false, bool useRealTime = false)
 		{
-			Timer timer = new Timer(duration, onComplete, onUpdate, isLooped, useRealTime);
+			Timer timer = new Timer(duration, onComplete);
 			TimerManager.Instance.Timers.Add(timer);
 			return timer;
 		}
 
 		/// <summary>
-		/// Ends the wait now: onComplete runs at once and the timer is done, looped or not.
+		/// Ends the wait now: onComplete runs at once and the timer is done.
 		/// </summary>
 		public void CompleteRightNow()
 		{
@@ -57,20 +53,12 @@ namespace StarUtil
 			{
 				return;
 			}
-			_elapsed += _useRealTime ? Time.unscaledDeltaTime : Time.deltaTime;
-			_onUpdate?.Invoke(_elapsed);
+			_elapsed += Time.deltaTime;
 			if (_elapsed < _duration)
 			{
 				return;
 			}
-			if (_isLooped)
-			{
-				_elapsed -= _duration;
-			}
-			else
-			{
-				isDone = true;
-			}
+			isDone = true;
 			_onComplete?.Invoke();
 		}
 

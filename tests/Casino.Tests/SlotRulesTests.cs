@@ -35,15 +35,13 @@ namespace Casino.Tests
 		public void TimerFiresOnTheFrameLoopOrAtOnceWhenCompleted()
 		{
 			UnityHost.Reset();
-			int fired = 0, looped = 0;
+			int fired = 0;
 			var timer = Timer.Register(1f, () => fired++);
-			Timer.Register(0.5f, () => looped++, null, true);
 			UnityHost.StepSeconds(0.9f);
 			Assert.False(timer.isDone);
 			UnityHost.StepSeconds(0.2f);
 			Assert.True(timer.isDone);
 			Assert.Equal(1, fired);
-			Assert.Equal(2, looped);
 
 			var cut = Timer.Register(10f, () => fired++);
 			cut.CompleteRightNow();

@@ -14,19 +14,18 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt)
 		{
-			unscaledDeltaTime = deltaTime = dt;
+			deltaTime = dt;
 			time += dt;
 			frameCount++;
 		}
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledDeltaTime = 0f;
+			time = deltaTime = 0f;
 			frameCount = 0;
 		}
 	}
