@@ -40,7 +40,7 @@ public class PlayerDataManager : MonoBehaviour
     /// <summary>
     /// How long the lobby shows its rate-us button after BeginShowLobbyRateUsButton.
     /// </summary>
-    public float RateUsButtonSeconds = 600f;
+    private const float RateUsButtonSeconds = 600f;
 
     public bool bShowRateUsButton;
     public Action OnRateUsTimeOut;
