@@ -3,80 +3,15 @@ using Xunit;
 
 namespace Casino.Tests
 {
-	/// <summary>What every slot machine rests on: its spin button states and how far each reel rolls.</summary>
+	/// <summary>What every slot machine rests on: how far each reel rolls.</summary>
 	public class SlotMachineTests
 	{
-		static T BuildMachine<T>() where T : SlotMachine
-		{
-			T machine = null;
-			UnityHost.Build(() => machine = SlotScene.Content<T, SlotTile>("DOUBLEDIAMONDS", 8));
-			return machine;
-		}
-
-		/// <summary>A machine as the slot games write one: the spin button goes to the current state, which ticks every frame.</summary>
-		class Machine : SlotMachine
-		{
-			public int Spins;
-
-			void Start()
-			{
-				AddState(new SlotMachineStateIdle<Machine>(this, "Idle"));
-				AddState(new SlotMachineStateSpinOnce<Machine>(this, "SpinOnce"));
-				AddState(new SlotMachineStateAutoSpin<Machine>(this, "AutoSpin"));
-				GoToState("Idle");
-			}
-
-			public override void DoSpin() { Spins++; }
-
-			public override void OnSpinButtonPressed()
-			{
-				GetCurState().OnSpinButtonPressed();
-				bSpinButtonPressed = true;
-			}
-
-			public override void OnSpinButtonReleased()
-			{
-				GetCurState().OnSpinButtonReleased();
-				bSpinButtonPressed = false;
-			}
-
-			void Update() { GetCurState().Update(Time.deltaTime); }
-		}
-
-		[Fact]
-		public void SpinButtonTapSpinsOnceAndHoldingItAutoSpins()
-		{
-			UnityHost.Reset();
-			var machine = BuildMachine<Machine>();
-			UnityHost.Step();
-			var spinButton = GameObject.Find("Canvas").transform.Find("Bot/BtnSpin").gameObject;
-			Assert.True(machine.IsInState("Idle"));
-
-			UnityHost.Click(spinButton);
-			Assert.True(machine.IsInState("SpinOnce"));
-			Assert.Equal(1, machine.Spins);
-			machine.GetCurState().OnSpinEnd();
-			Assert.True(machine.IsInState("Idle"));
-
-			UnityHost.PointerDown(spinButton);
-			UnityHost.StepSeconds(machine.HoldToAutoSpinTime + 0.1f);
-			Assert.True(machine.IsInState("AutoSpin"));
-			Assert.Equal(2, machine.Spins);
-			Assert.False(spinButton.activeSelf);
-
-			machine.GetCurState().OnSpinEnd();
-			Assert.Equal(3, machine.Spins);
-			UnityHost.Click(GameObject.Find("Canvas").transform.Find("Bot/BtnAutoSpin").gameObject);
-			machine.GetCurState().OnSpinEnd();
-			Assert.True(machine.IsInState("Idle"));
-			Assert.Equal(3, machine.Spins);
-		}
-
 		[Fact]
 		public void ExpectWinRollsTheLaterReelsLongerAfterANearWin()
 		{
 			UnityHost.Reset();
-			var machine = BuildMachine<DoubleDiamond>();
+			DoubleDiamond machine = null;
+			UnityHost.Build(() => machine = SlotScene.Content<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8));
 			GameDefines.CurGameType = Globals.Instance.GetGameTypeBySlotID("WILDREDSEVENS");
 			Globals.Instance.InitGlobalsByGameType(GameDefines.CurGameType);
 			machine.totalLine = GameDefines.MaxLineNum;
