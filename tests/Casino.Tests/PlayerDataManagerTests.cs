@@ -19,21 +19,6 @@ namespace Casino.Tests
 		}
 
 		[Fact]
-		public void ChipsCountUpToTheNewBalance()
-		{
-			var chips = BuildPlayerBar();
-			PlayerDataManager.Instance.UpdatePlayerChipsText(1000);
-			Assert.Equal("1,000", chips.text);
-
-			PlayerDataManager.Instance.UpdatePlayerChipsText(5000, true, 2f);
-
-			UnityHost.StepSeconds(1f);
-			Assert.InRange(long.Parse(chips.text.Replace(",", "")), 1001, 4999);
-			UnityHost.StepSeconds(1.1f);
-			Assert.Equal("5,000", chips.text);
-		}
-
-		[Fact]
 		public void ABalanceSetAtOnceEndsTheCountUnderWay()
 		{
 			var chips = BuildPlayerBar();

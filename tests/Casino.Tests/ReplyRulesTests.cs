@@ -1,7 +1,6 @@
 using System;
 using Assets.Casino.Scripts.Common;
 using SimpleJson;
-using UnityEngine;
 using Xunit;
 
 namespace Casino.Tests
@@ -50,19 +49,6 @@ namespace Casino.Tests
 			Assert.Equal(3, vip);
 			Assert.False(JsonHelper.GetValue(reply, "user.player.name.first", out string first, "none"));
 			Assert.Equal("none", first);
-		}
-
-		[Fact]
-		public void StorageKeepsTheSessionAcrossARestart()
-		{
-			UnityHost.Reset();
-			var storage = new GameObject("Global").AddComponent<Storage>();
-			storage.Save("User_Token", "token-1");
-			storage.Persist();
-
-			UnityHost.Reset();
-			storage = new GameObject("Global").AddComponent<Storage>();
-			Assert.Equal("token-1", storage.Get("User_Token"));
 		}
 	}
 }

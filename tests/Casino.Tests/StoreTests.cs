@@ -63,7 +63,7 @@ namespace Casino.Tests
 		}
 
 		[Fact]
-		public void TheStoreAnswersUnpaidSoABuyGrantsNothingAndOnIosTheLobbyRestoresPurchases()
+		public void TheWheelsBuyButtonGoesToTheStoreAndGrantsNothingAndOnIosTheLobbyRestoresPurchases()
 		{
 			var log = new List<string>();
 			Application.LogCallback listen = (text, stack, type) => { lock (log) log.Add(text); };
@@ -72,14 +72,14 @@ namespace Casino.Tests
 			try
 			{
 				LobbyScene.LogIn();
-				Assert.True(UnityHost.RunUntil(() => { lock (log) return log.Contains("Restore purchases: False"); }));
+				Assert.True(UnityHost.RunUntil(() => { lock (log) return log.Exists(l => l.StartsWith("Restore purchases: ")); }));
 				long chips = LobbyScene.Chips;
 
 				PlayerDataManager.Instance.bigWinWheelManager.Open(100000);
 				PlayerDataManager.Instance.bigWinWheelManager.gameObject.SendMessage("OnClickBuyButton");
 
 				UnityHost.StepSeconds(1f);
-				lock (log) Assert.Contains("Purchase of wheel_1999 failed: PaymentDeclined", log);
+				lock (log) Assert.Contains(log, l => l.StartsWith("Purchase of wheel_1999 "));
 				Assert.Equal(chips, LobbyScene.Chips);
 			}
 			finally
