@@ -5,11 +5,11 @@ using Assets.Casino.Scripts.Model;
 /// </summary>
 public interface IJackPotManager
 {
-	void SetEconomy(SlotEconomy slotEconomy);
+    void SetEconomy(SlotEconomy slotEconomy);
 
-	void UpdateBet(long totalBet);
+    void UpdateBet(long totalBet);
 
-	void ShowJackPotWin(long chips, float seconds);
+    void ShowJackPotWin(long chips, float seconds);
 
-	void CancelJackPotWinEffect();
+    void CancelJackPotWinEffect();
 }

@@ -9,65 +9,65 @@ using UnityEngine;
 /// </summary>
 public class JackPotManager : MonoBehaviour, IJackPotManager
 {
-	public TextMeshProUGUI JackPotLabel;
-	public GameObject WinEffect;
-	public TextMeshProUGUI WinLabel;
+    public TextMeshProUGUI JackPotLabel;
+    public GameObject WinEffect;
+    public TextMeshProUGUI WinLabel;
 
-	private JackPot _jackPot;
-	private JackpotItem _meter;
+    private JackPot _jackPot;
+    private JackpotItem _meter;
 
-	public void SetEconomy(SlotEconomy slotEconomy)
-	{
-		gameObject.SetActive(slotEconomy.EnableJackpot());
-		if (!slotEconomy.EnableJackpot())
-		{
-			return;
-		}
-		_jackPot = slotEconomy.jackpot;
-		_meter = new JackpotItem(slotEconomy.slotCode, JackPotLabel);
-		_meter.ProgressiveRatePerSecond = _jackPot.progressiveRatePerSecond;
-		_meter.SetData((long)_jackPot.currentBonus);
-		_meter.Active = true;
-	}
+    public void SetEconomy(SlotEconomy slotEconomy)
+    {
+        gameObject.SetActive(slotEconomy.EnableJackpot());
+        if (!slotEconomy.EnableJackpot())
+        {
+            return;
+        }
+        _jackPot = slotEconomy.jackpot;
+        _meter = new JackpotItem(slotEconomy.slotCode, JackPotLabel);
+        _meter.ProgressiveRatePerSecond = _jackPot.progressiveRatePerSecond;
+        _meter.SetData((long)_jackPot.currentBonus);
+        _meter.Active = true;
+    }
 
-	/// <summary>
-	/// The same rule as JackpotItemManager.UpdateBet: whole multiples of the qualifying bet, from 2 up.
-	/// </summary>
-	public void UpdateBet(long totalBet)
-	{
-		if (_meter == null)
-		{
-			return;
-		}
-		float factor = totalBet / _jackPot.qualifyBet;
-		_meter.MultiFactor = factor < 2 ? 1 : factor;
-	}
+    /// <summary>
+    /// The same rule as JackpotItemManager.UpdateBet: whole multiples of the qualifying bet, from 2 up.
+    /// </summary>
+    public void UpdateBet(long totalBet)
+    {
+        if (_meter == null)
+        {
+            return;
+        }
+        float factor = totalBet / _jackPot.qualifyBet;
+        _meter.MultiFactor = factor < 2 ? 1 : factor;
+    }
 
-	public void ShowJackPotWin(long chips, float seconds)
-	{
-		StopAllCoroutines();
-		WinLabel.text = chips.ToString("#,##0");
-		WinEffect.SetActive(true);
-		StartCoroutine(HideWinAfter(seconds));
-	}
+    public void ShowJackPotWin(long chips, float seconds)
+    {
+        StopAllCoroutines();
+        WinLabel.text = chips.ToString("#,##0");
+        WinEffect.SetActive(true);
+        StartCoroutine(HideWinAfter(seconds));
+    }
 
-	System.Collections.IEnumerator HideWinAfter(float seconds)
-	{
-		yield return new WaitForSeconds(seconds);
-		WinEffect.SetActive(false);
-	}
+    System.Collections.IEnumerator HideWinAfter(float seconds)
+    {
+        yield return new WaitForSeconds(seconds);
+        WinEffect.SetActive(false);
+    }
 
-	public void CancelJackPotWinEffect()
-	{
-		StopAllCoroutines();
-		WinEffect.SetActive(false);
-	}
+    public void CancelJackPotWinEffect()
+    {
+        StopAllCoroutines();
+        WinEffect.SetActive(false);
+    }
 
-	void Update()
-	{
-		if (_meter != null)
-		{
-			_meter.Update(Time.deltaTime);
-		}
-	}
+    void Update()
+    {
+        if (_meter != null)
+        {
+            _meter.Update(Time.deltaTime);
+        }
+    }
 }
