@@ -1,8 +1,9 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the store billing: no store and no payment.
 // UnityPurchasing.Initialize calls the listener's OnInitialized at once with a controller whose
-// products are the builder's (OnInitializeFailed with NoProductsAvailable if the builder has none). Every purchase is answered unpaid:
-// OnPurchaseFailed with PaymentDeclined (ProductUnavailable for an id the builder did not add),
-// so ProcessPurchase is never called. Restoring transactions answers false.
+// products are the builder's (OnInitializeFailed with NoProductsAvailable if the builder has
+// none). Every purchase is answered unpaid: OnPurchaseFailed with PaymentDeclined
+// (ProductUnavailable for an id the builder did not add), so ProcessPurchase is never called.
+// Restoring transactions answers false.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,9 +44,7 @@ namespace UnityEngine.Purchasing
 
 	public class PurchaseEventArgs
 	{
-		internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
-
-		public Product purchasedProduct { get; private set; }
+		public Product purchasedProduct { get; }
 	}
 
 	public interface IStoreListener

@@ -23,7 +23,6 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
@@ -43,7 +42,6 @@ namespace UnityEngine
 		{
 			return new Sprite
 			{
-				texture = texture,
 				rect = rect,
 				pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
 			};

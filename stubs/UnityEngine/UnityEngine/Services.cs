@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine's static services: Time, Input (nothing is pressed), Debug (to standard output), Application, Screen, SystemInfo, PlayerPrefs (kept in a
-// file under Application.persistentDataPath), Resources (files under a Resources folder beside
-// the program) and immediate-mode GUI as no-ops.
+// Stand-in for the Unity engine's static services: Time, Input (nothing is pressed), Debug (to
+// standard output), Application, Screen, SystemInfo, PlayerPrefs (kept in a file under
+// Application.persistentDataPath), Resources (files under a Resources folder beside the program)
+// and immediate-mode GUI as no-ops.
 using System;
 using System.Collections.Generic;
 using System.IO;
