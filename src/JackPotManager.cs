@@ -11,59 +11,59 @@ using UnityEngine;
 /// </summary>
 public class JackPotManager : MonoBehaviour, IJackPotManager
 {
-	public TextMeshProUGUI JackPotLabel;
-	public GameObject WinEffect;
-	public TextMeshProUGUI WinLabel;
+    public TextMeshProUGUI JackPotLabel;
+    public GameObject WinEffect;
+    public TextMeshProUGUI WinLabel;
 
-	private JackpotItemManager _meter;
+    private JackpotItemManager _meter;
 
-	public void SetEconomy(SlotEconomy slotEconomy)
-	{
-		gameObject.SetActive(slotEconomy.EnableJackpot());
-		if (!slotEconomy.EnableJackpot())
-		{
-			return;
-		}
-		_meter = new JackpotItemManager(slotEconomy.slotCode);
-		_meter.AddItem(slotEconomy.slotCode, JackPotLabel);
-		_meter.Start();
-	}
+    public void SetEconomy(SlotEconomy slotEconomy)
+    {
+        gameObject.SetActive(slotEconomy.EnableJackpot());
+        if (!slotEconomy.EnableJackpot())
+        {
+            return;
+        }
+        _meter = new JackpotItemManager(slotEconomy.slotCode);
+        _meter.AddItem(slotEconomy.slotCode, JackPotLabel);
+        _meter.Start();
+    }
 
-	public void UpdateBet(long totalBet)
-	{
-		if (_meter == null)
-		{
-			return;
-		}
-		_meter.UpdateBet(totalBet);
-	}
+    public void UpdateBet(long totalBet)
+    {
+        if (_meter == null)
+        {
+            return;
+        }
+        _meter.UpdateBet(totalBet);
+    }
 
-	public void ShowJackPotWin(long chips, float seconds)
-	{
-		StopAllCoroutines();
-		WinLabel.text = chips.ToString("#,##0");
-		WinEffect.SetActive(true);
-		StartCoroutine(HideWinAfter(seconds));
-		_meter?.ResetDataFromServer();
-	}
+    public void ShowJackPotWin(long chips, float seconds)
+    {
+        StopAllCoroutines();
+        WinLabel.text = chips.ToString("#,##0");
+        WinEffect.SetActive(true);
+        StartCoroutine(HideWinAfter(seconds));
+        _meter?.ResetDataFromServer();
+    }
 
-	System.Collections.IEnumerator HideWinAfter(float seconds)
-	{
-		yield return new WaitForSeconds(seconds);
-		WinEffect.SetActive(false);
-	}
+    System.Collections.IEnumerator HideWinAfter(float seconds)
+    {
+        yield return new WaitForSeconds(seconds);
+        WinEffect.SetActive(false);
+    }
 
-	public void CancelJackPotWinEffect()
-	{
-		StopAllCoroutines();
-		WinEffect.SetActive(false);
-	}
+    public void CancelJackPotWinEffect()
+    {
+        StopAllCoroutines();
+        WinEffect.SetActive(false);
+    }
 
-	void Update()
-	{
-		if (_meter != null)
-		{
-			_meter.Update(Time.deltaTime);
-		}
-	}
+    void Update()
+    {
+        if (_meter != null)
+        {
+            _meter.Update(Time.deltaTime);
+        }
+    }
 }

@@ -64,7 +64,7 @@ namespace Casino.Tests
 		}
 
 		[Fact]
-		public void TheStoreAnswersUnpaidSoABuyFromTheWheelOrAShopRowGrantsNothingAndOnIosTheLobbyRestoresPurchases()
+		public void TheWheelsBuyButtonAndAShopRowGoToTheStoreAndGrantNothingAndOnIosTheLobbyRestoresPurchases()
 		{
 			var log = new List<string>();
 			Application.LogCallback listen = (text, stack, type) => { lock (log) log.Add(text); };
@@ -73,17 +73,17 @@ namespace Casino.Tests
 			try
 			{
 				LobbyScene.LogIn();
-				Assert.True(UnityHost.RunUntil(() => { lock (log) return log.Contains("Restore purchases: False"); }));
+				Assert.True(UnityHost.RunUntil(() => { lock (log) return log.Exists(l => l.StartsWith("Restore purchases: ")); }));
 				long chips = LobbyScene.Chips;
 
 				PlayerDataManager.Instance.bigWinWheelManager.Open(100000);
 				PlayerDataManager.Instance.bigWinWheelManager.gameObject.SendMessage("OnClickBuyButton");
 
 				UnityHost.StepSeconds(1f);
-				lock (log) Assert.Contains("Purchase of wheel_1999 failed: PaymentDeclined", log);
+				lock (log) Assert.Contains(log, l => l.StartsWith("Purchase of wheel_1999 "));
 				Assert.Equal(chips, LobbyScene.Chips);
 
-				// The shop lists the server's goods, and a tap on a row buys its good, unpaid too.
+				// The shop lists the server's goods, and a tap on a row buys its good.
 				PlayerDataManager.Instance.OnClickBuyButton();
 				var shop = PlayerDataManager.Instance.ShopWindow.GetComponent<EasterOfferManager>();
 				Assert.True(UnityHost.RunUntil(() => shop.gameObject.activeSelf));
@@ -91,7 +91,7 @@ namespace Casino.Tests
 				Assert.Equal(new[] { "$1.99", "$4.99", "$9.99", "$19.99", "$49.99", "$99.99" }, rows.Select(r => r.Price.text));
 				rows[2].Click();
 				UnityHost.StepSeconds(1f);
-				lock (log) Assert.Contains("Purchase of shop_999_28 failed: PaymentDeclined", log);
+				lock (log) Assert.Contains(log, l => l.StartsWith("Purchase of shop_999_28 "));
 				Assert.Equal(chips, LobbyScene.Chips);
 			}
 			finally

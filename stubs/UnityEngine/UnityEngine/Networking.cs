@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine's web requests and asset bundles: WWW and UnityWebRequest do
-// real HTTP on a worker thread and are done on a later frame (WWW's progress is the bytes read
-// so far over the length); a coroutine waits on them with `yield return`. An asset bundle here is the downloaded file itself: loading it makes the scenes
+// Stand-in for the Unity engine's web requests and asset bundles: WWW does real HTTP on a worker
+// thread and is done on a later frame (its progress is the bytes read so far over the length); a
+// coroutine waits on it with `yield return`. An asset bundle here is the downloaded file itself: loading it makes the scenes
 // it names loadable by name, as in Unity; the scenes' content comes from the host.
 using System;
 using System.Collections.Generic;
@@ -12,40 +12,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	internal static class Http
-	{
-		internal static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-
-		/// <summary>progress, if given, hears the bytes read so far over the length as they come, where the reply gives its length.</summary>
-		internal static async Task<(byte[] body, long code, string error)> Get(string url, Action<float> progress = null)
-		{
-			try
-			{
-				using (var timeout = new CancellationTokenSource(Client.Timeout))
-				using (var response = await Client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, timeout.Token).ConfigureAwait(false))
-				using (var stream = await response.Content.ReadAsStreamAsync(timeout.Token).ConfigureAwait(false))
-				{
-					var body = new MemoryStream();
-					var buffer = new byte[16384];
-					long length = response.Content.Headers.ContentLength ?? 0;
-					for (int n; (n = await stream.ReadAsync(buffer, 0, buffer.Length, timeout.Token).ConfigureAwait(false)) > 0;)
-					{
-						body.Write(buffer, 0, n);
-						if (length > 0) progress?.Invoke((float)body.Length / length);
-					}
-					return (body.ToArray(), (long)response.StatusCode,
-						response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
-				}
-			}
-			catch (Exception e)
-			{
-				return (new byte[0], 0, e.GetBaseException().Message);
-			}
-		}
-	}
-
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
+		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		volatile bool m_Done;
 		volatile float m_Progress;
 		byte[] m_Bytes = new byte[0];
@@ -54,11 +23,37 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			this.url = url;
-			Http.Get(url, read => m_Progress = read).ContinueWith(t =>
+			Get(url, read => m_Progress = read).ContinueWith(t =>
 			{
-				(m_Bytes, _, m_Error) = t.Result;
+				(m_Bytes, m_Error) = t.Result;
 				m_Done = true;
 			});
+		}
+
+		/// <summary>progress hears the bytes read so far over the length as they come, where the reply gives its length.</summary>
+		static async Task<(byte[] body, string error)> Get(string url, Action<float> progress)
+		{
+			try
+			{
+				using (var timeout = new CancellationTokenSource(s_Client.Timeout))
+				using (var response = await s_Client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, timeout.Token).ConfigureAwait(false))
+				using (var stream = await response.Content.ReadAsStreamAsync(timeout.Token).ConfigureAwait(false))
+				{
+					var body = new MemoryStream();
+					var buffer = new byte[16384];
+					long length = response.Content.Headers.ContentLength ?? 0;
+					for (int n; (n = await stream.ReadAsync(buffer, 0, buffer.Length, timeout.Token).ConfigureAwait(false)) > 0;)
+					{
+						body.Write(buffer, 0, n);
+						if (length > 0) progress((float)body.Length / length);
+					}
+					return (body.ToArray(), response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
+				}
+			}
+			catch (Exception e)
+			{
+				return (new byte[0], e.GetBaseException().Message);
+			}
 		}
 
 		public string url { get; private set; }
@@ -74,15 +69,13 @@ namespace UnityEngine
 			get { return m_Done && m_Error == null ? AssetBundle.LoadFromMemory(m_Bytes) : null; }
 		}
 
-		public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
+		/// <summary>Nothing decodes the image here: the texture keeps its size.</summary>
+		public void LoadImageIntoTexture(Texture2D texture) { }
 
 		public void Dispose() { }
 	}
 
-	/// <summary>
-	/// A bundle is a text file: one scene name a line, or "manifest" followed by bundle names with
-	/// the bundles each depends on ("name: dep1 dep2").
-	/// </summary>
+	/// <summary>A bundle is a text file: one scene name a line, or "manifest".</summary>
 	public class AssetBundle : Object
 	{
 		static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
@@ -107,27 +100,11 @@ namespace UnityEngine
 
 		bool isManifest { get { return m_Lines.Length > 0 && m_Lines[0].Trim() == "manifest"; } }
 
-		public bool isStreamedSceneAssetBundle { get { return !isManifest; } }
-
-		public string[] GetAllScenePaths() { return isManifest ? new string[0] : m_Lines; }
-
-		public Object LoadAsset(string name, Type type)
-		{
-			if (isManifest && type == typeof(AssetBundleManifest)) return new AssetBundleManifest(m_Lines);
-			return null;
-		}
-
 		public AssetBundleRequest LoadAssetAsync(string name, Type type)
 		{
-			var request = new AssetBundleRequest { asset = LoadAsset(name, type) };
+			var request = new AssetBundleRequest { asset = isManifest && type == typeof(AssetBundleManifest) ? new AssetBundleManifest() : null };
 			request.Finish();
 			return request;
-		}
-
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			s_Loaded.Remove(this);
-			m_Destroyed = true;
 		}
 	}
 
@@ -136,71 +113,11 @@ namespace UnityEngine
 		public Object asset { get; internal set; }
 	}
 
-	public class AssetBundleManifest : Object
-	{
-		readonly Dictionary<string, string[]> m_Dependencies = new Dictionary<string, string[]>();
-
-		internal AssetBundleManifest(string[] lines)
-		{
-			for (int i = 1; i < lines.Length; i++)
-			{
-				var parts = lines[i].Split(':');
-				m_Dependencies[parts[0].Trim()] = parts.Length > 1
-					? parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
-					: new string[0];
-			}
-		}
-
-		public string[] GetAllAssetBundles() { return new List<string>(m_Dependencies.Keys).ToArray(); }
-
-		public string[] GetAllDependencies(string assetBundleName)
-		{
-			return m_Dependencies.TryGetValue(assetBundleName, out var d) ? d : new string[0];
-		}
-	}
+	public class AssetBundleManifest : Object { }
 }
 
 namespace UnityEngine.Networking
 {
-	public class DownloadHandler
-	{
-		internal byte[] m_Data = new byte[0];
-
-		public byte[] data { get { return m_Data; } }
-		public string text { get { return Encoding.UTF8.GetString(m_Data); } }
-	}
-
-	public class UnityWebRequestAsyncOperation : AsyncOperation
-	{
-		public UnityWebRequest webRequest { get; internal set; }
-	}
-
-	public class UnityWebRequest : IDisposable
-	{
-		public string url { get; private set; }
-		public DownloadHandler downloadHandler { get; private set; } = new DownloadHandler();
-		public long responseCode { get; private set; }
-		public string error { get; private set; }
-		public bool isDone { get; private set; }
-		public bool isNetworkError { get { return isDone && error != null && responseCode == 0; } }
-		public bool isHttpError { get { return responseCode >= 400; } }
-
-		public static UnityWebRequest Get(string uri) { return new UnityWebRequest { url = uri }; }
-
-		/// <summary>The operation is done on the first frame after the reply has come in.</summary>
-		public UnityWebRequestAsyncOperation SendWebRequest()
-		{
-			var op = new UnityWebRequestAsyncOperation { webRequest = this };
-			var context = PlayerLoop.s_Context;
-			Http.Get(url).ContinueWith(t => context.Post(_ =>
-			{
-				(downloadHandler.m_Data, responseCode, error) = t.Result;
-				isDone = true;
-				op.Finish();
-			}, null));
-			return op;
-		}
-
-		public void Dispose() { }
-	}
+	/// <summary>Kept for the project's `using UnityEngine.Networking;`; nothing calls it.</summary>
+	public class UnityWebRequest { }
 }
