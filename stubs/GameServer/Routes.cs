@@ -20,6 +20,11 @@ namespace GameServer
 		/// <summary>How far the tournaments' clock runs ahead of this machine's: a test moves it on to end a tournament.</summary>
 		public TimeSpan TournamentClock { get; set; }
 
+		/// <summary>Where the tournaments' clock stands still, if set, in place of this machine's time: the tests stop it inside a period, so that no period ends during their run unless TournamentClock moves it on.</summary>
+		public DateTime? TournamentTime { get; set; }
+
+		DateTime TournamentNow() { return (TournamentTime ?? DateTime.UtcNow) + TournamentClock; }
+
 		public Server()
 		{
 			for (int i = 0; i < Economy.Slots.GetLength(0); i++)
@@ -70,7 +75,11 @@ namespace GameServer
 				case "user.awardHandler.getUserHourlyAward": return HourlyAward(player);
 				case "user.awardHandler.getUserAdsAward": return Award(player, 1000L + 100L * player.Level);
 				case "user.awardHandler.getUserRatingAward": return RatingAward(player);
-				case "user.purchaseHandler.listFestivalShop": return Reply(new JObject { ["deal"] = Economy.Shop(player) });
+				case "user.purchaseHandler.listFestivalShop":
+					return Reply(new JObject { ["deal"] = Economy.Shop(player, "festival_199", "festival_499", "festival_999", "festival_1999", "festival_4999", "festival_9999") });
+				case "user.purchaseHandler.listShopGoods":
+					return Reply(new JObject { ["deal"] = Economy.Shop(player, "shop_199_4", "shop_499_12", "shop_999_28", "shop_1999_120", "shop_4999_400", "shop_9999_1000") });
+				case "user.purchaseHandler.listTimelyOfferV2": return Reply(new JObject { ["deal"] = Economy.Shop(player, "deal_299", "deal_999", "deal_2999") });
 				case "slot.slotHandler.getAllJackPotBonus":
 					return Reply(new JObject { ["result"] = new JArray(jackpots.Values.Select(j => j.Result())) });
 				case "slot.slotHandler.getJackpotBonus": return JackpotBonus(msg);
@@ -226,7 +235,7 @@ namespace GameServer
 			}
 			string code = Economy.Slots[slot, 0];
 			int group = Economy.GroupOf((long?)msg["betLevel"] ?? 0);
-			var now = DateTime.UtcNow + TournamentClock;
+			var now = TournamentNow();
 			var start = new DateTime(now.Ticks - now.Ticks % TimeSpan.FromMinutes(10).Ticks, DateTimeKind.Utc);
 			string id = code + "-" + group + "-" + start.ToString("yyyyMMddHHmm");
 			if (!tournaments.TryGetValue(id, out var tournament))
@@ -234,7 +243,7 @@ namespace GameServer
 				tournaments[id] = tournament = new Tournament
 				{
 					Id = id, SlotId = code, GroupId = group, Start = start, End = start.AddMinutes(10), TotalPrize = Economy.GroupBets[group - 1] * 100,
-					Now = () => DateTime.UtcNow + TournamentClock,
+					Now = TournamentNow,
 				};
 			}
 			if (!tournament.Entries.ContainsKey(player))

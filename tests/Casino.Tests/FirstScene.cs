@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 using AssetBundles;
 using Assets.Casino.Scripts.Common;
@@ -14,12 +13,15 @@ namespace Casino.Tests
 	/// <summary>The first scene as the start example builds it, pointed at the game-server stand-in or at a closed port.</summary>
 	static class FirstScene
 	{
+		/// <summary>Where the tests' servers stop the tournaments' clock: five minutes into a period, so that a run crosses no period's end.</summary>
+		public static readonly DateTime TournamentTime = DateTime.UtcNow.Date.AddMinutes(5);
+
 		/// <summary>The game-server stand-in on a free port of this machine, shared by the tests that log in.</summary>
 		public static readonly GameServer.Server Server = StartServer();
 
 		static GameServer.Server StartServer()
 		{
-			var server = new GameServer.Server();
+			var server = new GameServer.Server { TournamentTime = FirstScene.TournamentTime };
 			server.Start();
 			return server;
 		}
@@ -47,8 +49,6 @@ namespace Casino.Tests
 		{
 			foreach (var field in typeof(AssetBundleManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			{
-				if (field.GetValue(null) is Dictionary<string, LoadedAssetBundle> loaded)
-					foreach (var bundle in loaded.Values) bundle.m_AssetBundle.Unload(false);
 				(field.GetValue(null) as IDictionary)?.Clear();
 				(field.GetValue(null) as IList)?.Clear();
 			}

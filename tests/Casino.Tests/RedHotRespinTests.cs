@@ -48,6 +48,23 @@ namespace Casino.Tests
 		}
 
 		[Fact]
+		public void AStopPressedDuringAnAutoSpinThatBringsARespinEndsTheAutoSpinAfterTheRespin()
+		{
+			var machine = SlotScene.Enter<RedHotRespin>("REDHOTRESPIN");
+			SlotScene.NextSpin("REDHOTRESPIN", RespinSpin);
+			var spinButton = SlotScene.SpinButton;
+			UnityHost.PointerDown(spinButton);
+			Assert.True(UnityHost.RunUntil(() => machine.IsInState("AutoSpin")));
+			UnityHost.PointerUp(spinButton);
+
+			UnityHost.Click(GameObject.Find("Canvas/Bot/BtnAutoSpin"));
+
+			Assert.True(UnityHost.RunUntil(() => machine.IsInState("Idle"), 60f));
+			Assert.Equal(1, SlotScene.SpinRequests);
+			Assert.Equal("1200", SlotScene.WinText);
+		}
+
+		[Fact]
 		public void RedHotRespinRespinsTheOuterReelsAndHoldsTheMiddleOne()
 		{
 			var machine = SlotScene.Enter<RedHotRespin>("REDHOTRESPIN");
