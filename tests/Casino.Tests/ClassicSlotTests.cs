@@ -13,8 +13,7 @@ namespace Casino.Tests
 		[Fact]
 		public void DoubleDiamondStopsOnTheRepliedReelsPaysTheWinAutoSpinsAndWantsCredit()
 		{
-			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
-				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var machine = SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
 			long chips = SlotScene.Chips;
 			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
 				[""blank"",""bar2"",""blank"",""red7"",""blank""], [""blank"",""bar3"",""blank"",""red7"",""blank""]],
@@ -37,8 +36,7 @@ namespace Casino.Tests
 		[Fact]
 		public void ALosingSpinThatLevelsUpShowsTheLevelBonusInThePlayerBar()
 		{
-			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
-				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var machine = SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
 			long chips = SlotScene.Chips;
 			for (int i = 0; i < 4; i++) UnityHost.Click(GameObject.Find("Canvas/Bot/BetPlusBtn"));
 			SlotScene.NextSpin("DOUBLEDIAMONDS", @"{matrix: [[""blank"",""bar1"",""blank"",""red7"",""blank""],
@@ -54,8 +52,7 @@ namespace Casino.Tests
 		[Fact]
 		public void TheJackpotPanelShowsTheServersJackpotAndReadsItAgainWhenAWinRestartsIt()
 		{
-			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8,
-				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var machine = SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
 			var panel = GameObject.Find("Canvas/JackPotPanel").GetComponent<JackPotManager>();
 			System.Func<long> meter = () => long.Parse("0" + panel.JackPotLabel.text.Replace(",", ""));
 			Assert.True(UnityHost.RunUntil(() => meter() >= 5000000));
@@ -85,8 +82,7 @@ namespace Casino.Tests
 		[InlineData("FUFUFU", "r7", (int)FuFuFuItemType.WRIT_R7, (int)FuFuFuItemType.WRIT_BLANK)]
 		public void ClassicGameStopsOnTheRepliedReels(string slotId, string symbol, int symbolId, int blank)
 		{
-			var machine = SlotScene.Enter<DoubleDiamond, SlotTile>(slotId, blank + 1,
-				m => Player.Scenes.Add<UnityEngine.UI.Image>(m.cellItemPrefab.transform, "Shape"));
+			var machine = SlotScene.Enter<DoubleDiamond>(slotId);
 			long chips = SlotScene.Chips;
 			string reel = "[\"~~\",\"" + symbol + "\",\"" + symbol + "\",\"" + symbol + "\",\"blank\"]";
 			SlotScene.NextSpin(slotId, "{matrix: [" + reel + "," + reel + "," + reel + "], wins: [{odd: 40, line: [0, 0, 0]}], fchips: 12000}");

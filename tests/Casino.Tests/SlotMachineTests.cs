@@ -11,7 +11,7 @@ namespace Casino.Tests
 		{
 			UnityHost.Reset();
 			DoubleDiamond machine = null;
-			UnityHost.Build(() => machine = SlotScene.Content<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8));
+			UnityHost.Build(() => machine = Player.Scenes.Slot<DoubleDiamond, SlotTile>("DOUBLEDIAMONDS", 8));
 			GameDefines.CurGameType = Globals.Instance.GetGameTypeBySlotID("WILDREDSEVENS");
 			Globals.Instance.InitGlobalsByGameType(GameDefines.CurGameType);
 			machine.totalLine = GameDefines.MaxLineNum;

@@ -217,6 +217,7 @@ namespace UnityEngine
 			try
 			{
 				Time.Advance(deltaTime);
+				Input.BeginFrame();
 				if (s_PendingScene != null)
 				{
 					var name = s_PendingScene;

@@ -35,9 +35,26 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Previous = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Current = new HashSet<KeyCode>();
+
+		internal static void SetKey(KeyCode key, bool down)
+		{
+			if (down) s_Held.Add(key); else s_Held.Remove(key);
+		}
+
+		internal static void BeginFrame()
+		{
+			s_Previous.Clear();
+			s_Previous.UnionWith(s_Current);
+			s_Current.Clear();
+			s_Current.UnionWith(s_Held);
+		}
+
+		public static bool GetKey(KeyCode key) { return s_Current.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return s_Current.Contains(key) && !s_Previous.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return !s_Current.Contains(key) && s_Previous.Contains(key); }
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }

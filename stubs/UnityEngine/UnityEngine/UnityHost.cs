@@ -1,7 +1,7 @@
 // Stand-in for the Unity player itself: the host API with which a program or a test plays the
 // engine's part. It registers each scene's content, loads the first scene, and runs frames in
 // real time or steps them on simulated time, with the main-thread SynchronizationContext drained
-// each frame. It also stands in for the player's input: pointer presses and clicks.
+// each frame. It also stands in for the player's input: keys, pointer presses and clicks.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -89,6 +89,8 @@ namespace UnityEngine
 			PlayerLoop.Reset();
 			PlayerPrefs.Reload();
 		}
+
+		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 
 		public static void PointerDown(GameObject target) { Pointer(target, EventTriggerType.PointerDown); }
 
