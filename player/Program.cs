@@ -8,8 +8,9 @@ namespace Player
 {
 	/// <summary>
 	/// The start example: it plays the host's part that Unity's player plays on a phone. It points
-	/// the game at a gateway, an asset-bundle folder and the Facebook profiles on this machine
-	/// (--gateway, --assets, --graph, or CASINO_GATEWAY, CASINO_ASSETS, CASINO_GRAPH), loads the first
+	/// the game at a gateway, an asset-bundle folder, the Facebook profiles and the pay tables on this
+	/// machine (--gateway, --assets, --graph, --playtable, or CASINO_GATEWAY, CASINO_ASSETS,
+	/// CASINO_GRAPH, CASINO_PLAYTABLE), loads the first
 	/// scene and runs frames. A line typed as
 	/// "&lt;object&gt; &lt;method&gt;" sends that message to the object, as a button's click would;
 	/// "press &lt;object&gt;" and "release &lt;object&gt;" put a finger on it and lift it (its
@@ -26,16 +27,19 @@ namespace Player
 			string gateway = Environment.GetEnvironmentVariable("CASINO_GATEWAY") ?? "http://127.0.0.1:5001/gateway";
 			string assets = Environment.GetEnvironmentVariable("CASINO_ASSETS") ?? "http://127.0.0.1:5001/assetbundle/";
 			string graph = Environment.GetEnvironmentVariable("CASINO_GRAPH") ?? "http://127.0.0.1:5001/graph/";
+			string playTable = Environment.GetEnvironmentVariable("CASINO_PLAYTABLE") ?? "http://127.0.0.1:5001/playtable/";
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--gateway") gateway = args[i + 1];
 				if (args[i] == "--assets") assets = args[i + 1];
 				if (args[i] == "--graph") graph = args[i + 1];
+				if (args[i] == "--playtable") playTable = args[i + 1];
 			}
 			AppClient.HttpGatewayEndpoint = gateway;
 			AppClient.AssetBundleURI = assets;
 			AppClient.FacebookProfileApi = graph + "{0}?access_token={1}";
 			AppClient.FacebookProfilePicApi = graph + "{0}/picture?type=small";
+			AppClient.PlayTableURI = playTable;
 			Console.WriteLine("[player] gateway " + gateway + "; type \"<object> <method>\", \"press <object>\", \"release <object>\", \"key <KeyCode>\" or \"quit\"");
 
 			var lines = new ConcurrentQueue<string>();

@@ -79,7 +79,7 @@ namespace Player
 			var challenge = Add<ChallengeManager>(canvas, "challenge");
 			challenge.winPanel.SetActive(false);
 			challenge.descriptionPanel.SetActive(false);
-			var info = Add<RectTransform>(Add<RectTransform>(null, "PopupCanvas"), "InfoPanel");
+			var info = Add<PlayTableManager>(Add<RectTransform>(null, "PopupCanvas"), "InfoPanel");
 			Add<Button>(Add<RectTransform>(info, "Window"), "BtnClose");
 			info.gameObject.SetActive(false);
 

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the HTTP gateway (GET /gateway?deviceId=), the slots' asset
-// bundles (GET /assetbundle/<name>), the players' Facebook profiles in place of Facebook's Graph
-// API (GET /graph/<facebookId>) and the WebSocket that the client's PomeloClient speaks, all on one
+// bundles (GET /assetbundle/<name>), their pay table pictures, blank (GET /playtable/<slotId>.png),
+// the players' Facebook profiles in place of Facebook's Graph API (GET /graph/<facebookId>) and the WebSocket that the client's PomeloClient speaks, all on one
 // 127.0.0.1 port. A request is one text message: 4 bytes of request id (big-endian), 1 byte of
 // route length, the route, then the JSON body, the header bytes carried as characters 0-255; the
 // reply is {"id": id, "body": {...}}.
@@ -32,6 +32,9 @@ namespace GameServer
 
 		/// <summary>Where the Facebook profiles of the players are read: the folder of Facebook's Graph API, which the client appends an id to.</summary>
 		public string GraphUrl { get { return "http://127.0.0.1:" + Port + "/graph/"; } }
+
+		/// <summary>The folder of the slots' pay table pictures, which the client appends a SlotID and ".png" to.</summary>
+		public string PlayTableUrl { get { return "http://127.0.0.1:" + Port + "/playtable/"; } }
 
 		/// <summary>Gets a line per request; null keeps the server quiet.</summary>
 		public Action<string> Log { get; set; }
@@ -118,6 +121,12 @@ namespace GameServer
 					var bytes = Encoding.UTF8.GetBytes(profile.ToString(Formatting.None));
 					response.ContentType = "application/json";
 					response.OutputStream.Write(bytes, 0, bytes.Length);
+				}
+				else if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.StartsWith("/playtable/"))
+				{
+					// A pay table picture: blank, the art not being in the tree.
+					Log?.Invoke("GET " + context.Request.Url.AbsolutePath);
+					response.ContentType = "image/png";
 				}
 				else
 				{

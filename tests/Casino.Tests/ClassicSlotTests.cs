@@ -34,6 +34,20 @@ namespace Casino.Tests
 		}
 
 		[Fact]
+		public void ThePayTableOpensWithTheSlotsPictureAndCloses()
+		{
+			SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
+			var payTable = GameObject.Find("PopupCanvas").transform.Find("InfoPanel").GetComponent<PlayTableManager>();
+
+			UnityHost.Click(GameObject.Find("Canvas/Bot/BetInfoBtn"));
+			Assert.True(payTable.gameObject.activeSelf);
+			Assert.True(UnityHost.RunUntil(() => payTable.PlayTableImage.sprite != null));
+
+			UnityHost.Click(GameObject.Find("PopupCanvas/InfoPanel/Window/BtnClose"));
+			Assert.False(payTable.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void ALosingSpinThatLevelsUpShowsTheLevelBonusInThePlayerBar()
 		{
 			var machine = SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");

@@ -29,6 +29,7 @@ namespace Casino.Tests
 			// The guest of a device of its own, so that no level-up or challenge award that earlier
 			// tests' spins earned falls in this test's spins.
 			FirstScene.Build(FirstScene.Server.GatewayUrl, assets: FirstScene.Server.AssetBundleUrl);
+			Assets.Casino.Scripts.Common.AppClient.PlayTableURI = FirstScene.Server.PlayTableUrl;
 			UserController.Instance.DeviceId = Guid.NewGuid().ToString("N");
 			GameObject.Find("Login").SendMessage("OnClickGuestLoginButton");
 			if (!UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby" && GameObject.Find("Lobby").GetComponent<LobbySceneManager>().hasGetDailyAwards))
