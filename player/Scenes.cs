@@ -157,24 +157,16 @@ namespace Player
 			data.dailyAwardManager.FlyEffect = FlyEffect(data);
 		}
 
-		/// <summary>The scenes of the lobby's map (LobbySceneManager.InitGameTypeMap), in its order: a tile prefab each, named after its scene.</summary>
-		static readonly string[] Games =
-		{
-			"DoubleDiamond", "DoubleGold", "TripleDiamond", "TripleRedHotSeven", "WildRedSeven", "RedWhiteBlue", "RedHotRespin",
-			"FiveTimeMadness", "FiveTimeRespin", "DavinciDiamond3", "QuickHit", "LightningLink", "FuFuFu", "LightningLinkBigWheel",
-			"TripleRedHotSevensFreespin", "FiveXSliding", "RapidFireSevens", "FrozenLand", "QuickHitMegaDiamond", "Thor", "TopDollar",
-			"DoubleGoldJackPot", "FireRoll",
-		};
-
 		/// <summary>
 		/// The Lobby scene: LobbySceneManager with the objects it reads, the leaderboard hidden until
-		/// its button, and a tile prefab for each game of its map, the tile's lock and download marks
+		/// its button, and a tile prefab for each game of its map (SlotScenes, in the map's order), named
+		/// after its scene, the tile's lock and download marks
 		/// hidden as a finished scene has them, with a jackpot displayer.
 		/// </summary>
 		public static void BuildLobby()
 		{
 			var lobby = new GameObject("Lobby").AddComponent<LobbySceneManager>();
-			lobby.GameTypeItemPrfbArray = Games.Select(Tile).ToArray();
+			lobby.GameTypeItemPrfbArray = SlotScenes.Select(slot => Tile(slot.scene)).ToArray();
 			Fill(lobby);
 			lobby.RankWindow.SetActive(false);
 		}

@@ -18,7 +18,8 @@ namespace Player
 	public static partial class Scenes
 	{
 		/// <summary>
-		/// Each scene of the lobby's map with the machine that plays it, its tile, its symbol count
+		/// Each scene of the lobby's map, in its order (LobbySceneManager.InitGameTypeMap, which
+		/// indexes the lobby's tile prefabs), with the machine that plays it, its tile, its symbol count
 		/// and its SlotID, the Globals key that the server's slot economy gives the scene. The
 		/// classic games are DoubleDiamond by SlotID; FiveTimeRespin is RedHotRespin.
 		/// </summary>
