@@ -89,6 +89,11 @@ namespace GameServer
 			return Vips[VipIndex(points)].dailyBonus;
 		}
 
+		/// <summary>The product ids (those of the client's store) of the shop, the festival shop and the timely offer.</summary>
+		public static readonly string[] ShopGoods = { "shop_199_4", "shop_499_12", "shop_999_28", "shop_1999_120", "shop_4999_400", "shop_9999_1000" };
+		public static readonly string[] FestivalGoods = { "festival_199", "festival_499", "festival_999", "festival_1999", "festival_4999", "festival_9999" };
+		public static readonly string[] DealGoods = { "deal_299", "deal_999", "deal_2999" };
+
 		/// <summary>A shop of the goods of the given product ids (those of the client's store), each priced by the id's first number in cents.</summary>
 		public static JObject Shop(Player player, params string[] ids)
 		{

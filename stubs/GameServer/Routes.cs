@@ -1,7 +1,8 @@
 // Stand-in for the game's server: the routes the client calls, each answered from the request and
 // the socket's player record. Code 200 is success; 1001 answers an unknown token, 10004 a
-// tournament the player is not in; a refusal is code 500 with a message, which the client shows
-// as a general error.
+// tournament the player is not in, 6003 a store transaction credited before, 6004 a product that
+// the route's shop does not sell; a refusal is code 500 with a message, which the client shows as
+// a general error.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +16,7 @@ namespace GameServer
 		readonly Dictionary<string, Jackpot> jackpots = new Dictionary<string, Jackpot>();
 		readonly Dictionary<string, Tournament> tournaments = new Dictionary<string, Tournament>();
 		readonly Dictionary<string, Queue<JObject>> nextSpins = new Dictionary<string, Queue<JObject>>();
+		readonly HashSet<string> creditedTransactions = new HashSet<string>();
 		readonly Random random = new Random();
 
 		/// <summary>How far the tournaments' clock runs ahead of this machine's: a test moves it on to end a tournament.</summary>
@@ -75,11 +77,13 @@ namespace GameServer
 				case "user.awardHandler.getUserHourlyAward": return HourlyAward(player);
 				case "user.awardHandler.getUserAdsAward": return Award(player, 1000L + 100L * player.Level);
 				case "user.awardHandler.getUserRatingAward": return RatingAward(player);
-				case "user.purchaseHandler.listFestivalShop":
-					return Reply(new JObject { ["deal"] = Economy.Shop(player, "festival_199", "festival_499", "festival_999", "festival_1999", "festival_4999", "festival_9999") });
-				case "user.purchaseHandler.listShopGoods":
-					return Reply(new JObject { ["deal"] = Economy.Shop(player, "shop_199_4", "shop_499_12", "shop_999_28", "shop_1999_120", "shop_4999_400", "shop_9999_1000") });
-				case "user.purchaseHandler.listTimelyOfferV2": return Reply(new JObject { ["deal"] = Economy.Shop(player, "deal_299", "deal_999", "deal_2999") });
+				case "user.purchaseHandler.listFestivalShop": return Reply(new JObject { ["deal"] = Economy.Shop(player, Economy.FestivalGoods) });
+				case "user.purchaseHandler.listShopGoods": return Reply(new JObject { ["deal"] = Economy.Shop(player, Economy.ShopGoods) });
+				case "user.purchaseHandler.listTimelyOfferV2": return Reply(new JObject { ["deal"] = Economy.Shop(player, Economy.DealGoods) });
+				case "user.purchaseHandler.purchase": return Purchase(player, msg, Economy.ShopGoods);
+				case "user.purchaseHandler.festivalPurchase": return Purchase(player, msg, Economy.FestivalGoods);
+				case "user.purchaseHandler.timelyOfferV2": return Purchase(player, msg, Economy.DealGoods);
+				case "user.purchaseHandler.bigWinPurchase": return Purchase(player, msg, null);
 				case "slot.slotHandler.getAllJackPotBonus":
 					return Reply(new JObject { ["result"] = new JArray(jackpots.Values.Select(j => j.Result())) });
 				case "slot.slotHandler.getJackpotBonus": return JackpotBonus(msg);
@@ -185,6 +189,58 @@ namespace GameServer
 		{
 			player.Chips += chips;
 			return Reply(new JObject { ["awardChips"] = chips, ["user"] = player.User() });
+		}
+
+		/// <summary>
+		/// Credits a paid good once per store transaction. The receipt's payload names the product:
+		/// one of the route's goods, or with no goods the big-win wheel's, whose spin pays a random
+		/// slice's multiplier times the wheel's default win.
+		/// </summary>
+		JObject Purchase(Player player, JObject msg, string[] goods)
+		{
+			string transactionId = Text(msg, "transactionId");
+			if (transactionId.Length == 0)
+			{
+				return Fail("purchase needs a transactionId");
+			}
+			if (creditedTransactions.Contains(transactionId))
+			{
+				return new JObject { ["code"] = 6003 };
+			}
+			string productId = (string)JObject.Parse(Text(msg, "receiptToken"))["productId"] ?? "";
+			JObject result;
+			long vipPoint;
+			double price;
+			if (goods == null)
+			{
+				var bigWinWheel = Economy.Get()["bigWinWheel"];
+				var pricing = bigWinWheel["pricing"];
+				if (productId != (string)pricing["goodId"])
+				{
+					return new JObject { ["code"] = 6004 };
+				}
+				var slices = (JArray)bigWinWheel["wheel"];
+				var slice = slices[random.Next(slices.Count)];
+				price = (double)pricing["price"];
+				vipPoint = (long)pricing["vipPoint"];
+				result = new JObject { ["slice"] = slice, ["spent"] = price, ["chips"] = (long)pricing["defaultWinChips"] * (long)slice["multiplier"] };
+			}
+			else
+			{
+				var good = Economy.Shop(player, goods)["shopGoods"].FirstOrDefault(g => (string)g["id"] == productId);
+				if (good == null)
+				{
+					return new JObject { ["code"] = 6004 };
+				}
+				price = (double)good["price"];
+				vipPoint = (long)good["vipPoint"];
+				result = new JObject { ["id"] = productId, ["chips"] = good["chips"], ["price"] = price, ["vipPoint"] = vipPoint };
+			}
+			creditedTransactions.Add(transactionId);
+			player.Chips += (long)result["chips"];
+			player.Vip += (int)vipPoint;
+			player.Spent += price;
+			return Reply(new JObject { ["result"] = result, ["user"] = player.User() });
 		}
 
 		JObject JackpotBonus(JObject msg)

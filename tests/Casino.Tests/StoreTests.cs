@@ -5,12 +5,15 @@ using System.Linq;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
+using Assets.Casino.Scripts.Model;
+using Assets.Casino.Scripts.PomeloClient;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Casino.Tests
 {
-	/// <summary>Rating the app and the store: the rating dialog and its award, purchases through the billing stand-in.</summary>
+	/// <summary>Rating the app and the store: the rating dialog and its award, purchases through the billing stand-in and the game-server stand-in.</summary>
 	public class StoreTests
 	{
 		[Fact]
@@ -99,6 +102,86 @@ namespace Casino.Tests
 				AppClient.StoreType = AppClient.googleplay;
 				Application.logMessageReceived -= listen;
 			}
+		}
+
+		/// <summary>The chips of the shop's first good (199 cents) in the server stand-in's catalogue.</summary>
+		const long ShopGoodChips = 398000;
+
+		/// <summary>Opens the shop with the bar's buy button and taps its first row; the store answers paid.</summary>
+		static void BuyFromTheShop(Action beforeTheTap = null)
+		{
+			PlayerDataManager.Instance.OnClickBuyButton();
+			var shop = PlayerDataManager.Instance.ShopWindow.GetComponent<EasterOfferManager>();
+			Assert.True(UnityHost.RunUntil(() => shop.gameObject.activeSelf));
+			beforeTheTap?.Invoke();
+			UnityPurchasing.PayNextPurchase();
+			shop.ShopItemGrid.GetComponentsInChildren<ShopItem>()[0].Click();
+		}
+
+		static void GoToTheLobby()
+		{
+			SceneManager.Instance.EnterSceneAsync("Lobby");
+			Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby"));
+		}
+
+		[Fact]
+		public void APaidBuyFromASlotsShopIsCreditedOnceThoughItsReceiptIsSentAgain()
+		{
+			SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
+			long chips = SlotScene.Chips;
+
+			BuyFromTheShop();
+
+			Assert.True(UnityHost.RunUntil(() => SlotScene.Chips == chips + ShopGoodChips));
+			Assert.True(PlayerDataManager.Instance.PurchasePopup.activeSelf);
+			Assert.Equal("+398,000", PlayerDataManager.Instance.PurchasePopupText.text);
+			Assert.True(UnityHost.RunUntil(() => LobbyScene.ChipsText == (chips + ShopGoodChips).ToString("#,##0")));
+			Assert.Null(Storage.Instance.GetTransaction());
+
+			// An answer lost on its way back leaves the credited transaction incomplete, so the next lobby visit sends its receipt again.
+			var transactions = JsonHelper.DeserializeObject<Transactions>(Storage.Instance.Get("TransactionKey"));
+			transactions.transactionList[0].complete = false;
+			Storage.Instance.Save("TransactionKey", JsonHelper.SerializeObject(transactions));
+			GoToTheLobby();
+			Assert.True(UnityHost.RunUntil(() => Storage.Instance.GetTransaction() == null));
+			UnityHost.StepSeconds(1f);
+			Assert.Equal(chips + ShopGoodChips, SlotScene.Chips);
+		}
+
+		[Fact]
+		public void APaidBuyWhoseAnswerNeverCameStaysStoredAndIsCreditedAtTheNextLobbyVisit()
+		{
+			SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
+			long chips = SlotScene.Chips;
+
+			BuyFromTheShop(() => PomeloConnector.Instance.Disconnect());
+
+			UnityHost.StepSeconds(1f);
+			Assert.Equal(chips, SlotScene.Chips);
+			Assert.NotNull(Storage.Instance.GetTransaction());
+			Assert.True(UnityHost.RunUntil(() => PomeloConnector.Instance.IsConnected() && !MessageboxManager.Instance.isReconnect));
+			GoToTheLobby();
+			Assert.True(UnityHost.RunUntil(() => SlotScene.Chips == chips + ShopGoodChips));
+			Assert.Null(Storage.Instance.GetTransaction());
+		}
+
+		[Fact]
+		public void APaidBigWinWheelCreditsTheChipsOfTheSliceItStopsOn()
+		{
+			var lobby = LobbyScene.LogIn();
+			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
+			long chips = LobbyScene.Chips;
+			var wheel = PlayerDataManager.Instance.bigWinWheelManager;
+			wheel.Open(100000);
+
+			UnityPurchasing.PayNextPurchase();
+			wheel.gameObject.SendMessage("OnClickBuyButton");
+
+			Assert.True(UnityHost.RunUntil(() => LobbyScene.Chips != chips));
+			var pricing = EconomyController.Instance.Economy.bigWinWheel;
+			Assert.Contains(LobbyScene.Chips - chips, pricing.wheel.Select(slice => slice.multiplier * pricing.pricing.defaultWinChips));
+			Assert.Equal("+" + (LobbyScene.Chips - chips).ToString("#,##0"), PlayerDataManager.Instance.PurchasePopupText.text);
+			Assert.Null(Storage.Instance.GetTransaction());
 		}
 	}
 }

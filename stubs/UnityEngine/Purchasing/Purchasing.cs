@@ -2,11 +2,14 @@
 // UnityPurchasing.Initialize calls the listener's OnInitialized at once with a controller whose
 // products are the builder's (OnInitializeFailed with NoProductsAvailable if the builder has
 // none). Every purchase is answered unpaid: OnPurchaseFailed with PaymentDeclined
-// (ProductUnavailable for an id the builder did not add), so ProcessPurchase is never called.
-// Restoring transactions answers false.
+// (ProductUnavailable for an id the builder did not add). Only a test's call of PayNextPurchase
+// has the next purchase paid: ProcessPurchase gets the product with a receipt of a transaction of
+// its own, whose payload names the product. Restoring transactions answers false.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
@@ -30,6 +33,9 @@ namespace UnityEngine.Purchasing
 		internal Product(ProductDefinition definition) { this.definition = definition; }
 
 		public ProductDefinition definition { get; private set; }
+
+		/// <summary>The last paid purchase's receipt: {"Store", "TransactionID", "Payload"}.</summary>
+		public string receipt { get; internal set; }
 	}
 
 	public class ProductCollection
@@ -44,6 +50,8 @@ namespace UnityEngine.Purchasing
 
 	public class PurchaseEventArgs
 	{
+		internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+
 		public Product purchasedProduct { get; }
 	}
 
@@ -60,6 +68,7 @@ namespace UnityEngine.Purchasing
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
 		void InitiatePurchase(string productId);
+		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IStoreExtension { }
@@ -102,6 +111,11 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
+		static bool s_PayNext;
+
+		/// <summary>For tests only: the next purchase of a product of the catalogue is paid.</summary>
+		public static void PayNextPurchase() { s_PayNext = true; }
+
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
 			var products = builder.m_Products.Select(d => new Product(d)).ToArray();
@@ -135,8 +149,23 @@ namespace UnityEngine.Purchasing
 					m_Listener.OnPurchaseFailed(unknown, PurchaseFailureReason.ProductUnavailable);
 					return;
 				}
-				Debug.Log("[purchasing] payment declined for " + product.definition.id);
-				m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+				if (!s_PayNext)
+				{
+					Debug.Log("[purchasing] payment declined for " + product.definition.id);
+					m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+					return;
+				}
+				s_PayNext = false;
+				string transactionId = Guid.NewGuid().ToString("N");
+				string payload = new JObject { ["productId"] = product.definition.id, ["orderId"] = transactionId }.ToString(Formatting.None);
+				product.receipt = new JObject { ["Store"] = "StandIn", ["TransactionID"] = transactionId, ["Payload"] = payload }.ToString(Formatting.None);
+				Debug.Log("[purchasing] paid " + product.definition.id);
+				m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
+			}
+
+			public void ConfirmPendingPurchase(Product product)
+			{
+				Debug.Log("[purchasing] confirmed " + product.definition.id);
 			}
 
 			public void InitiatePurchase(string productId)
