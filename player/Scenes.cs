@@ -158,8 +158,8 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The Lobby scene: LobbySceneManager with the objects it reads, the leaderboard hidden until
-		/// its button, and a tile prefab for each game of its map (SlotScenes, in the map's order), named
+		/// The Lobby scene: LobbySceneManager with the objects it reads, the leaderboard (one board)
+		/// hidden until its button, and a tile prefab for each game of its map (SlotScenes, in the map's order), named
 		/// after its scene, the tile's lock and download marks
 		/// hidden as a finished scene has them, with a jackpot displayer.
 		/// </summary>
@@ -168,6 +168,12 @@ namespace Player
 			var lobby = new GameObject("Lobby").AddComponent<LobbySceneManager>();
 			lobby.GameTypeItemPrfbArray = SlotScenes.Select(slot => Tile(slot.scene)).ToArray();
 			Fill(lobby);
+			// One board of the leaderboard, whose rows are a prefab holding RankItem.
+			var board = new GameObject("LeaderBoard").AddComponent<LeaderBoardItem>();
+			board.transform.SetParent(lobby.RankWindow.transform, false);
+			board.RankItemPrfb = UnityHost.CreatePrefab("RankItem");
+			Fill(board.RankItemPrfb.AddComponent<RankItem>());
+			Fill(board);
 			lobby.RankWindow.SetActive(false);
 		}
 

@@ -1,5 +1,8 @@
+using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
+using Assets.Casino.Scripts.PomeloClient;
+using SimpleJson;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,9 +15,17 @@ public class LeaderBoardItem : MonoBehaviour
     public GameObject RankItemPrfb;
     public GridLayoutGroup RankItemGrid;
 
-    // Use this for initialization
+    // Runs when RankWindow first opens in a lobby visit: this board takes the leaderboard at its
+    // Index from the reply, its name and its ranks.
     void Start()
     {
+        PomeloConnector.Instance.Execute(AppClient.GetLeaderboardRoute, new JsonObject(),
+            delegate(JsonObject data)
+            {
+                var board = (JsonObject)((JsonArray)data["leaderboards"])[Index];
+                SetTitleText((string)board["name"]);
+                SetRankItems(JsonHelper.DeserializeObject<List<Rank>>(board["ranks"].ToString()));
+            });
     }
 
     // Update is called once per frame

@@ -224,7 +224,7 @@ namespace GameServer
 			Win = Bonus;
 			WinnerTime = ResetTime = DateTime.UtcNow;
 			WinnerUserId = player.Id.ToString();
-			WinnerUserName = "Player " + player.Id;
+			WinnerUserName = player.Name;
 		}
 
 		public JObject ToJson()

@@ -25,6 +25,8 @@ namespace GameServer
 		public DateTime LastStoreAward = DateTime.UnixEpoch;
 		public DateTime LastRatingAward = DateTime.UnixEpoch;
 		public int ConsecutiveLoginDay;
+		/// <summary>The name the server shows: on Facebook profiles, jackpot winners and leaderboards.</summary>
+		public string Name { get { return "Player " + Id; } }
 		public readonly Dictionary<string, Challenge> Challenges = new Dictionary<string, Challenge>();
 
 		public static string Date(DateTime time)

@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the routes the client calls, each answered from the request and
-// the socket's player record. Code 200 is success; 1001 answers an unknown token, 10004 a
+// the socket's player record (the leaderboard from every player it holds). Code 200 is success; 1001 answers an unknown token, 10004 a
 // tournament the player is not in, 6003 a store transaction credited before, 6004 a product that
 // the route's shop does not sell; a refusal is code 500 with a message, which the client shows as
 // a general error.
@@ -93,6 +93,7 @@ namespace GameServer
 				case "user.tournamentHandler.startPeriod": return StartPeriod(player, msg);
 				case "user.tournamentHandler.currentRankById": return CurrentRank(player, msg);
 				case "user.tournamentHandler.completedRank": return CompletedRank(player, msg);
+				case "user.leaderboardHandler.getLeaderboard": return Leaderboards();
 			}
 			return Fail("unknown route " + route);
 		}
@@ -279,6 +280,14 @@ namespace GameServer
 			}
 			player.Chips += chips;
 			return Reply(new JObject { ["user"] = player.User() });
+		}
+
+		/// <summary>The leaderboards of the players this server holds: the one rank it can compute, by chips (ties by id).</summary>
+		JObject Leaderboards()
+		{
+			var ranks = players.OrderByDescending(p => p.Chips).ThenBy(p => p.Id)
+				.Select(p => new JObject { ["userName"] = p.Name, ["facebookId"] = p.FacebookId, ["chips"] = p.Chips });
+			return Reply(new JObject { ["leaderboards"] = new JArray(new JObject { ["name"] = "Richest Players", ["ranks"] = new JArray(ranks) }) });
 		}
 
 		/// <summary>Enters the player in the current 10-minute tournament of the slot and the bet's group.</summary>

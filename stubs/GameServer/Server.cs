@@ -164,7 +164,7 @@ namespace GameServer
 			lock (gate)
 			{
 				var player = players.Find(p => p.FacebookId.Length > 0 && p.FacebookId == facebookId);
-				return player == null ? null : new JObject { ["id"] = facebookId, ["name"] = "Player " + player.Id };
+				return player == null ? null : new JObject { ["id"] = facebookId, ["name"] = player.Name };
 			}
 		}
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Casino.Tests
 {
-	/// <summary>The lobby against the game-server stand-in: its tiles, their locks and downloads, and the jackpot meters.</summary>
+	/// <summary>The lobby against the game-server stand-in: its tiles, their locks and downloads, the jackpot meters and the leaderboard.</summary>
 	public class LobbyTests
 	{
 		[Fact]
@@ -123,6 +123,34 @@ namespace Casino.Tests
 
 			UnityHost.StepSeconds(15f);
 			Assert.Equal(3, LobbyScene.Sent(Assets.Casino.Scripts.Common.AppClient.SlotGetAllJackPotBonus));
+		}
+
+		[Fact]
+		public void TheLeaderboardListsTheServersPlayersByChipsAndIsAskedForOncePerVisit()
+		{
+			var lobby = LobbyScene.LogIn();
+			Assert.True(UnityHost.RunUntil(() => lobby.hasGetDailyAwards));
+			long guestChips = LobbyScene.Chips;
+			PlayerDataManager.Instance.settingManager.gameObject.SendMessage("OnClickFacebookLoginButton");
+			Assert.True(UnityHost.RunUntil(() => GameObject.Find("Lobby")?.GetComponent<LobbySceneManager>() is LobbySceneManager next && next != lobby && next.hasGetDailyAwards));
+			lobby = GameObject.Find("Lobby").GetComponent<LobbySceneManager>();
+			UnityHost.Step();
+			long chips = LobbyScene.Chips;
+			lobby.gameObject.SendMessage("OnClickCollectButton");
+			Assert.True(UnityHost.RunUntil(() => LobbyScene.Chips != chips));
+
+			lobby.gameObject.SendMessage("OnClickLeaderBoardButton");
+			var board = lobby.RankWindow.GetComponentInChildren<LeaderBoardItem>();
+			Assert.True(UnityHost.RunUntil(() => board.RankItemGrid.GetComponentsInChildren<RankItem>().Length == 2));
+			Assert.Equal("Richest Players", board.TitleText.text);
+			Assert.Equal(new[] { "#1 Player 2 " + LobbyScene.Chips.ToString("#,##0"), "#2 Player 1 " + guestChips.ToString("#,##0") },
+				board.RankItemGrid.GetComponentsInChildren<RankItem>().Select(row => row.RankText.text + " " + row.NameText.text + " " + row.ChipsText.text));
+
+			lobby.gameObject.SendMessage("OnClickLeaderBoardBackButton");
+			lobby.gameObject.SendMessage("OnClickLeaderBoardButton");
+			UnityHost.StepSeconds(1f);
+			Assert.Equal(2, board.RankItemGrid.GetComponentsInChildren<RankItem>().Length);
+			Assert.Equal(1, LobbyScene.Sent(Assets.Casino.Scripts.Common.AppClient.GetLeaderboardRoute));
 		}
 	}
 }
