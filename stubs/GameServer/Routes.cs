@@ -1,8 +1,8 @@
 // Stand-in for the game's server: the routes the client calls, each answered from the request and
-// the socket's player record (the leaderboard from every player it holds). Code 200 is success; 1001 answers an unknown token, 10004 a
-// tournament the player is not in, 6003 a store transaction credited before, 6004 a product that
-// the route's shop does not sell; a refusal is code 500 with a message, which the client shows as
-// a general error.
+// the socket's player record (the leaderboard from every player it holds). Code 200 is success;
+// 1001 answers an unknown token, 10004 a tournament the player is not in, 6003 a store transaction
+// credited before, 6004 a product that the route's shop does not sell; a refusal is code 500 with
+// a message, which the client shows as a general error.
 using System;
 using System.Collections.Generic;
 using System.Linq;
