@@ -62,8 +62,8 @@ namespace Assets.Casino.Scripts.Controller
         public Vip GetNextVip(long vipPoint)
         {
             int i = GetVipIndex(vipPoint);
-            // Fails for the top tier, because it has no next entry.
-            return economy.vip[i + 1];
+            // The top tier has no next entry, so it is returned itself.
+            return economy.vip[i + 1 < economy.vip.Count ? i + 1 : i];
         }
 
         public Promote GetPromote()
