@@ -225,7 +225,7 @@ namespace Assets.Casino.Scripts.PomeloClient
         }
 
         /// <summary>
-        /// Unlike Execute, this skips the connection check and drops server errors silently,
+        /// Unlike Execute, this skips the connection check,
         /// because it is used during login while the socket is fresh.
         /// </summary>
         public void ExecuteConnect(string route, JsonObject msg, Action<JsonObject> action)
@@ -236,6 +236,7 @@ namespace Assets.Casino.Scripts.PomeloClient
                 // Logical errors still reach the action, which must then check the code itself.
                 if (!Code.IsOK(data) && !Code.IsLogicalError(data))
                 {
+                    MessageboxManager.Instance.ShowGeneralError(data.ToString());
                     return;
                 }
                 action(data);
