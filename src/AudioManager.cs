@@ -55,7 +55,7 @@ public class AudioManager : MonoBehaviour {
 
 	public void PlayBG(string fileName)
 	{
-		if (!fileName.Equals(m_CurMusicName))
+		if (m_bEnableSoundFX && !fileName.Equals(m_CurMusicName))
 		{
 			m_PlayClip = Resources.Load ("Audio/Source/BGMusic/" + fileName) as AudioClip;
 			m_AudioMgr.clip = m_PlayClip;
