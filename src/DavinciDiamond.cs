@@ -802,7 +802,7 @@ public class DavinciDiamond : SlotMachine
 
         // A retrigger during free spins. It shows a message, grows the total count and delays this
         // step's win effects by 2s, so the message and the line effects do not overlap.
-        if (CurFreeSpinResults[CurFreespinResultIndex].freespin.count > 0)
+        if (CurFreeSpinResults[CurFreespinResultIndex].freespin != null && CurFreeSpinResults[CurFreespinResultIndex].freespin.count > 0)
         {
             string msg = CurFreeSpinResults[CurFreespinResultIndex].freespin.count + " More Free Spins Awarded!";
 
