@@ -1179,13 +1179,6 @@ public class DoubleDiamond : SlotMachine
 
 	void Update()
 	{
-		// GetKey fires on every frame the key is held, so this leaves for the lobby in any spin
-		// state; the idle-only check below is therefore never the only path.
-		if (Input.GetKey(KeyCode.Escape))
-		{
-			SceneManager.Instance.EnterSceneAsync("Lobby");
-		}
-
 		// Auto-stop: after NormalAutoStopTime seconds of rolling, the reels stop as soon as a
 		// result exists. Past MaxWaitStopTime with no result, an error box is shown and the timer
 		// resets, so the box reappears every 30 s while the reels keep rolling.
