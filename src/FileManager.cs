@@ -80,9 +80,9 @@ public static class FileManager
 		string[] filenamelst = Directory.GetFiles(srcPath);
 		foreach (string name in filenamelst)
 		{
-			// Assumes each path starts with srcPath plus one separator, e.g. srcPath "A" and
-			// "A\x.txt" give "x.txt".
-			string destFile = dstPath + "\\" + name.Substring(srcPath.Length + 1);
+			// Keeps only the file name of each path and places it under dstPath, e.g.
+			// "A\x.txt" gives "x.txt".
+			string destFile = Path.Combine(dstPath, Path.GetFileName(name));
 			if (File.Exists( destFile))
 			{
 				File.Copy(name, destFile, true);
