@@ -102,6 +102,9 @@ public class FlyImageEffect : MonoBehaviour {
         go.transform.localScale = Vector3.one;
         go.GetComponent<ImageAnimator>().Play();
         FlyObjs.Add(go);
+        RectTransform endTrans = EndTrans;
+        GameObject endPosObj = EndPosObj;
+        OnEffectEnd endMethod = OnEffectEndMethod;
 
         //Move for 0.5s
         Color tempColor = go.GetComponent<Image>().color;
@@ -109,19 +112,20 @@ public class FlyImageEffect : MonoBehaviour {
         go.GetComponent<Image>().color = new Color(tempColor.r, tempColor.g, tempColor.b, 0.5f);
         go.GetComponent<Image>().DOFade(1, 0.2f).SetDelay(delayTime);
 
-        go.GetComponent<RectTransform>().DOMove(new Vector3(EndTrans.position.x, EndTrans.position.y, 0), 0.5f).SetEase(Ease.InCubic).SetDelay(delayTime).OnComplete(delegate()
+        go.GetComponent<RectTransform>().DOMove(new Vector3(endTrans.position.x, endTrans.position.y, 0), 0.5f).SetEase(Ease.InCubic).SetDelay(delayTime).OnComplete(delegate()
         {
+            FlyObjs.Remove(go);
             GameObjectPoolManager.Destroy(go);
             if (bLastMove)
             {
-                EndPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f,1.2f,0),0.1f,10,1f).OnComplete(delegate () {
-                    EndPosObj.SetActive(false);
-                    OnLastMoveEnd();
+                endPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f,1.2f,0),0.1f,10,1f).OnComplete(delegate () {
+                    endPosObj.SetActive(false);
+                    OnLastMoveEnd(endMethod);
                 });
             }
             else
             {
-                EndPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f, 1.2f, 0), 0.1f, 10, 1f);
+                endPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f, 1.2f, 0), 0.1f, 10, 1f);
             }         
         });
     }
@@ -130,6 +134,8 @@ public class FlyImageEffect : MonoBehaviour {
     {
         foreach (var item in FlyObjs)
         {
+            item.transform.DOKill();
+            item.GetComponent<Image>().DOKill();
             GameObjectPoolManager.Destroy(item);
         }
         FlyObjs.Clear();
@@ -179,6 +185,7 @@ public class FlyImageEffect : MonoBehaviour {
                     // goes back to the pool.
                     go.GetComponent<RectTransform>().DOScale(new Vector3(0.2f, 0.2f, 0.2f), 0.5f);
                     go.GetComponent<RectTransform>().DOMove(targetPos, 0.5f).OnComplete(delegate () {
+                        FlyObjs.Remove(go);
                         GameObjectPoolManager.Destroy(go);
                     });
                 });
@@ -192,12 +199,12 @@ public class FlyImageEffect : MonoBehaviour {
         return MoveTotalTime;
     }
 
-    private void OnLastMoveEnd()
+    private void OnLastMoveEnd(OnEffectEnd endMethod)
     {
         Debug.Log("Move End");
-        if (OnEffectEndMethod != null)
+        if (endMethod != null)
         {
-            OnEffectEndMethod();
+            endMethod();
         }
     }
 

@@ -15,6 +15,12 @@ namespace DG.Tweening
 			return new Vector3(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y), Mathf.RoundToInt(v.z));
 		}
 
+		/// <summary>Kills the tweens made on this target and returns how many.</summary>
+		public static int DOKill(this Component target, bool complete = false)
+		{
+			return TweenManager.Kill(target, complete);
+		}
+
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
 		{
 			return new TweenerCore<Vector3>(target, () => target.position, v => target.position = v, Vector3.LerpUnclamped, endValue, duration);

@@ -24,6 +24,19 @@ namespace DG.Tweening
 			s_Tweens.Add(t);
 		}
 
+		/// <summary>Kills the live tweens of the target; with complete, each first jumps to its end.</summary>
+		internal static int Kill(Object target, bool complete)
+		{
+			int killed = 0;
+			foreach (var t in s_Tweens.ToArray())
+				if (t.m_Active && t.m_Target == target)
+				{
+					t.Kill(complete);
+					killed++;
+				}
+			return killed;
+		}
+
 		/// <summary>Advances the tweens; one made during this frame waits for the next.</summary>
 		internal static void Update(float deltaTime)
 		{
