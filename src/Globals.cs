@@ -48,7 +48,7 @@ public class Globals : MonoBehaviour
 
     /// <summary>
     /// Keys are lowercase server symbol names. Values equal the numeric value of that game's item
-    /// enum. Init methods only add or overwrite keys.
+    /// enum. The table is cleared before each game's Init fills it.
     /// </summary>
     private Dictionary<string, int> ItemNameToIdMap = new Dictionary<string, int>();
 
@@ -141,7 +141,7 @@ public class Globals : MonoBehaviour
     }
 
     /// <summary>
-    /// An unknown id leaves the current symbol table and grids untouched apart from two logged
+    /// An unknown id empties the symbol table and leaves the grids untouched apart from two logged
     /// errors.
     /// </summary>
     public void InitGlobalsBySlotID( string slotIDName )
@@ -157,6 +157,7 @@ public class Globals : MonoBehaviour
     /// </summary>
     public void InitGlobalsByGameType(GameType type)
     {
+        ItemNameToIdMap.Clear();
         switch ( type )
         {
             // No slot id maps to GT_WOLFRUN, so this branch runs only when the type is passed in
@@ -589,8 +590,7 @@ public class Globals : MonoBehaviour
         ItemNameToIdMap["minor3"] = GetItemIdByEnumType(LightningLinkBigWheelItemType.LLBWIT_MINOR3);
         ItemNameToIdMap["minor4"] = GetItemIdByEnumType(LightningLinkBigWheelItemType.LLBWIT_MINOR4);
         ItemNameToIdMap["minor5"] = GetItemIdByEnumType(LightningLinkBigWheelItemType.LLBWIT_MINOR5);
-        // This table has no blank key, so GetCurBlankItemId returns -1 for this game unless an
-        // earlier game left "blank" in the map.
+        // This table has no blank key, so GetCurBlankItemId returns -1 for this game.
         ItemNameToIdMap["wild"] = GetItemIdByEnumType(LightningLinkBigWheelItemType.LLBWIT_WILD);
         
         ItemNameToIdMap["bonus"] = GetItemIdByEnumType(LightningLinkBigWheelItemType.LLBWIT_BONUS);
