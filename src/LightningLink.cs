@@ -1820,10 +1820,6 @@ public class LightningLink : SlotMachine {
 
 	void Update()
 	{
-		if (Input.GetKey (KeyCode.Escape)) {
-			SceneManager.Instance.EnterSceneAsync("Lobby");
-		}
-
 		if (CurSpinState == SpinStateType.SST_ROLLING)
 		{
 			fCurRollTime += Time.deltaTime;
