@@ -909,10 +909,6 @@ public class QuickHit : SlotMachine
 
     void Update()
     {
-        // Escape held leaves for the lobby in any spin state; the check below on a fresh press
-        // does the same only from idle.
-        if (Input.GetKey(KeyCode.Escape))
-            SceneManager.Instance.EnterSceneAsync("Lobby");
         if (CurSpinState == SpinStateType.SST_ROLLING)
         {
             fCurRollTime += Time.deltaTime;
