@@ -1096,10 +1096,6 @@ public class RedHotRespin : SlotMachine
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
         // This is the auto-stop timer for a spin in progress. Once rolling has lasted over
         // NormalAutoStopTime (1 s) and the result has arrived, the reels are told to stop.
         if (CurSpinState == SpinStateType.SST_ROLLING)
