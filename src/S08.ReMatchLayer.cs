@@ -119,11 +119,12 @@ public class NumberCounterForTM : MonoBehaviour
     }
 
     Debug.Log("Start Num:" + nd.StartNum + "; Target Num:" + nd.TargetNum);
-    // The coroutine is started before the entry is stored in the map.
+    // The entry is stored in the map before the coroutine is started.
     if (!NumUpdateMap.ContainsKey(inNumText))
     {
-      nd.CoroutineHandler = StartCoroutine(CountTo(nd));
       NumUpdateMap.Add(inNumText, nd);
+      nd.CoroutineHandler = StartCoroutine(CountTo(nd));
+      if (NumUpdateMap.ContainsKey(inNumText)) NumUpdateMap[inNumText] = nd;
     }
   }
 
