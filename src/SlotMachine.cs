@@ -514,7 +514,7 @@ public class SlotMachine : SlotMachineStateManager
 		for (var i = 0; i < DelaySounds.Count; i++) {
 			// Matches by clip name and only while the clip is still playing, so it does nothing
 			// once the timer has already ended the sound. Only the first match is handled.
-			if (DelaySounds[i].PlayingSound.name == audio.name && AudioManager.Instance.IsPlaying(audio)) {
+			if (DelaySounds[i].PlayingSound != null && DelaySounds[i].PlayingSound.name == audio.name && AudioManager.Instance.IsPlaying(audio)) {
 				if (DelaySounds[i].CoroutineHandler != null) {
 					StopCoroutine(DelaySounds[i].CoroutineHandler);
 				}
@@ -536,7 +536,7 @@ public class SlotMachine : SlotMachineStateManager
 		for (var i = 0; i < DelaySounds.Count; i++) {
 			var item = DelaySounds[i];
 
-			if (AudioManager.Instance.IsPlaying(DelaySounds[i].PlayingSound)) {
+			if (DelaySounds[i].PlayingSound != null && AudioManager.Instance.IsPlaying(DelaySounds[i].PlayingSound)) {
 				if (DelaySounds[i].CoroutineHandler != null) {
 					StopCoroutine(DelaySounds[i].CoroutineHandler);
 				}
