@@ -129,10 +129,9 @@ public class SlotMachineStateManager : MonoBehaviour
     /// <returns></returns>
     public T GetCurState<T>()
     {
-        // Convert.ChangeType needs IConvertible, which these states do not implement, so this
-        // throws unless T is the state's own type or one of its bases. It returns null when no
-        // state is active.
-        return (T)System.Convert.ChangeType(CurActiveState, typeof(T));
+        // A plain reference cast, so T may be the state's own type or one of its bases; other
+        // types throw InvalidCastException. It returns null when no state is active.
+        return (T)(object)CurActiveState;
     }
 
     /// <summary>
