@@ -151,7 +151,7 @@ public class SlotTile_Davinci : MonoBehaviour
 
     public float GetShapeHeight()
     {
-        return shapeImage.sprite.bounds.size.z;
+        return shapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
@@ -397,6 +397,8 @@ public class SlotTile_Davinci : MonoBehaviour
         // Completion always goes through OnTweenMoveEnd, which sets idx, plays the bounce and
         // sound, and raises OnTileMoveEnd.
         var callback = new TweenCallback(OnTweenMoveEnd);
+        if (callBack != null)
+            callback += callBack;
 
         tr.DOLocalMove(pos2, fTime).SetEase(easeType).OnComplete(callback);
     }
