@@ -48,8 +48,8 @@ public class SlotTile_FireRoll : SlotTileBase
 
     public float GetShapeHeight()
     {
-        // The sprite bounds' z is returned as the height.
-        return ShapeImage.sprite.bounds.size.z;
+        // The sprite bounds' y is returned as the height.
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
