@@ -59,7 +59,7 @@ public class SlotTile_FrozenLand : SlotTileBase {
     }
 
     public float GetShapeHeight() {
-        return ShapeImage.sprite.bounds.size.z;
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth() {
