@@ -110,9 +110,8 @@ public class SlotTile_LightningLink : SlotTileBase
 
     public float GetShapeHeight()
     {
-        // This returns the sprite's z extent, not y, so the height is measured on the same axis
-        // GetCurAvailableWinLinePos uses for z.
-        return ShapeImage.sprite.bounds.size.z;
+        // This returns the sprite's y extent, which is its height in the sprite's own space.
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
@@ -284,6 +283,7 @@ public class SlotTile_LightningLink : SlotTileBase
     //取得当前可用的识别线开始位置
     public Vector3 GetCurAvailableWinLinePos(bool leftOrRight)
     {
+        InitWinLinePos();
         float lateralX = leftOrRight ? -_halfWidth : _halfWidth;
         float x = transform.position.x + lateralX;
         // The line centre steps down from the top edge by whole line widths plus gaps. Index 0
