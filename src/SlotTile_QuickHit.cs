@@ -56,8 +56,8 @@ public class SlotTile_QuickHit : SlotTileBase
     /// <returns></returns>
     public float GetShapeHeight()
     {
-        // Height is read from the sprite bounds' z size, not y.
-        return ShapeImage.sprite.bounds.size.z;
+        // Height is read from the sprite bounds' y size.
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     /// <summary>
