@@ -42,7 +42,7 @@ public class SlotTile_QuickHit2 : SlotTileBase
     }
 
     public float GetShapeHeight() {
-        return ShapeImage.sprite.bounds.size.z;
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth() {
