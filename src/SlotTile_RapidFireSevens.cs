@@ -51,7 +51,7 @@ public class SlotTile_RapidFireSevens : SlotTileBase
 
     public float GetShapeHeight()
     {
-        return ShapeImage.sprite.bounds.size.z;
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
