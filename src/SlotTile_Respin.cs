@@ -112,7 +112,7 @@ public class SlotTile_Respin : MonoBehaviour
 
     public float GetShapeHeight()
     {
-        return shapeImage.sprite.bounds.size.z;
+        return shapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
