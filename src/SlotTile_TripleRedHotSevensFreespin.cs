@@ -49,7 +49,7 @@ public class SlotTile_TripleRedHotSevensFreespin : SlotTileBase
 
 	public float GetShapeHeight()
 	{
-		return ShapeImage.sprite.bounds.size.z;
+		return ShapeImage.sprite.bounds.size.y;
 	}
 
 	public float GetShapeWidth()
