@@ -137,6 +137,14 @@ public class SlotWheel_Davinci : MonoBehaviour
 
     public float SetDropItmesAndDrop(List<int> dropItemTypes, float speed)
     {
+        dropTime = 0f;
+        for (int i = 0; i < items.Length; ++i)
+        {
+            if (items[i].NeedToMove())
+            {
+                dropTime = Mathf.Max(dropTime, items[i].MoveDistance() * speed);
+            }
+        }
         StartCoroutine(DelayMoveCancelItems(cancelEffectTime, dropItemTypes, speed));
         return (dropTime + cancelEffectTime + 0.5f);
     }
