@@ -235,8 +235,7 @@ public class SlotWheel_FireRoll : SlotWheelBase
     public void RollBackToResult(float moveTime, TweenCallback callBack = null)
     {
         float time = moveTime;
-        // When the offset is zero, nothing moves and callBack is never invoked, so a caller
-        // waiting on it would hang.
+        // When the offset is zero, nothing moves and callBack is invoked at once.
         if (expectRespinOffset > 0)
         {
             // Scaling by half the offset means an offset of 2 takes one moveTime and an offset of
@@ -252,6 +251,10 @@ public class SlotWheel_FireRoll : SlotWheelBase
                 else
                     (Items[i] as SlotTile_FireRoll).TweenMoveToWithOffset(i, Ease.Linear, time, -expectRespinOffset - 1);
             }
+        }
+        else if (callBack != null)
+        {
+            callBack();
         }
     }
 
