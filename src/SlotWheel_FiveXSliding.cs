@@ -333,6 +333,10 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
                 }
             }
         }
+        else if (callBack != null)
+        {
+            callBack();
+        }
     }
 
     /// <summary>
