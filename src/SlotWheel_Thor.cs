@@ -279,7 +279,7 @@ public class SlotWheel_Thor : SlotWheelBase
     public void RollBackToResult(float moveTime, TweenCallback callBack = null)
     {
         float transitTime = moveTime;
-        // With an offset of 0 this does nothing, and the callback never runs.
+        // With an offset of 0 no tile moves, and the callback runs at once.
         if (expectRespinOffset > 0)
         {
             // Half the offset times moveTime. For example, an offset of 2 gives one full moveTime.
@@ -301,6 +301,10 @@ public class SlotWheel_Thor : SlotWheelBase
                         -expectRespinOffset - 1);
                 }
             }
+        }
+        else if (callBack != null)
+        {
+            callBack();
         }
     }
 
