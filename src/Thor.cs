@@ -657,7 +657,7 @@ public class Thor : SlotMachine
 
         // The punch strength scales with the stack offset, so it points down or up to match the
         // nudge direction, 50 units per step.
-        Vector3 punchOffset = wheel.transform.position + new Vector3(0, -50 * _curStackOffset, 0);
+        Vector3 punchOffset = new Vector3(0, -50 * _curStackOffset, 0);
         float firstHitTime = 0.6f; 
         float secondHitTime = 1.2f;
         AudioManager.Instance.PlaySoundEffect(LightningAC);
@@ -797,7 +797,7 @@ public class Thor : SlotMachine
             wheel.SetTileByIndex(GameDefines.MaxCellsPerLine - 1, addValue);
             for (int i = fromStackIdx + 1, j = wheelCircleQueue.ShowTail + 1; i < _slackTiles.GetLength(1); ++i, ++j)
             {
-                wheelCircleQueue.AddItemAt(0, _slackTiles[1, i]);
+                wheelCircleQueue.AddItemAt(j, _slackTiles[1, i]);
             }
         }
     }
