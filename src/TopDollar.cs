@@ -448,6 +448,10 @@ public class TopDollar : SlotMachine
 
     private bool HasBonus()
     {
+        if (!bGetResult || spinResult == null)
+        {
+            return false;
+        }
         if (spinResult.bonus != null && spinResult.bonus.Count > 0)
         {
             return true;
@@ -778,7 +782,7 @@ public class TopDollar : SlotMachine
         if (bWinProgressive && jackpotManager != null)
         {
             winPopupbox.SetActive(false);
-            jackpotManager.ShowJackPotWin(WinChips, WinSoundPlayTime[(int)CurWinType]);
+            jackpotManager.ShowJackPotWin(CurWinNumber, WinSoundPlayTime[(int)CurWinType]);
         }
         ShowLightEffect(MachineLightEffectArray, true);
 
