@@ -36,6 +36,8 @@ public class TournamentInProgresManager : MonoBehaviour
 
     private float mSecondsToEndTournament = 0;
 
+    private Coroutine inProgressCoroutine;
+
     void Awake()
     {
         currentTournament = new Tournament();
@@ -149,7 +151,11 @@ public class TournamentInProgresManager : MonoBehaviour
                 Debug.Log("Tournament start:" + data);
                 TournamentResult result = JsonHelper.DeserializeObject<TournamentResult>(data["result"]);
                 UpdateTournamentPanel(result);
-                StartCoroutine(TournamentInprogress());
+                if (inProgressCoroutine != null)
+                {
+                    StopCoroutine(inProgressCoroutine);
+                }
+                inProgressCoroutine = StartCoroutine(TournamentInprogress());
                 return;
             });
         }
