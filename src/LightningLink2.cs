@@ -1827,13 +1827,6 @@ public class LightningLink2 : SlotMachine
 	// Update is called once per frame
 	private void Update()
 	{
-		// GetKey fires every frame while Escape is held, even mid-spin. The idle-only check
-		// further down is therefore never the only path to the lobby.
-		if (Input.GetKey(KeyCode.Escape))
-		{
-			SceneManager.Instance.EnterSceneAsync("Lobby");
-		}
-
 		if (CurSpinState == SpinStateType.SST_ROLLING)
 		{
 			fCurRollTime += Time.deltaTime;
