@@ -1644,11 +1644,6 @@ public class QuickHit2 : SlotMachine
     private bool _startToCheckSpinBGMStoped = false;
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-
         if (CurSpinState == SpinStateType.SST_ROLLING)
         {
             fCurRollTime += Time.deltaTime;
