@@ -1392,11 +1392,6 @@ public class TripleRedHotSevensFreespin : SlotMachine
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-        
         // Rolling continues for at least NormalAutoStopTime, then stops once a result exists. If
         // 30 seconds pass with no reply, an error is shown, the timer restarts and the reels keep
         // rolling.
