@@ -137,7 +137,7 @@ public class SlotTile : MonoBehaviour
     }
 
     public float GetShapeHeight() {
-        return shapeImage.sprite.bounds.size.z;
+        return shapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth() {
