@@ -193,8 +193,7 @@ public class SlotWheel_Respin : MonoBehaviour
     }
 
     /// <summary>
-    /// Does nothing when offset is 0; the callback then never fires, so callers must not wait on it
-    /// in that case.
+    /// When offset is 0 no tile moves, and the callback runs at once.
     /// </summary>
     public void RollBackToResult(float moveTime, TweenCallback callBack = null)
     {
@@ -217,6 +216,10 @@ public class SlotWheel_Respin : MonoBehaviour
                     items[index].TweenMoveTo(index, Ease.Linear, t, -1 - expectRespinOffset);
                 }
             }
+        }
+        else if (callBack != null)
+        {
+            callBack();
         }
     }
 
