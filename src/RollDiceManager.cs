@@ -578,6 +578,7 @@ public class RollDiceManager : MonoBehaviour {
     {
         foreach (var t in FlyObjs)
         {
+            t.transform.DOKill();
             GameObjectPoolManager.Destroy(t);
         }
         FlyObjs.Clear();
@@ -639,6 +640,7 @@ public class RollDiceManager : MonoBehaviour {
                     trans2d.DOScale(new Vector3(0.2f,0.2f,0.2f), 0.5f);
                     trans2d.DOAnchorPos(targetPos, 0.5f).OnComplete(() =>
                     {
+                        FlyObjs.Remove(go);
                         GameObjectPoolManager.Destroy(go);
                     });
                 });
