@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Casino.Tests
 {
-	/// <summary>What every slot machine rests on: how far each reel rolls.</summary>
+	/// <summary>What every slot machine rests on: how far each reel rolls, and the back key.</summary>
 	public class SlotMachineTests
 	{
 		[Fact]
@@ -30,6 +30,38 @@ namespace Casino.Tests
 			strategy.DoExpectWin(out counts, out repeatTimes, out lastTimes);
 			Assert.Equal(new[] { 5, 13, 21 }, counts);
 			Assert.False(machine.bNeedPlayBonus2);
+		}
+
+		/// <summary>
+		/// Escape, the device's back key, held while the reels roll leaves the spin be; pressed when
+		/// the machine is idle again, it goes back to the lobby.
+		/// </summary>
+		[Theory]
+		[InlineData("DOUBLEDIAMONDS")]
+		[InlineData("LIGHTNINGLINK")]
+		[InlineData("LIGHTNINGLINKBIGWHEEL")]
+		[InlineData("QUICKHIT")]
+		[InlineData("QUICKHITMEGADIAMOND")]
+		[InlineData("REDHOTRESPIN")]
+		[InlineData("TRIPLEREDHOTSEVENSFREESPIN")]
+		public void EscapeLeavesForTheLobbyOnlyFromAnIdleMachine(string slotId)
+		{
+			var machine = SlotScene.Enter<SlotMachine>(slotId);
+			string scene = UnityHost.ActiveScene;
+			UnityHost.PointerDown(SlotScene.SpinButton);
+			UnityHost.PointerUp(SlotScene.SpinButton);
+
+			UnityHost.SetKey(KeyCode.Escape, true);
+			UnityHost.StepSeconds(0.5f);
+			UnityHost.SetKey(KeyCode.Escape, false);
+			Assert.False(machine.IsInState("Idle"));
+			Assert.True(UnityHost.RunUntil(() => machine.IsInState("Idle"), 60f));
+			Assert.Equal(scene, UnityHost.ActiveScene);
+
+			UnityHost.SetKey(KeyCode.Escape, true);
+			UnityHost.Step();
+			UnityHost.SetKey(KeyCode.Escape, false);
+			Assert.True(UnityHost.RunUntil(() => UnityHost.ActiveScene == "Lobby"));
 		}
 	}
 }
