@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Assets.Casino.Scripts.Controller;
+using Assets.Casino.Scripts.Global;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,20 @@ namespace Casino.Tests
 			Assert.NotEmpty(UserController.Instance.Token);
 			Assert.True(UserController.Instance.User.player.chips > 0);
 			Assert.NotEmpty(EconomyController.Instance.SlotEconomyList);
+		}
+
+		[Fact]
+		public void ALoginTheServerRefusesShowsItsReply()
+		{
+			FirstScene.Build(FirstScene.Server.GatewayUrl);
+			UserController.Instance.DeviceId = "";
+
+			GameObject.Find("Login").SendMessage("OnClickGuestLoginButton");
+
+			var box = MessageboxManager.Instance.generalErrorManager;
+			Assert.True(UnityHost.RunUntil(() => box.gameObject.activeSelf));
+			Assert.Contains("login needs a facebookId or a deviceId", box.ErrorMessage.text);
+			Assert.Equal("Login", UnityHost.ActiveScene);
 		}
 
 		[Fact]
