@@ -64,5 +64,17 @@ namespace Casino.Tests
 			Assert.Equal(chips - 300 + 42000, SlotScene.Chips);
 			Assert.Equal("42000", SlotScene.WinText);
 		}
+
+		[Fact]
+		public void AProgressiveJackpotWinShowsTheSpinsWinOnTheJackpotPanel()
+		{
+			var machine = SlotScene.Enter<TopDollar>("TOPDOLLAR");
+			var panel = GameObject.Find("Canvas/JackPotPanel").GetComponent<JackPotManager>();
+			SlotScene.NextSpin("TOPDOLLAR", "{matrix: " + Matrix + ", wins: [{odd: 4, line: [0,0,0]}], fchips: 1200, winProgressive: true, bonus: []}");
+
+			SlotScene.Spin(machine);
+
+			Assert.Equal("1,200", panel.WinLabel.text);
+		}
 	}
 }
