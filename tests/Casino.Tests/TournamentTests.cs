@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Assets.Casino.Scripts.Common;
 using Facebook.Unity;
 using UnityEngine;
 using Xunit;
@@ -54,6 +55,30 @@ namespace Casino.Tests
 			{
 				FirstScene.Server.TournamentClock = TimeSpan.Zero;
 			}
+		}
+
+		[Fact]
+		public void ABetOfAnotherGroupStartsItsTournamentAndTheRankIsAskedForOnceEveryEightSeconds()
+		{
+			SlotScene.Enter<DoubleDiamond>("DOUBLEDIAMONDS");
+			var inProgress = GameObject.Find("Canvas/Tournamnent").GetComponent<TournamentManager>().InProgressManager;
+			Assert.True(UnityHost.RunUntil(() => inProgress.TournamentPanelObject.activeSelf));
+			for (int i = 0; i < 4; i++) UnityHost.Click(GameObject.Find("Canvas/Bot/BetPlusBtn"));
+			Assert.True(UnityHost.RunUntil(() => inProgress.BetRangeText.text != "300 - 3,000"));
+			int asked = 0;
+			var log = FirstScene.Server.Log;
+			FirstScene.Server.Log = line =>
+			{
+				log(line);
+				if (line.StartsWith(AppClient.TournamentCurrentRankByIdRoute)) System.Threading.Interlocked.Increment(ref asked);
+			};
+
+			UnityHost.StepSeconds(20f);
+
+			// Asked at about 9 and 17 seconds; a poll of the earlier tournament would ask as often again.
+			Assert.True(UnityHost.RunUntil(() => asked >= 2, 2f));
+			System.Threading.Thread.Sleep(300);
+			Assert.Equal(2, asked);
 		}
 	}
 }
