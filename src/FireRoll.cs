@@ -483,10 +483,10 @@ public class FireRoll : SlotMachine
     bool wheelHasBonus(int lineIdx)
     {
         // Rows 1 to 3 are the visible result cells; SetWheelResult puts one filler item below them
-        // at row 0. Symbol id 7 is the one counted as a bonus here.
+        // at row 0.
         for (int i = 1; i <= 3; i++)
         {
-            if (Globals.Instance.ResultMatrix[lineIdx, i] == 7)
+            if (Globals.Instance.ResultMatrix[lineIdx, i] == (int)FireRollItemType.FRIT_BONUS)
             {
                 return true;
             }
@@ -502,7 +502,7 @@ public class FireRoll : SlotMachine
         {
             for (int j = 1; j <= 3; j++)
             {
-                if (Globals.Instance.ResultMatrix[i, j] == 7)
+                if (Globals.Instance.ResultMatrix[i, j] == (int)FireRollItemType.FRIT_BONUS)
                 {
                     wheelNum += 1;
                 }

@@ -284,7 +284,7 @@ public class TournamentInProgresManager : MonoBehaviour
     void CurrentRankCallBack(JsonObject data)
     {
         int code = Code.GetCode(data);
-        if (code == 10004)
+        if (code == (int)Code.LogicErrorCode.T_CURRENT_RANK_NOT_FOUND)
         {
             Debug.Log("This is an error when fetching current rank!");
             return;

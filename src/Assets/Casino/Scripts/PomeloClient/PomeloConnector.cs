@@ -181,9 +181,9 @@ namespace Assets.Casino.Scripts.PomeloClient
                     msg["token"] = UserController.Instance.Token;
                     ExecuteConnect(AppClient.ConnectorTokenLoginRoute, msg, data =>
                     {
-                        // Code 1001 or any non-OK reply drops the saved user, so the next
+                        // An invalid token or any other non-OK reply drops the saved user, so the next
                         // reconnect goes straight to Login.
-                        if (Code.GetCode(data) == 1001 || !Code.IsOK(data))
+                        if (Code.GetCode(data) == (int)Code.LogicErrorCode.FA_TOKEN_INVALID || !Code.IsOK(data))
                         {
                             UserController.Instance.ClearUser();
                             SceneManager.Instance.EnterScene("Login");
