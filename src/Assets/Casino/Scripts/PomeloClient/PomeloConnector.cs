@@ -236,6 +236,8 @@ namespace Assets.Casino.Scripts.PomeloClient
                 // Logical errors still reach the action, which must then check the code itself.
                 if (!Code.IsOK(data) && !Code.IsLogicalError(data))
                 {
+                    // Only non-logical server errors pop up a dialog; the raw JSON reply is shown
+                    // as its text.
                     MessageboxManager.Instance.ShowGeneralError(data.ToString());
                     return;
                 }
@@ -254,18 +256,7 @@ namespace Assets.Casino.Scripts.PomeloClient
                 MessageboxManager.Instance.ReconnectToServer();
                 return;
             }
-            pclient.request(route, msg, data =>
-            {
-                Debug.Log($"Server returned data:" + data);
-                if (!Code.IsOK(data) && !Code.IsLogicalError(data))
-                {
-                    // Only non-logical server errors pop up a dialog; the raw JSON reply is shown
-                    // as its text.
-                    MessageboxManager.Instance.ShowGeneralError(data.ToString());
-                    return;
-                }
-                action(data);
-            });
+            ExecuteConnect(route, msg, action);
         }
 
         public void ConnectionOpen()
