@@ -168,7 +168,7 @@ public class SlotWheel_Davinci : MonoBehaviour
             cancelItems[i].SetTileType(dropItemTypes[i]);
         }
 
-        dropTime = DropAllCells(speed);
+        DropAllCells(speed);
     }
 
 
