@@ -108,8 +108,12 @@ public class NumberCounter : MonoBehaviour
     if (string.IsNullOrEmpty(sStartTxt)) sStartTxt = "0";
     nd.StartNum = (long)System.Convert.ToDouble(sStartTxt);
 
-    // When the start equals the target no count starts and onUpdateEnd is never called.
-    if (nd.StartNum == nTarget) return;
+    // When the start equals the target no count starts, and onUpdateEnd is called at once.
+    if (nd.StartNum == nTarget)
+    {
+      if (null != onUpdateEnd) onUpdateEnd();
+      return;
+    }
 
     nd.CurNumText = inNumText;
     nd.TargetNum = nTarget;

@@ -106,8 +106,12 @@ public class NumberCounterForTM : MonoBehaviour
     if (string.IsNullOrEmpty(sStartTxt)) sStartTxt = "0";
     nd.StartNum = (long)System.Convert.ToDouble(sStartTxt);
 
-    // No animation and no onUpdateEnd call when the shown number already equals the target.
-    if (nd.StartNum == nTarget) return;
+    // No animation when the shown number already equals the target; onUpdateEnd is called at once.
+    if (nd.StartNum == nTarget)
+    {
+      if (null != onUpdateEnd) onUpdateEnd();
+      return;
+    }
 
     nd.CurNumText = inNumText;
     nd.TargetNum = nTarget;
