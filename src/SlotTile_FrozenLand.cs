@@ -205,8 +205,8 @@ public class SlotTile_FrozenLand : SlotTileBase {
 	}
 
     public override void MoveTo(int index) {
-        // Index 0 sits at the top; each index is one full tile height lower.
-        var offsetY = index * _height;
+        // Same half-tile slots as TweenMoveTo and the arena's layout: index 1 sits at the origin.
+        var offsetY = index * _halfHeight - _halfHeight;
         tf.localPosition = Vector3.down * offsetY;
     }
 
