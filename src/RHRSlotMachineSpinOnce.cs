@@ -41,8 +41,8 @@ public class RHRSlotMachineSpinOnce : SlotMachineStateBase<RedHotRespin>
 
     public override void OnSpinEnd()
     {
-        // Always goes to Respin, whose Init immediately rolls a respin, even when no respin was
-        // needed.
+        // Always goes to Respin. When no respin is needed, its Init hands straight on to
+        // OnSpinEnd, which goes idle.
         this.CurSlotMachine.GoToState("Respin");
 
     }
