@@ -122,6 +122,8 @@ namespace Casino.Tests
 			Assert.InRange(Meter(tiles[0]), before + 40, before + 60);
 
 			UnityHost.StepSeconds(15f);
+			// The third request leaves in the last frames; its answer comes in without more frames.
+			SpinWait.SpinUntil(() => LobbyScene.Sent(Assets.Casino.Scripts.Common.AppClient.SlotGetAllJackPotBonus) >= 3, 5000);
 			Assert.Equal(3, LobbyScene.Sent(Assets.Casino.Scripts.Common.AppClient.SlotGetAllJackPotBonus));
 		}
 
